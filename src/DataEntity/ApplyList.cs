@@ -1,0 +1,272 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using RenneVik.Enums;
+using RenneVik.Attributes;
+using Furion.DatabaseAccessor;
+using RenneVik.DbBases;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using RenneVik;
+using SqlSugar;
+
+namespace RenneVik.Warehouse.DataEntity
+{
+    ///<summary>
+    ///申领记录数据模型实体类
+    ///</summary>
+    [Serializable]
+    [SqlSugar.SugarTable("apply_list", "申领记录表")]
+    [System.ComponentModel.DataAnnotations.Schema.Table("apply_list")]
+    [SysTable]
+    [Description("申领记录数据模型实体类")]
+    [System.ComponentModel.DisplayName("申领记录数据模型实体类")]
+    public class ApplyList : IDataEntity, ICreateUserName, ICreateUserId, ICreateTime, IProjectId
+    {
+        /// <summary>
+        /// Id
+        ///</summary> 
+        [Key, Required]
+        [System.ComponentModel.DataAnnotations.Display(Name = "id")]
+        [System.ComponentModel.DisplayName("id")]
+        [SqlSugar.SugarColumn(ColumnName = "id", ColumnDescription = "id", IsPrimaryKey = true)]
+        public virtual long Id { get; set; }
+
+        /// <summary>
+        /// 外部id
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "外部id")]
+        [System.ComponentModel.DisplayName("外部id")]
+        [SqlSugar.SugarColumn(ColumnName = "outer_id", ColumnDescription = "外部id", Length = 150)]
+        [MaxLength(150)]
+        public virtual string OuterId { get; set; }
+
+        /// <summary>
+        /// 是否汇总：0 否；1 是；
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "是否汇总：0 否；1 是；")]
+        [System.ComponentModel.DisplayName("是否汇总：0 否；1 是；")]
+        [SqlSugar.SugarColumn(ColumnName = "is_collect", ColumnDescription = "是否汇总：0 否；1 是；", DefaultValue = "1")]
+        public virtual bool IsCollect { get; set; }
+
+        /// <summary>
+        /// 是否自动审核通过：1是，0否
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "是否自动审核通过：1是，0否")]
+        [System.ComponentModel.DisplayName("是否自动审核通过：1是，0否")]
+        [SqlSugar.SugarColumn(ColumnName = "auto_pass", ColumnDescription = "是否自动审核通过：1是，0否", DefaultValue = "0")]
+        public virtual int AutoPass { get; set; }
+
+        /// <summary>
+        /// 项目id
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "项目id")]
+        [System.ComponentModel.DisplayName("项目id")]
+        [SqlSugar.SugarColumn(ColumnName = "project_id", ColumnDescription = "项目id", DefaultValue = "0")]
+        public virtual long ProjectId { get; set; }
+
+        /// <summary>
+        /// 创建月份，格式yyyyMM
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "创建月份，格式yyyyMM")]
+        [System.ComponentModel.DisplayName("创建月份，格式yyyyMM")]
+        [SqlSugar.SugarColumn(ColumnName = "month", ColumnDescription = "创建月份，格式yyyyMM", DefaultValue = "0")]
+        public virtual int Month { get; set; }
+
+        /// <summary>
+        /// 材料id
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "材料id")]
+        [System.ComponentModel.DisplayName("材料id")]
+        [SqlSugar.SugarColumn(ColumnName = "material_name_list_id", ColumnDescription = "材料id", DefaultValue = "0")]
+        public virtual long MaterialNameListId { get; set; }
+
+        /// <summary>
+        /// 申领数量
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "申领数量")]
+        [System.ComponentModel.DisplayName("申领数量")]
+        [SqlSugar.SugarColumn(ColumnName = "apply_num", ColumnDescription = "申领数量", DefaultValue = "0.00", DecimalDigits = 2)]
+        public virtual decimal ApplyNum { get; set; }
+
+        /// <summary>
+        /// 审批数量
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "审批数量")]
+        [System.ComponentModel.DisplayName("审批数量")]
+        [SqlSugar.SugarColumn(ColumnName = "audit_num", ColumnDescription = "审批数量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal? AuditNum { get; set; }
+
+        /// <summary>
+        /// 使用部位
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "使用部位")]
+        [System.ComponentModel.DisplayName("使用部位")]
+        [SqlSugar.SugarColumn(ColumnName = "use_by", ColumnDescription = "使用部位", Length = 600)]
+        [MaxLength(600)]
+        public virtual string UseBy { get; set; }
+
+        /// <summary>
+        /// 用途
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "用途")]
+        [System.ComponentModel.DisplayName("用途")]
+        [SqlSugar.SugarColumn(ColumnName = "usage", ColumnDescription = "用途", Length = 600)]
+        [MaxLength(600)]
+        public virtual string Usage { get; set; }
+
+        /// <summary>
+        /// 审核结果：1通过，2拒绝
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "审核结果：1通过，2拒绝")]
+        [System.ComponentModel.DisplayName("审核结果：1通过，2拒绝")]
+        [SqlSugar.SugarColumn(ColumnName = "audit_result", ColumnDescription = "审核结果：1通过，2拒绝", DefaultValue = "0")]
+        public virtual int? AuditResult { get; set; }
+
+        /// <summary>
+        /// 审核理由
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "审核理由")]
+        [System.ComponentModel.DisplayName("审核理由")]
+        [SqlSugar.SugarColumn(ColumnName = "audit_reason", ColumnDescription = "审核理由", Length = 600)]
+        [MaxLength(600)]
+        public virtual string AuditReason { get; set; }
+
+        /// <summary>
+        /// 仓库审核签名 
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "仓库审核签名")]
+        [System.ComponentModel.DisplayName("仓库审核签名")]
+        [SqlSugar.SugarColumn(ColumnName = "audit_sign_url", ColumnDescription = "仓库审核签名url", Length = 200)]
+        [MaxLength(200)]
+        public virtual string AuditSignUrl { get; set; }
+
+        /// <summary>
+        /// 仓库审核人员id，只有是领取类型的才可能有值
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "仓库审核人员id，只有是领取类型的才可能有值")]
+        [System.ComponentModel.DisplayName("仓库审核人员id，只有是领取类型的才可能有值")]
+        [SqlSugar.SugarColumn(ColumnName = "warehouse_audit_user_id", ColumnDescription = "仓库审核人员id，只有是领取类型的才可能有值", Length = 60)]
+        [MaxLength(60)]
+        public virtual string WarehouseAuditUserId { get; set; }
+
+        /// <summary>
+        /// 类型:1领用；2:采购
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "类型:1领用；2:采购")]
+        [System.ComponentModel.DisplayName("类型:1领用；2:采购")]
+        [SqlSugar.SugarColumn(ColumnName = "apply_type", ColumnDescription = "类型:1领用；2:采购", DefaultValue = "0")]
+        public virtual ApplyType ApplyType { get; set; }
+
+        /// <summary>
+        /// 申请状态:1审核中；2:通过；3:拒绝；4:超时关闭；5:已出库；6:确认领取；7:关闭；8:采购中；9:已入库；10:已撤销申领
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "申请状态:1审核中；2:通过；3:拒绝；4:超时关闭；5:已出库；6:确认领取；7:关闭；8:采购中；9:已入库；10:已撤销申领")]
+        [System.ComponentModel.DisplayName("申请状态:1审核中；2:通过；3:拒绝；4:超时关闭；5:已出库；6:确认领取；7:关闭；8:采购中；9:已入库；10:已撤销申领")]
+        [SqlSugar.SugarColumn(ColumnName = "apply_state", ColumnDescription = "申请状态:1审核中；2:通过；3:拒绝；4:超时关闭；5:已出库；6:确认领取；7:关闭；8:采购中；9:已入库；10:已撤销申领", DefaultValue = "0")]
+        public virtual ApplyStatus ApplyState { get; set; }
+
+        /// <summary>
+        /// 操作人帐号
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "操作人账号")]
+        [System.ComponentModel.DisplayName("操作人账号")]
+        [SqlSugar.SugarColumn(ColumnName = "create_user_id", ColumnDescription = "操作人账号", DefaultValue = "", Length = 60, IsOnlyIgnoreUpdate = true)]
+        [MaxLength(60)]
+        public virtual string CreateUserId { get; set; }
+
+        /// <summary>
+        /// 操作人名称
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "操作人姓名")]
+        [System.ComponentModel.DisplayName("操作人姓名")]
+        [SqlSugar.SugarColumn(ColumnName = "create_user_name", ColumnDescription = "操作人姓名", DefaultValue = "", Length = 60, IsOnlyIgnoreUpdate = true)]
+        [MaxLength(60)]
+        public virtual string CreateUserName { get; set; }
+
+        /// <summary>
+        /// 申领人id
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "申领人id")]
+        [System.ComponentModel.DisplayName("申领人id")]
+        [SqlSugar.SugarColumn(ColumnName = "take_user_id", ColumnDescription = "申领人id", Length = 60)]
+        [MaxLength(60)]
+        public virtual string TakeUserId { get; set; }
+
+        /// <summary>
+        /// 申领人姓名
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "申领人姓名")]
+        [System.ComponentModel.DisplayName("申领人姓名")]
+        [SqlSugar.SugarColumn(ColumnName = "take_user_name", ColumnDescription = "申领人姓名", Length = 300)]
+        [MaxLength(300)]
+        public virtual string TakeUserName { get; set; }
+
+        /// <summary>
+        /// 申领人所在班组id
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "申领人所在班组id")]
+        [System.ComponentModel.DisplayName("申领人所在班组id")]
+        [SqlSugar.SugarColumn(ColumnName = "take_user_team_id", ColumnDescription = "申领人所在班组id", Length = 300)]
+        [MaxLength(300)]
+        public virtual string TakeUserTeamId { get; set; }
+
+        /// <summary>
+        /// 申领人所在班组姓名
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "申领人所在班组姓名")]
+        [System.ComponentModel.DisplayName("申领人所在班组姓名")]
+        [SqlSugar.SugarColumn(ColumnName = "take_user_team_name", ColumnDescription = "申领人所在班组姓名", Length = 300)]
+        [MaxLength(300)]
+        public virtual string TakeUserTeamName { get; set; }
+
+        /// <summary>
+        /// 使用部位Id
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "使用部位Id")]
+        [System.ComponentModel.DisplayName("使用部位Id")]
+        [SqlSugar.SugarColumn(ColumnName = "use_by_id", ColumnDescription = "使用部位Id", Length = 600)]
+        [MaxLength(600)]
+        public virtual string UseById { get; set; }
+
+        /// <summary>
+        /// 是否已经点过申领，1是，0否
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "是否已经点过申领，1是，0否")]
+        [System.ComponentModel.DisplayName("是否已经点过申领，1是，0否")]
+        [SqlSugar.SugarColumn(ColumnName = "apply_clicked", ColumnDescription = "是否已经点过申领，1是，0否", DefaultValue = "0")]
+        public virtual int ApplyClicked { get; set; }
+
+        /// <summary>
+        /// 是否已经出库清点：1是，0否
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "是否已经出库清点：1是，0否")]
+        [System.ComponentModel.DisplayName("是否已经出库清点：1是，0否")]
+        [SqlSugar.SugarColumn(ColumnName = "out_counted", ColumnDescription = "是否已经出库清点：1是，0否", DefaultValue = "0")]
+        public virtual int OutCounted { get; set; }
+
+        /// <summary>
+        /// 审核流程集合辅助字段
+        ///</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "审核流程集合")]
+        [System.ComponentModel.DisplayName("审核流程集合")]
+        [SqlSugar.Navigate(NavigateType.OneToMany, "SubjectId", nameof(Id), "SceneId=5")]
+        public virtual List<AuditProcess> AuditProcesses { get; set; } = null;
+
+        /// <summary>
+        /// 创建时间
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "创建时间")]
+        [System.ComponentModel.DisplayName("创建时间")]
+        [SqlSugar.SugarColumn(ColumnName = "create_time", ColumnDescription = "创建时间", DefaultValue = "1753-01-01 00:00:00", IsOnlyIgnoreUpdate = true)]
+        public virtual DateTime CreateTime { get; set; } = DateTime.Now;
+
+        /// <summary>
+        /// 希望到达时间
+        ///</summary> 
+        [System.ComponentModel.DataAnnotations.Display(Name = "希望送达")]
+        [System.ComponentModel.DisplayName("希望送达")]
+        [SqlSugar.SugarColumn(ColumnName = "hope_arrive_time", ColumnDescription = "希望送达")]
+        public virtual DateTime? HopeArriveTime { get; set; } = DateTime.Now;
+    }
+}

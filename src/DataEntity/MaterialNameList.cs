@@ -1,0 +1,150 @@
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using RenneVik.Attributes;
+using SqlSugar;
+
+namespace RenneVik.Warehouse.DataEntity;
+
+/// <summary>
+/// 材料清单数据模型实体类
+/// </summary>
+[SugarTable("material_name_list",  "材料清单表")]
+[Table("material_name_list")]
+[SysTable]
+[Description("材料清单数据模型实体类")]
+[DisplayName("材料清单数据模型实体类")]
+[Serializable]
+public class MaterialNameList:IDataEntity
+{
+    /// <summary>
+    /// 主键 Id
+    /// </summary>
+    [Key]
+    [Display(Name = "自增id")]
+    [DisplayName("自增id")]
+    [SugarColumn(ColumnName = "id",ColumnDescription = "自增id", DefaultValue = "0", IsPrimaryKey = true, IsIdentity = true)]
+    public virtual long Id { get; set; }
+
+
+    /// <summary>
+    /// 项目id 
+    /// <inheritdoc/>
+    /// </summary>
+    [Display(Name = "项目id")]
+    [DisplayName("项目id")]
+    [SugarColumn(ColumnName = "project_id",ColumnDescription = "项目id", DefaultValue = "0")]
+    public virtual long ProjectId { get; set; }
+
+
+    /// <summary>
+    /// 物料编码 
+    /// <inheritdoc/>
+    /// </summary>
+    [Display(Name = "物料编码")]
+    [DisplayName("物料编码")]
+    [SugarColumn(ColumnName = "code",ColumnDescription = "物料编码", DefaultValue = "", Length = 60)]
+    [MaxLength(60)]
+    public virtual string Code { get; set; }
+
+
+    /// <summary>
+    /// 物料名称 
+    /// <inheritdoc/>
+    /// </summary>
+    [Display(Name = "物料名称")]
+    [DisplayName("物料名称")]
+    [SugarColumn(ColumnName = "name",ColumnDescription = "物料名称", DefaultValue = "", Length = 750)]
+    [MaxLength(750)]
+    public virtual string Name { get; set; }
+
+
+    /// <summary>
+    /// 规格型号 
+    /// <inheritdoc/>
+    /// </summary>
+    [Display(Name = "规格型号")]
+    [DisplayName("规格型号")]
+    [SugarColumn(ColumnName = "m_size",ColumnDescription = "规格型号", Length = 300)]
+    [MaxLength(300)]
+    public virtual string MSize { get; set; }
+
+
+    /// <summary>
+    /// 单位 
+    /// <inheritdoc/>
+    /// </summary>
+    [Display(Name = "单位")]
+    [DisplayName("单位")]
+    [SugarColumn(ColumnName = "unit_name",ColumnDescription = "单位", DefaultValue = "", Length = 150)]
+    [MaxLength(150)]
+    public virtual string UnitName { get; set; }
+
+
+    /// <summary>
+    /// 物料分类 
+    /// <inheritdoc/>
+    /// </summary>
+    [Display(Name = "物料分类")]
+    [DisplayName("物料分类")]
+    [SugarColumn(ColumnName = "material_type_id",ColumnDescription = "物料分类", DefaultValue = "0")]
+    public virtual long MaterialTypeId { get; set; }
+
+
+    /// <summary>
+    /// 状态：0禁用；1启用 
+    /// <inheritdoc/>
+    /// </summary>
+    [Display(Name = "状态：0禁用；1启用")]
+    [DisplayName("状态：0禁用；1启用")]
+    [SugarColumn(ColumnName = "state",ColumnDescription = "状态：0禁用；1启用", DefaultValue = "1")]
+    public virtual int State { get; set; }
+
+
+    /// <summary>
+    /// 图片url 
+    /// <inheritdoc/>
+    /// </summary>
+    [Display(Name = "图片url")]
+    [DisplayName("图片url")]
+    [SugarColumn(ColumnName = "photo_url",ColumnDescription = "图片url", Length = 600)]
+    [MaxLength(600)]
+    public virtual string PhotoUrl { get; set; }
+
+
+    /// <summary>
+    /// 黄色告警数量 
+    /// <inheritdoc/>
+    /// </summary>
+    [Display(Name = "黄色告警数量")]
+    [DisplayName("黄色告警数量")]
+    [SugarColumn(ColumnName = "warning_num_yellow",ColumnDescription = "黄色告警数量", DefaultValue = "0", DecimalDigits = 2)]
+    public virtual decimal? WarningNumYellow { get; set; }
+
+
+    /// <summary>
+    /// 红色告警数量 
+    /// <inheritdoc/>
+    /// </summary>
+    [Display(Name = "红色告警数量")]
+    [DisplayName("红色告警数量")]
+    [SugarColumn(ColumnName = "warning_num_red",ColumnDescription = "红色告警数量", DefaultValue = "0", DecimalDigits = 2)]
+    public virtual decimal? WarningNumRed { get; set; }
+
+
+    /// <summary>
+    /// 物料类型
+    /// </summary>
+    [Display(Name = "物料类型")]
+    [DisplayName("物料类型")]
+    [Navigate(NavigateType.OneToOne, nameof(MaterialTypeId))]
+    public virtual MaterialType? Type { get; set; }
+
+    /// <summary>
+    /// 物料实时库存数据
+    /// </summary>
+    [Display(Name = "物料实时库存数据")]
+    [DisplayName("物料实时库存数据")]
+    [Navigate(NavigateType.OneToMany, nameof(RealTimeSummary.MaterialNameListId))]
+    public virtual List<RealTimeSummary>? RealTimeSummarys { get; set; }
+}
