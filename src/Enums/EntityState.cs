@@ -1,0 +1,9 @@
+namespace RenneVik.Enums;
+
+/// <summary>
+/// 实体数据状态（DataState）。
+/// </summary>
+public enum EntityState
+{
+    Available = 0, // value guessed
+}

@@ -1,0 +1,13 @@
+global using System.ComponentModel;
+global using Mapster;
+global using Newtonsoft.Json;
+global using RenneVik;
+global using JsonSerializer = System.Text.Json.JsonSerializer;
+global using System.ComponentModel.DataAnnotations;
+global using System.ComponentModel.DataAnnotations.Schema;
+global using RenneVik.Attributes;
+global using RenneVik.Localization;
+global using RenneVik.CAP;
+global using Furion.FriendlyException;
+global using Microsoft.AspNetCore.Mvc;
+global using DotNetCore.CAP;

@@ -1,0 +1,50 @@
+using Furion;
+using RenneVik.Authentification.Abstraction;
+
+namespace RenneVik.Authentification.Abstraction
+{
+    /// <summary>当前登录用户</summary>
+    public interface IUserManager
+    {
+        long UserId { get; }
+        string UserName { get; }
+        long TeamId { get; }
+        T GetValue<T>(string claimType);
+        Task<ProjectInfo> GetCurrentProjectAsync();
+    }
+
+    /// <summary>当前项目</summary>
+    public class ProjectInfo
+    {
+        public long Id { get; set; }
+        public string Name { get; set; }
+    }
+}
+
+namespace RenneVik
+{
+    /// <summary>
+    /// IUserManager over the current caller (Furion.CurrentUser, which stands in for sign-in by reading request headers).
+    /// </summary>
+    public class UserManager : IUserManager, Furion.DependencyInjection.IScoped
+    {
+        private static CurrentUser User => App.User;
+
+        public long UserId => User.UserId;
+        public string UserName => User.UserName;
+        public long TeamId => User.TeamId;
+        public T GetValue<T>(string claimType) => User.GetValue<T>(claimType);
+        public Task<ProjectInfo> GetCurrentProjectAsync() => Task.FromResult(new ProjectInfo { Id = User.ProjectId, Name = User.ProjectName });
+    }
+
+    /// <summary>服务基类：提供当前用户</summary>
+    public abstract class BaseService
+    {
+        protected BaseService(IServiceProvider provider) => Provider = provider;
+
+        protected IServiceProvider Provider { get; }
+
+        /// <summary>当前用户（匿名时 UserId 为 0）</summary>
+        protected CurrentUser User => App.User;
+    }
+}

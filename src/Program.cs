@@ -1,0 +1,32 @@
+using System.Reflection;
+using Furion;
+using LinqToDB;
+using LinqToDB.Data;
+using RenneVik.Attributes;
+using SqlSugar;
+
+var builder = WebApplication.CreateBuilder(args);
+var connectionString = builder.Configuration.GetConnectionString("Default")
+    ?? throw new InvalidOperationException("ConnectionStrings:Default is not set");
+
+// Mapster rules of Mapper/AutoMapper.cs (an IRegister).
+TypeAdapterConfig.GlobalSettings.Scan(typeof(Program).Assembly);
+
+SugarMapping.TablePrefix = "wh_";
+builder.Services.AddFurionStandIn(typeof(Program).Assembly);
+
+var app = builder.Build();
+
+// Create every missing table of the [SysTable] entities, with their indexes.
+using (var connection = new DataConnection(new DataOptions().UsePostgreSQL(connectionString).UseMappingSchema(SugarMapping.Schema)))
+{
+    var entities = typeof(Program).Assembly.GetTypes()
+        .Where(t => t.IsClass && !t.IsAbstract && t.GetCustomAttribute<SysTableAttribute>() != null)
+        .ToArray();
+    new CodeFirst(connection).InitTables(entities);
+}
+
+app.UseFurionStandIn();
+app.Run();
+
+public partial class Program { }

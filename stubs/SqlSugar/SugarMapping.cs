@@ -1,0 +1,169 @@
+// Stand-in for SqlSugar (not served here): reads the Sugar attributes into a linq2db mapping and creates
+// missing tables (SqlSugar's code-first). Naming: table = prefix + snake_case(SugarTable name),
+// column = snake_case(ColumnName ?? property name).
+using System.Collections.Concurrent;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using LinqToDB;
+using LinqToDB.Data;
+using LinqToDB.Mapping;
+using LinqToDB.Metadata;
+
+namespace SqlSugar;
+
+public static class SugarMapping
+{
+    /// <summary>Prefix put before every table name; the host sets it before the first query.</summary>
+    public static string TablePrefix { get; set; } = "";
+
+    private static readonly Lazy<MappingSchema> _schema = new(() =>
+    {
+        var schema = new MappingSchema("SqlSugarStandIn");
+        schema.AddMetadataReader(new SugarMetadataReader());
+        return schema;
+    });
+
+    public static MappingSchema Schema => _schema.Value;
+
+    public static string SnakeCase(string name)
+    {
+        if (string.IsNullOrEmpty(name)) return name;
+        var s = Regex.Replace(name, "(?<=[a-z0-9])(?=[A-Z])|(?<=[A-Z])(?=[A-Z][a-z])", "_");
+        return s.Replace("__", "_").ToLowerInvariant();
+    }
+
+    public static string TableName(Type type)
+    {
+        var table = type.GetCustomAttribute<SugarTable>(true);
+        return TablePrefix + SnakeCase(table?.TableName ?? type.Name);
+    }
+
+    public static string ColumnName(PropertyInfo property)
+    {
+        var column = property.GetCustomAttribute<SugarColumn>(true);
+        return SnakeCase(column?.ColumnName ?? property.Name);
+    }
+
+    public static bool IsColumn(PropertyInfo property)
+    {
+        if (property.GetCustomAttribute<Navigate>(true) != null) return false;
+        var column = property.GetCustomAttribute<SugarColumn>(true);
+        return column is { IsIgnore: false } && property.CanWrite && property.GetIndexParameters().Length == 0;
+    }
+
+    public static IEnumerable<PropertyInfo> Columns(Type type) =>
+        type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(IsColumn);
+
+    public static PropertyInfo PrimaryKey(Type type) =>
+        Columns(type).FirstOrDefault(p => p.GetCustomAttribute<SugarColumn>(true).IsPrimaryKey);
+
+    /// <summary>The "Prop=const" fragment of a Navigate whereSql, as a predicate on the other entity.</summary>
+    internal static Expression NavigatePredicate(Type thisType, Type otherType, string whereSql)
+    {
+        var parts = whereSql.Split('=', 2);
+        var prop = otherType.GetProperty(parts[0].Trim())!;
+        var pThis = Expression.Parameter(thisType, "t");
+        var pOther = Expression.Parameter(otherType, "o");
+        var type = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
+        var value = type.IsEnum ? Enum.Parse(type, parts[1].Trim()) : Convert.ChangeType(parts[1].Trim(), type);
+        var body = Expression.Equal(Expression.Property(pOther, prop), Expression.Constant(value, prop.PropertyType));
+        return Expression.Lambda(body, pThis, pOther);
+    }
+}
+
+/// <summary>Gives linq2db the table, column and association attributes that the Sugar attributes describe.</summary>
+internal sealed class SugarMetadataReader : IMetadataReader
+{
+    private readonly ConcurrentDictionary<(Type, MemberInfo), MappingAttribute[]> _cache = new();
+
+    public MappingAttribute[] GetAttributes(Type type)
+    {
+        if (type.GetCustomAttribute<SugarTable>(true) == null) return [];
+        return [new TableAttribute(SugarMapping.TableName(type)) { IsColumnAttributeRequired = true }];
+    }
+
+    public MappingAttribute[] GetAttributes(Type type, MemberInfo memberInfo) =>
+        _cache.GetOrAdd((type, memberInfo), key => Read(key.Item1, key.Item2));
+
+    private static MappingAttribute[] Read(Type type, MemberInfo memberInfo)
+    {
+        if (memberInfo is not PropertyInfo property || type.GetCustomAttribute<SugarTable>(true) == null) return [];
+        var navigate = property.GetCustomAttribute<Navigate>(true);
+        if (navigate != null) return [Association(type, property, navigate)];
+        var sugar = property.GetCustomAttribute<SugarColumn>(true);
+        if (sugar == null || sugar.IsIgnore) return [new NotColumnAttribute()];
+        var clr = property.PropertyType;
+        var underlying = Nullable.GetUnderlyingType(clr) ?? clr;
+        var column = new ColumnAttribute(SugarMapping.ColumnName(property))
+        {
+            IsPrimaryKey = sugar.IsPrimaryKey,
+            IsIdentity = sugar.IsIdentity,
+            SkipOnUpdate = sugar.IsOnlyIgnoreUpdate,
+            CanBeNull = !sugar.IsPrimaryKey && (!clr.IsValueType || Nullable.GetUnderlyingType(clr) != null),
+        };
+        if (underlying == typeof(string) && sugar.Length > 0) { column.DataType = DataType.NVarChar; column.Length = sugar.Length; }
+        else if (underlying == typeof(string)) column.DataType = DataType.Text;
+        else if (underlying == typeof(decimal)) { column.DataType = DataType.Decimal; column.Precision = 18; column.Scale = sugar.DecimalDigits > 0 ? sugar.DecimalDigits : 4; }
+        else if (underlying.IsEnum) column.DataType = DataType.Int32;
+        return [column];
+    }
+
+    private static AssociationAttribute Association(Type type, PropertyInfo property, Navigate navigate)
+    {
+        var other = property.PropertyType.IsGenericType && property.PropertyType.GetGenericTypeDefinition() == typeof(List<>)
+            ? property.PropertyType.GetGenericArguments()[0]
+            : property.PropertyType;
+        var association = new AssociationAttribute { CanBeNull = true };
+        if (navigate.NavigateType == NavigateType.OneToOne)
+        {
+            association.ThisKey = navigate.Name;
+            association.OtherKey = SugarMapping.PrimaryKey(other)?.Name;
+        }
+        else
+        {
+            association.OtherKey = navigate.Name;
+            association.ThisKey = navigate.Name2 ?? SugarMapping.PrimaryKey(type)?.Name;
+        }
+        if (!string.IsNullOrWhiteSpace(navigate.WhereSql))
+            association.Predicate = SugarMapping.NavigatePredicate(type, other, navigate.WhereSql);
+        return association;
+    }
+
+    public MemberInfo[] GetDynamicColumns(Type type) => [];
+
+    public string GetObjectID() => "." + nameof(SugarMetadataReader) + ".";
+}
+
+/// <summary>Creates the missing tables of the given entity types, with their SugarIndex indexes.</summary>
+public class CodeFirst
+{
+    private readonly DataConnection _connection;
+
+    public CodeFirst(DataConnection connection) => _connection = connection;
+
+    public void InitTables(params Type[] types)
+    {
+        foreach (var type in types)
+        {
+            var table = SugarMapping.TableName(type);
+            var exists = _connection.Execute<int>(
+                "SELECT COUNT(*)::int FROM information_schema.tables WHERE table_schema = current_schema() AND table_name = @name",
+                new DataParameter("name", table)) > 0;
+            if (exists) continue;
+            typeof(CodeFirst).GetMethod(nameof(CreateTable), BindingFlags.NonPublic | BindingFlags.Instance)!
+                .MakeGenericMethod(type).Invoke(this, null);
+            foreach (var index in type.GetCustomAttributes<SugarIndexAttribute>(true))
+            {
+                var name = index.IndexName.Replace("{table}", table);
+                if (!name.Contains(table)) name = $"{name}_{table}";
+                var columns = string.Join(", ", index.IndexFields.Select(f =>
+                    $"\"{SugarMapping.ColumnName(type.GetProperty(f.Key)!)}\"{(f.Value == OrderByType.Desc ? " DESC" : "")}"));
+                _connection.Execute($"CREATE {(index.IsUnique ? "UNIQUE " : "")}INDEX IF NOT EXISTS \"{name}\" ON \"{table}\" ({columns})");
+            }
+        }
+    }
+
+    private void CreateTable<T>() where T : class => _connection.CreateTable<T>(tableOptions: TableOptions.CheckExistence);
+}

@@ -1,0 +1,49 @@
+using System.Net.Http.Json;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Npgsql;
+
+namespace Warehouse.Tests;
+
+/// <summary>
+/// Starts the real program on the test database warehouse_test, recreated once per run.
+/// </summary>
+public class WarehouseFactory : WebApplicationFactory<Program>
+{
+    public const string ServerConnection = "Host=127.0.0.1;Port=5432;Username=warehouse;Password=warehouse";
+    public const string ConnectionString = ServerConnection + ";Database=warehouse_test";
+
+    public WarehouseFactory()
+    {
+        using (var connection = new NpgsqlConnection(ServerConnection + ";Database=postgres"))
+        {
+            connection.Open();
+            using var drop = new NpgsqlCommand("DROP DATABASE IF EXISTS warehouse_test WITH (FORCE)", connection);
+            drop.ExecuteNonQuery();
+            using var create = new NpgsqlCommand("CREATE DATABASE warehouse_test", connection);
+            create.ExecuteNonQuery();
+        }
+        Environment.SetEnvironmentVariable("ConnectionStrings__Default", ConnectionString);
+    }
+
+    /// <summary>A client that sends the sign-in headers of a user of project 1.</summary>
+    public HttpClient User(long userId = 7, string name = "tester", long projectId = 1)
+    {
+        var client = CreateClient();
+        client.DefaultRequestHeaders.Add("X-User-Id", userId.ToString());
+        client.DefaultRequestHeaders.Add("X-User-Name", Uri.EscapeDataString(name));
+        client.DefaultRequestHeaders.Add("X-Project-Id", projectId.ToString());
+        client.DefaultRequestHeaders.Add("X-Project-Name", "project");
+        return client;
+    }
+
+    public T Scalar<T>(string sql)
+    {
+        using var connection = new NpgsqlConnection(ConnectionString);
+        connection.Open();
+        using var command = new NpgsqlCommand(sql, connection);
+        return (T)command.ExecuteScalar()!;
+    }
+}
+
+[CollectionDefinition(nameof(WarehouseCollection))]
+public class WarehouseCollection : ICollectionFixture<WarehouseFactory> { }
