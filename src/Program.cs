@@ -3,6 +3,8 @@ using Furion;
 using LinqToDB;
 using LinqToDB.Data;
 using RenneVik.Attributes;
+using Furion.DatabaseAccessor;
+using RenneVik.DataAccess.SqlSugar;
 using SqlSugar;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -14,6 +16,18 @@ TypeAdapterConfig.GlobalSettings.Scan(typeof(Program).Assembly);
 
 SugarMapping.TablePrefix = "wh_";
 builder.Services.AddFurionStandIn(typeof(Program).Assembly);
+builder.Services.AddScoped(_ => SqlSugarUnitOfWork.CreateClient(connectionString));
+builder.Services.AddScoped(typeof(ISqlSugarRepository<>), typeof(SqlSugarRepository<>));
+builder.Services.AddScoped<IUnitOfWork, SqlSugarUnitOfWork>();
+
+// Message bus: CAP with its PostgreSQL storage over the in-process transport; every subscriber class registered once.
+builder.Services.AddCap(options =>
+{
+    options.UsePostgreSql(connectionString);
+    options.UseInProcessQueue();
+});
+foreach (var subscriber in typeof(Program).Assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && typeof(ICapSubscribe).IsAssignableFrom(t)))
+    builder.Services.AddTransient(subscriber);
 
 var app = builder.Build();
 

@@ -59,10 +59,11 @@ internal sealed class QueryCore
         return core.Where(condition);
     }
 
+    private static readonly MethodInfo GetTableMethod = typeof(DataExtensions).GetMethods()
+        .First(m => m.Name == nameof(DataExtensions.GetTable) && m.IsGenericMethodDefinition && m.GetParameters().Length == 1);
+
     public static IQueryable TableOf(SqlSugarClient client, Type type) =>
-        (IQueryable)typeof(DataExtensions).GetMethods()
-            .First(m => m.Name == nameof(DataExtensions.GetTable) && m.IsGenericMethodDefinition && m.GetParameters().Length == 1)
-            .MakeGenericMethod(type).Invoke(null, [client.Connection])!;
+        (IQueryable)GetTableMethod.MakeGenericMethod(type).Invoke(null, [client.Connection])!;
 
     private QueryCore With(IQueryable query) => new(this) { Query = query, IsRawTable = false };
 
@@ -151,8 +152,10 @@ internal sealed class QueryCore
     private static MethodInfo QueryableMethod(Expression<Func<IQueryable<object>, object>> call) =>
         ((MethodCallExpression)StripConvert(call.Body)).Method.GetGenericMethodDefinition();
 
-    private static MethodInfo JoinMethod(string name) => typeof(LinqExtensions).GetMethods()
-        .Single(m => m.Name == name && m.GetGenericArguments().Length == 3 && m.GetParameters().Length == (name == nameof(LinqExtensions.CrossJoin) ? 3 : 4));
+    private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, MethodInfo> JoinMethods = new();
+
+    private static MethodInfo JoinMethod(string name) => JoinMethods.GetOrAdd(name, n => typeof(LinqExtensions).GetMethods()
+        .Single(m => m.Name == n && m.GetGenericArguments().Length == 3 && m.GetParameters().Length == (n == nameof(LinqExtensions.CrossJoin) ? 3 : 4)));
 
     private static IQueryable Apply(IQueryable source, MethodInfo generic, Type[] typeArgs, params Expression[] args) =>
         source.Provider.CreateQuery(Expression.Call(generic.MakeGenericMethod(typeArgs), [source.Expression, .. args]));

@@ -172,15 +172,8 @@ internal sealed class SugarUpdateable<T> : IUpdateable<T> where T : class, new()
         return await FetchByKeysAsync(key, matched, cancellationToken).ConfigureAwait(false);
     }
 
-    private Task<List<T>> FetchByKeysAsync(ColumnDescriptor key, List<object> ids, CancellationToken ct)
-    {
-        var p = Expression.Parameter(typeof(T), "it");
-        var typed = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(key.MemberType))!;
-        foreach (var id in ids) typed.Add(id);
-        var contains = Expression.Call(typeof(Enumerable), nameof(Enumerable.Contains), [key.MemberType],
-            Expression.Constant(typed), Expression.MakeMemberAccess(p, key.MemberInfo));
-        return _client.Table<T>().Where(Expression.Lambda<Func<T, bool>>(contains, p)).ToListAsync(ct);
-    }
+    private Task<List<T>> FetchByKeysAsync(ColumnDescriptor key, List<object> ids, CancellationToken ct) =>
+        _client.Table<T>().Where(SimpleClientHelpers.KeyIn<T>(key, ids)).ToListAsync(ct);
 
     private IQueryable<T> Filtered()
     {

@@ -45,5 +45,33 @@ public class WarehouseFactory : WebApplicationFactory<Program>
     }
 }
 
+public static class HttpExtensions
+{
+    /// <summary>POSTs <paramref name="body"/> as JSON and reads the answer as T (failing on a non-success status).</summary>
+    public static async Task<T> Post<T>(this HttpClient client, string url, object body)
+    {
+        var response = await client.PostAsJsonAsync(url, body);
+        Assert.True(response.IsSuccessStatusCode, $"{url}: {(int)response.StatusCode} {await response.Content.ReadAsStringAsync()}");
+        return (await response.Content.ReadFromJsonAsync<T>())!;
+    }
+
+    /// <summary>Sends a request that the code refuses and returns the error code of its 400 answer.</summary>
+    public static async Task<string?> Refused(this HttpClient client, HttpMethod method, string url, object? body = null)
+    {
+        var response = await client.SendAsync(new HttpRequestMessage(method, url) { Content = body == null ? null : JsonContent.Create(body) });
+        Assert.Equal(System.Net.HttpStatusCode.BadRequest, response.StatusCode);
+        return (await response.Content.ReadFromJsonAsync<System.Text.Json.JsonElement>()).GetProperty("code").GetString();
+    }
+
+    /// <summary>Waits until <paramref name="check"/> holds (messages are handled in the background).</summary>
+    public static async Task Eventually(Func<Task<bool>> check)
+    {
+        for (var i = 0; i < 100 && !await check(); i++) await Task.Delay(100);
+        Assert.True(await check());
+    }
+}
+
+public record Paged<T>(List<T> Items, int Total, int PageSize);
+
 [CollectionDefinition(nameof(WarehouseCollection))]
 public class WarehouseCollection : ICollectionFixture<WarehouseFactory> { }

@@ -1,0 +1,72 @@
+using Furion;
+using Furion.DatabaseAccessor;
+using RenneVik.Request;
+using SqlSugar;
+using Yitter.IdGenerator;
+
+namespace RenneVik.DataAccess.SqlSugar;
+
+/// <summary>实体仓储</summary>
+public interface ISqlSugarRepository<T> : ISimpleClient<T> where T : class, new()
+{
+}
+
+/// <summary>实体仓储：每个请求（作用域）共用一个数据库客户端</summary>
+public class SqlSugarRepository<T> : SimpleClient<T>, ISqlSugarRepository<T> where T : class, new()
+{
+    public SqlSugarRepository(ISqlSugarClient context) : base(context) { }
+}
+
+/// <summary>数据库客户端的平台设置：插入前补 Id 与创建信息；[UnitOfWork] 的事务</summary>
+public class SqlSugarUnitOfWork(ISqlSugarClient client) : IUnitOfWork
+{
+    /// <summary>Creates the scoped client: ids and creation stamps are filled in before each insert.</summary>
+    public static ISqlSugarClient CreateClient(string connectionString) => new SqlSugarClient(connectionString) { OnInserting = BeforeInsert };
+
+    private static void BeforeInsert(object entity)
+    {
+        var key = SugarMapping.PrimaryKey(entity.GetType());
+        var column = key?.GetCustomAttributes(typeof(SugarColumn), true).Cast<SugarColumn>().First();
+        if (key is not null && !column!.IsIdentity && key.PropertyType == typeof(long) && (long)key.GetValue(entity)! == 0)
+            key.SetValue(entity, YitIdHelper.NextId());
+        var user = App.User;
+        if (entity is ICreateTime created && created.CreateTime <= new DateTime(1753, 1, 1)) created.CreateTime = DateTime.Now;
+        if (entity is ICreateUserId createUserId && string.IsNullOrEmpty(createUserId.CreateUserId)) createUserId.CreateUserId = user.UserId.ToString();
+        if (entity is ICreateUserName createUserName && string.IsNullOrEmpty(createUserName.CreateUserName)) createUserName.CreateUserName = user.UserName;
+        if (entity is ICreateBy createBy && createBy.CreateBy == 0) createBy.CreateBy = user.UserId;
+    }
+
+    public Task BeginAsync(CancellationToken ct) => client.Ado.BeginTranAsync();
+    public Task CommitAsync(CancellationToken ct) => client.Ado.CommitTranAsync();
+    public Task RollbackAsync(CancellationToken ct) => client.Ado.RollbackTranAsync();
+}
+
+/// <summary>分页与排序</summary>
+public static class SugarQueryableExtensions
+{
+    /// <summary>按请求分页，并把实体投影为 TResult</summary>
+    public static async Task<IPagedList<TResult>> ToPagedListAsync<TEntity, TResult>(this ISugarQueryable<TEntity> query, PageRequest request,
+        CancellationToken cancellationToken = default) =>
+        await query.Select<TResult>().ToPagedListAsync(request, cancellationToken).ConfigureAwait(false);
+
+    /// <summary>按请求分页</summary>
+    public static Task<IPagedList<T>> ToPagedListAsync<T>(this ISugarQueryable<T> query, PageRequest request, CancellationToken cancellationToken = default) =>
+        query.ToPagedListAsync(request.Page, request.Size, cancellationToken);
+
+    /// <summary>分页（页码从 1 开始）</summary>
+    public static async Task<IPagedList<T>> ToPagedListAsync<T>(this ISugarQueryable<T> query, int page, int size, CancellationToken cancellationToken = default)
+    {
+        page = page < 1 ? 1 : page;
+        size = size < 1 ? 20 : size;
+        RefAsync<int> total = 0;
+        var items = await query.ToPageListAsync(page, size, total, cancellationToken).ConfigureAwait(false);
+        return new PagedList<T>(items, total, page, size);
+    }
+
+    /// <summary>排序：请求未给排序时按默认字段（buildFieldName）排序</summary>
+    public static ISugarQueryable<T> OrderBuilder<T>(this ISugarQueryable<T> query, PageRequest request, string prefix = "",
+        string buildFieldName = null, bool defaultOrderAsc = false) =>
+        string.IsNullOrWhiteSpace(buildFieldName)
+            ? query
+            : query.OrderBy($"{(string.IsNullOrEmpty(prefix) ? "" : prefix + ".")}{buildFieldName} {(defaultOrderAsc ? "asc" : "desc")}");
+}
