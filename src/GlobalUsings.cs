@@ -23,3 +23,4 @@ global using Furion;
 global using Furion.DatabaseAccessor;
 global using Furion.DependencyInjection;
 global using Furion.DynamicApiController;
+global using RenneVik.Service;

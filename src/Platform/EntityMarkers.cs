@@ -120,4 +120,3 @@ namespace RenneVik.Attributes
 namespace RenneVik.DbBases { internal static class NamespaceMarker { } }
 namespace RenneVik.ProjectManagement.DataEntity { internal static class NamespaceMarker { } }
 namespace RenneVik.Labor.DataEntity { internal static class NamespaceMarker { } }
-namespace RenneVik.Helpers { internal static class NamespaceMarker { } }
