@@ -3,7 +3,7 @@ using System.Collections;
 namespace System;
 
 /// <summary>平台通用扩展方法</summary>
-public static class ObjectExtensions
+public static partial class ObjectExtensions
 {
     /// <summary>是否有值：非 null、非空白字符串、非空集合、非默认值</summary>
     public static bool HasVal<T>(this T value) => value switch

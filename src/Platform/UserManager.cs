@@ -46,5 +46,14 @@ namespace RenneVik
 
         /// <summary>当前用户（匿名时 UserId 为 0）</summary>
         protected CurrentUser User => App.User;
+
+        /// <summary>导出为 Excel 文件</summary>
+        protected FileResult Excel<T>(IEnumerable<T> rows, string sheetName = "Sheet1")
+        {
+            var stream = new MemoryStream();
+            MiniExcelLibs.MiniExcel.SaveAs(stream, rows, sheetName: string.IsNullOrEmpty(sheetName) ? "Sheet1" : sheetName);
+            stream.Position = 0;
+            return new FileStreamResult(stream, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet") { FileDownloadName = $"{typeof(T).Name}.xlsx" };
+        }
     }
 }
