@@ -240,11 +240,11 @@ public class SugarQueryable<T> : ISugarQueryable<T>
         CancellationToken cancellationToken = default)
     {
         var p = key.Parameters[0];
-        var pair = typeof(KeyValue<TKey, TValue>);
+        var pair = typeof(DictionaryRow<TKey, TValue>);
         var body = Expression.MemberInit(Expression.New(pair),
-            Expression.Bind(pair.GetProperty(nameof(KeyValue<TKey, TValue>.Key))!, key.Body),
-            Expression.Bind(pair.GetProperty(nameof(KeyValue<TKey, TValue>.Value))!, ParameterRebinder.Replace(value.Body, value.Parameters[0], p)));
-        var rows = await Queryable.Select(Expression.Lambda<Func<T, KeyValue<TKey, TValue>>>(body, p))
+            Expression.Bind(pair.GetProperty(nameof(DictionaryRow<TKey, TValue>.Key))!, key.Body),
+            Expression.Bind(pair.GetProperty(nameof(DictionaryRow<TKey, TValue>.Value))!, ParameterRebinder.Replace(value.Body, value.Parameters[0], p)));
+        var rows = await Queryable.Select(Expression.Lambda<Func<T, DictionaryRow<TKey, TValue>>>(body, p))
             .ToListAsync(Token(cancellationToken)).ConfigureAwait(false);
         var result = new Dictionary<TKey, TValue>();
         foreach (var row in rows) result[row.Key] = row.Value;
@@ -373,7 +373,7 @@ public class SugarQueryable<T> : ISugarQueryable<T>
 }
 
 /// <summary>Row type of ToDictionaryAsync's query.</summary>
-public sealed class KeyValue<TKey, TValue>
+internal sealed class DictionaryRow<TKey, TValue>
 {
     public TKey Key { get; set; }
     public TValue Value { get; set; }

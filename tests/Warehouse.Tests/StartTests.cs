@@ -7,7 +7,7 @@ public class StartTests(WarehouseFactory factory)
     public void Start_creates_every_entity_table_with_the_naming_convention()
     {
         factory.CreateClient();
-        Assert.Equal(45L, factory.Scalar<long>(
+        Assert.Equal(46L, factory.Scalar<long>(
             "SELECT COUNT(*) FROM information_schema.tables WHERE table_schema = 'public' AND table_name LIKE 'wh\\_%'"));
         Assert.Equal(1L, factory.Scalar<long>(
             "SELECT COUNT(*) FROM information_schema.columns WHERE table_name = 'wh_out_order' AND column_name = 'apply_user_id'"));
