@@ -24,3 +24,4 @@ global using Furion.DatabaseAccessor;
 global using Furion.DependencyInjection;
 global using Furion.DynamicApiController;
 global using RenneVik.Service;
+global using RenneVik.Authentification.Abstraction;

@@ -17,6 +17,9 @@ public interface IRealTimeLocationService : IDynamicApiController, ITransient
     /// <summary>移动指定物料的仓储</summary>
     Task<bool> MonveByMaterialAsync(MoveInventoryDataRequest request, CancellationToken cancellationToken = default);
 
+    /// <summary>移动仓位：源仓位（Key）的库存全部移到目标仓位（Value）</summary>
+    Task<bool> MoveByLocationAsync(KeyValuePair<long, long> request, CancellationToken cancellationToken = default);
+
     /// <summary>获取物资仓储存储分页列表</summary>
     Task<IPagedList<RealTimeLocationItemResponse>> PageAsync(PageRealTimeLocationRequest request, CancellationToken cancellationToken = default);
 

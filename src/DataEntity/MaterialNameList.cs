@@ -147,4 +147,76 @@ public class MaterialNameList:IDataEntity
     [DisplayName("物料实时库存数据")]
     [Navigate(NavigateType.OneToMany, nameof(RealTimeSummary.MaterialNameListId))]
     public virtual List<RealTimeSummary>? RealTimeSummarys { get; set; }
+
+    /// <summary>
+    /// 匹配状态
+    /// </summary>
+    [SugarColumn(ColumnName = "match_state", ColumnDescription = "匹配状态", DefaultValue = "0")]
+    public virtual int MatchState { get; set; }
+
+    /// <summary>
+    /// 建议仓库
+    /// </summary>
+    [SugarColumn(ColumnName = "suggestion_ware", ColumnDescription = "建议仓库", Length = 600)]
+    public virtual string SuggestionWare { get; set; }
+
+    /// <summary>
+    /// 参数
+    /// </summary>
+    [SugarColumn(ColumnName = "parameters", ColumnDescription = "参数", Length = 600)]
+    public virtual string Parameters { get; set; }
+
+    /// <summary>
+    /// 父级id
+    /// </summary>
+    [SugarColumn(ColumnName = "parent_id", ColumnDescription = "父级id", DefaultValue = "0")]
+    public virtual long ParentId { get; set; }
+
+    /// <summary>
+    /// 单位id
+    /// </summary>
+    [SugarColumn(ColumnName = "unit_id", ColumnDescription = "单位id", DefaultValue = "0")]
+    public virtual long UnitId { get; set; }
+
+    /// <summary>
+    /// 是否钢筋：0否；1是
+    /// </summary>
+    [SugarColumn(ColumnName = "is_rebar", ColumnDescription = "是否钢筋：0否；1是", DefaultValue = "0")]
+    public virtual int IsRebar { get; set; }
+
+    /// <summary>
+    /// 是否混凝土：0否；1是
+    /// </summary>
+    [SugarColumn(ColumnName = "is_concrete", ColumnDescription = "是否混凝土：0否；1是", DefaultValue = "0")]
+    public virtual int IsConcrete { get; set; }
+
+    /// <summary>
+    /// 钢筋直径参数
+    /// </summary>
+    [SugarColumn(ColumnName = "parameter_rebar", ColumnDescription = "钢筋直径参数", DefaultValue = "0", DecimalDigits = 2)]
+    public virtual decimal? ParameterRebar { get; set; }
+
+    /// <summary>
+    /// 分类编码
+    /// </summary>
+    [SugarColumn(ColumnName = "type_code", ColumnDescription = "分类编码", Length = 600)]
+    public virtual string TypeCode { get; set; }
+
+    /// <summary>
+    /// 规格
+    /// </summary>
+    [SugarColumn(ColumnName = "specification", ColumnDescription = "规格", Length = 600)]
+    public virtual string Specification { get; set; }
+
+    /// <summary>
+    /// 分类名称
+    /// </summary>
+    [SugarColumn(ColumnName = "material_type_title", ColumnDescription = "分类名称", Length = 600)]
+    public virtual string MaterialTypeTitle { get; set; }
+
+    /// <summary>
+    /// 备注
+    /// </summary>
+    [SugarColumn(ColumnName = "remark", ColumnDescription = "备注", Length = 600)]
+    public virtual string Remark { get; set; }
 }

@@ -205,5 +205,23 @@ namespace RenneVik.Warehouse.DataEntity
         [SugarColumn(ColumnName = "location_desc", ColumnDescription = "位置描述信息", Length = 65535)]
         [MaxLength(65535)]
         public virtual string LocationDesc { get; set; }
+
+        /// <summary>
+        /// 物资类别
+        /// </summary>
+        [SugarColumn(ColumnName = "type", ColumnDescription = "物资类别", DefaultValue = "0")]
+        public virtual int Type { get; set; }
+
+        /// <summary>
+        /// 领用对象类型
+        /// </summary>
+        [SugarColumn(ColumnName = "taker_type", ColumnDescription = "领用对象类型", DefaultValue = "0")]
+        public virtual int TakerType { get; set; }
+
+        /// <summary>
+        /// 领用对象id
+        /// </summary>
+        [SugarColumn(ColumnName = "taker_id", ColumnDescription = "领用对象id", Length = 600)]
+        public virtual string TakerId { get; set; }
     }
 }

@@ -93,5 +93,125 @@ namespace RenneVik.Warehouse.DataEntity
         [DisplayName("统计月份")]
         [SugarColumn(ColumnDescription = "统计月份", DefaultValue = "1753-01-01")]
         public virtual DateTime Month { get; set; }
+
+        /// <summary>
+        /// 物料编码
+        /// </summary>
+        [SugarColumn(ColumnDescription = "物料编码", Length = 600)]
+        public virtual string MaterialCode { get; set; }
+
+        /// <summary>
+        /// 物料名称
+        /// </summary>
+        [SugarColumn(ColumnDescription = "物料名称", Length = 600)]
+        public virtual string MaterialName { get; set; }
+
+        /// <summary>
+        /// 字典id
+        /// </summary>
+        [SugarColumn(ColumnDescription = "字典id", DefaultValue = "0")]
+        public virtual long DictDataId { get; set; }
+
+        /// <summary>
+        /// 字典
+        /// </summary>
+        [SugarColumn(ColumnDescription = "字典", Length = 600)]
+        public virtual string DictData { get; set; }
+
+        /// <summary>
+        /// 入库金额
+        /// </summary>
+        [SugarColumn(ColumnDescription = "入库金额", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalAmountIn { get; set; }
+
+        /// <summary>
+        /// 入库价值
+        /// </summary>
+        [SugarColumn(ColumnDescription = "入库价值", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalValueIn { get; set; }
+
+        /// <summary>
+        /// 入库数量
+        /// </summary>
+        [SugarColumn(ColumnDescription = "入库数量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalNumIn { get; set; }
+
+        /// <summary>
+        /// 入库重量
+        /// </summary>
+        [SugarColumn(ColumnDescription = "入库重量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalWeightIn { get; set; }
+
+        /// <summary>
+        /// 出库金额
+        /// </summary>
+        [SugarColumn(ColumnDescription = "出库金额", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalAmountOut { get; set; }
+
+        /// <summary>
+        /// 出库价值
+        /// </summary>
+        [SugarColumn(ColumnDescription = "出库价值", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalValueOut { get; set; }
+
+        /// <summary>
+        /// 出库数量
+        /// </summary>
+        [SugarColumn(ColumnDescription = "出库数量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalNumOut { get; set; }
+
+        /// <summary>
+        /// 出库重量
+        /// </summary>
+        [SugarColumn(ColumnDescription = "出库重量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalWeightOut { get; set; }
+
+        /// <summary>
+        /// 报废金额
+        /// </summary>
+        [SugarColumn(ColumnDescription = "报废金额", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalAmountSalvage { get; set; }
+
+        /// <summary>
+        /// 报废价值
+        /// </summary>
+        [SugarColumn(ColumnDescription = "报废价值", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalValueSalvage { get; set; }
+
+        /// <summary>
+        /// 报废数量
+        /// </summary>
+        [SugarColumn(ColumnDescription = "报废数量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalNumSalvage { get; set; }
+
+        /// <summary>
+        /// 报废重量
+        /// </summary>
+        [SugarColumn(ColumnDescription = "报废重量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalWeightSalvage { get; set; }
+
+        /// <summary>
+        /// 当前金额
+        /// </summary>
+        [SugarColumn(ColumnDescription = "当前金额", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal CurrentTotalAmount { get; set; }
+
+        /// <summary>
+        /// 当前数量
+        /// </summary>
+        [SugarColumn(ColumnDescription = "当前数量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal CurrentTotalNum { get; set; }
+
+        /// <summary>
+        /// 黄色告警数量
+        /// </summary>
+        [SugarColumn(ColumnDescription = "黄色告警数量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal? WarningNumYellow { get; set; }
+
+        /// <summary>
+        /// 红色告警数量
+        /// </summary>
+        [SugarColumn(ColumnDescription = "红色告警数量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal? WarningNumRed { get; set; }
     }
 }

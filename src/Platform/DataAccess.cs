@@ -63,6 +63,14 @@ public static class SugarQueryableExtensions
         return new PagedList<T>(items, total, page, size);
     }
 
+    /// <summary>按给定键升序排序</summary>
+    public static ISugarQueryable<T> OrderBuilder<T>(this ISugarQueryable<T> query, System.Linq.Expressions.Expression<Func<T, object>> selector) =>
+        query.OrderBy(selector);
+
+    /// <summary>排序：按默认字段（selector）排序</summary>
+    public static ISugarQueryable<T> OrderBuilder<T>(this ISugarQueryable<T> query, PageRequest request, string selector, bool defaultOrderAsc = false) =>
+        query.OrderBuilder(request, "", selector, defaultOrderAsc);
+
     /// <summary>排序：请求未给排序时按默认字段（buildFieldName）排序</summary>
     public static ISugarQueryable<T> OrderBuilder<T>(this ISugarQueryable<T> query, PageRequest request, string prefix = "",
         string buildFieldName = null, bool defaultOrderAsc = false) =>

@@ -21,7 +21,7 @@ namespace RenneVik
     [System.Text.Json.Serialization.JsonConverter(typeof(PagedListJsonConverter))]
     public interface IPagedList<T> : IEnumerable<T>
     {
-        IList<T> Items { get; }
+        List<T> Items { get; }
         int Total { get; }
         int Page { get; }
         int PageSize { get; }
@@ -41,7 +41,7 @@ namespace RenneVik
             PageSize = size;
         }
 
-        public IList<T> Items { get; set; } = new List<T>();
+        public List<T> Items { get; set; } = new();
         public int Total { get; set; }
         public int Page { get; set; }
         public int PageSize { get; set; }

@@ -54,3 +54,12 @@ namespace RenneVik.Service
     {
     }
 }
+
+namespace RenneVik
+{
+    /// <summary>数据绑定实体（排序字段名）</summary>
+    public class DataBindEntity
+    {
+        public long Id { get; set; }
+    }
+}

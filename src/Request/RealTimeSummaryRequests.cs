@@ -102,6 +102,17 @@ public class ListRealTimeSummaryRequest
 /// </summary>
 public class QueryInventoryDataRequest : PageRequest
 {
+    /// <summary>关键字（物料名称或编码）</summary>
+    public string? KeyWord { get; set; }
+
+    /// <summary>物料分类id（含子分类）</summary>
+    public long MaterialTypeId { get; set; }
+
+    /// <summary>是否只显示我的常用</summary>
+    public bool IsMyCollection { get; set; }
+
+    /// <summary>是否申领类（true 申领，false 备料）</summary>
+    public bool IsApplyTask { get; set; }
 }
 
 /// <summary>
@@ -109,12 +120,6 @@ public class QueryInventoryDataRequest : PageRequest
 /// </summary>
 public class QueryApplyDataRequest : QueryInventoryDataRequest
 {
-    /// <summary>是否只显示我的常用</summary>
-    public bool IsMyCollection { get; set; }
-
-    /// <summary>是否申领类（true 申领，false 备料）</summary>
-    public bool IsApplyTask { get; set; }
-
     /// <summary>是否只显示最近使用</summary>
     public bool IsRecentlyUsed { get; set; }
 }

@@ -506,4 +506,13 @@ public class LockRealTimeVoResponse
 
     /// <summary>操作人</summary>
     public string? CreateUserName { get; set; }
+
+    /// <summary>锁定的存放位置 id</summary>
+    public long? LocationId { get; set; }
+
+    /// <summary>锁定的存放位置及数量</summary>
+    public LocationItem? LocationItemVo { get; set; }
+
+    /// <summary>存放位置显示文本</summary>
+    public string? LocationShowTxt { get; set; }
 }

@@ -158,6 +158,33 @@ public class InventoryDataVoResponse
     /// <summary>实时库存汇总id</summary>
     public long Id { get; set; }
 
+    /// <summary>物料id</summary>
+    public long MaterialNameListId { get; set; }
+
+    /// <summary>物料编码</summary>
+    public string? Code { get; set; }
+
+    /// <summary>物料名称</summary>
+    public string? Name { get; set; }
+
+    /// <summary>规格</summary>
+    public string? MSize { get; set; }
+
+    /// <summary>单位</summary>
+    public string? UnitName { get; set; }
+
+    /// <summary>图片url</summary>
+    public string? PhotoUrl { get; set; }
+
+    /// <summary>库存数量</summary>
+    public decimal Num { get; set; }
+
+    /// <summary>锁定数量</summary>
+    public decimal LockNum { get; set; }
+
+    /// <summary>可用数量</summary>
+    public decimal AvailableNum { get; set; }
+
     /// <summary>物料分类id</summary>
     public long TypeId { get; set; }
 

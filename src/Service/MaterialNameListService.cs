@@ -282,7 +282,7 @@ namespace RenneVik.Warehouse.Service {
             if (page.Items != null && page.Items.Count > 0) {
                 var mTypeIds = page.Items.Select((it) => it.MaterialTypeId).ToList();
                 var materialTypeService = _provider.GetRequiredService<IMaterialTypeService>();
-                var parents = await materialTypeService.GetParentsByIdsAsync(mTypeIds, cancellationToken)
+                var parents = await materialTypeService.GetParentsAsync(mTypeIds, cancellationToken: cancellationToken)
                     .ConfigureAwait(false);
                 if (parents != null && parents.Count > 0) {
                     page.Items.ForEach((it) => {
@@ -449,7 +449,7 @@ namespace RenneVik.Warehouse.Service {
                 .Where((m, t) => m.State == (int)SwitchStatus.On 
                     && request.Ids.Contains(m.Id))
                 .LeftJoin<RealTimeSummary>((m, t, r) => r.MaterialNameListId == m.Id)
-                .Where((m, t, r) => t.Code == 100001
+                .Where((m, t, r) => t.Code == "100001"
                     || (r.Type == (int)WareMaterialType.General
                     && r.TakerType == (int)TakerType.Team && r.TakerId == request.TeamId))
                 .Select((m, t, r) => new SpecialMaterialResponse {
@@ -695,8 +695,8 @@ namespace RenneVik.Warehouse.Service {
                 var materialTypeService = _provider.GetService<IMaterialTypeService>();
                 // The true flag restricts the subtypes to those with state 1, so disabled subtypes
                 // do not widen the filter.
-                var _subIds = await materialTypeService.GetSubTypeIdsAsync(request.MaterialTypeId
-                    , true // 过滤stste = 0 ; 0：不可用 1：可用
+                var _subIds = await materialTypeService.GetAllLevelChildrensAsync([request.MaterialTypeId]
+                    , 1 // 过滤stste = 0 ; 0：不可用 1：可用
                     , cancellationToken)
                     .ConfigureAwait(false);
                 if (_subIds != null && _subIds.Count > 0) {
@@ -917,7 +917,7 @@ namespace RenneVik.Warehouse.Service {
             // Only materials linked to the location are listed; StockNum is the quantity stored in
             // that location.
             var query = _repository.AsQueryable()
-                .LeftJoin<MaterialLocationMiddle>((m, r) => r.MaterialNameListId == m.Id)
+                .LeftJoin<RealTimeLocation>((m, r) => r.MaterialId == m.Id)
                 .Where((m, r) => m.State == (int)SwitchStatus.On && r.LocationId == request.LocationId)
                 .Select((m, r) => new MaterialLocationItemResponse() {
                     Code = m.Code,
@@ -926,7 +926,7 @@ namespace RenneVik.Warehouse.Service {
                     PhotoUrl = m.PhotoUrl,
                     MaterialTypeTitle = m.MaterialTypeTitle,
                     MaterialTypeId = m.MaterialTypeId,
-                    MaterialNameListId = r.MaterialNameListId,
+                    MaterialNameListId = r.MaterialId,
                     UnitName = m.UnitName,
                     WarningNumYellow = m.WarningNumYellow,
                     WarningNumRed = m.WarningNumRed,

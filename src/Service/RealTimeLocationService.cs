@@ -29,7 +29,7 @@ namespace RenneVik.Warehouse.Service
     [Description("物资仓储存储服务类")]
     [DisplayName("物资仓储存储服务类")]
     [ApiDescriptionSettings("Warehouse", Module = "wh")]
-    public class RealTimeLocationService : BaseService, IRealTimeLocationService
+    public partial class RealTimeLocationService : BaseService, IRealTimeLocationService
     {
         private readonly IServiceProvider _provider;
 

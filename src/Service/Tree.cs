@@ -48,7 +48,7 @@ public class ParameterReplacer : ExpressionVisitor
         return base.VisitParameter(node);
     }
 }
-internal class TreeHelper
+internal static class TreeHelper
 {
     /// <summary>
     /// 构建树结构，忽略回溯找根的过程
@@ -57,7 +57,7 @@ internal class TreeHelper
     /// <param name="request"></param>
     /// <param name="rootId"></param>
     /// <returns></returns>
-    internal static IEnumerable<T> GetTree<T>(IEnumerable<T> request, long rootId = 0) where T : BaseTreeVoResponse<T>
+    internal static IEnumerable<T> GetTree<T>(this IEnumerable<T> request, long rootId = 0) where T : BaseTreeVoResponse<T>
     {
         // 创建一个顶层容器来包含所有顶级节点
         var topLevelContainer = new List<T>();

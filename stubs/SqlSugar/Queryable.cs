@@ -32,6 +32,8 @@ public interface ISugarQueryable<T>
     ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, TResult>> expression);
     /// <summary>Maps TResult's properties by name (case-insensitive) from the query's tables, the first table that has one wins.</summary>
     ISugarQueryable<TResult> Select<TResult>();
+    /// <summary>The platform's overload (TagService): maps by name as Select&lt;TResult&gt;(); the flag selects nothing more here.</summary>
+    ISugarQueryable<TResult> Select<TResult>(bool detailed);
 
     ISugarQueryable<T, T2> InnerJoin<T2>(Expression<Func<T, T2, bool>> joinExpression);
     ISugarQueryable<T, T2> LeftJoin<T2>(Expression<Func<T, T2, bool>> joinExpression);
@@ -117,6 +119,8 @@ public class SugarQueryable<T> : ISugarQueryable<T>
 
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, TResult>> expression) =>
         new SugarQueryable<TResult>(Core.Select(expression, typeof(TResult)));
+
+    public ISugarQueryable<TResult> Select<TResult>(bool detailed) => Select<TResult>();
 
     public ISugarQueryable<TResult> Select<TResult>()
     {

@@ -10,16 +10,18 @@ namespace Warehouse.Tests;
 public class WarehouseFactory : WebApplicationFactory<Program>
 {
     public const string ServerConnection = "Host=127.0.0.1;Port=5432;Username=warehouse;Password=warehouse";
-    public const string ConnectionString = ServerConnection + ";Database=warehouse_test";
+    /// <summary>The test database (WAREHOUSE_TEST_DB overrides its name, so two runs can work side by side).</summary>
+    public static readonly string Database = Environment.GetEnvironmentVariable("WAREHOUSE_TEST_DB") ?? "warehouse_test";
+    public static readonly string ConnectionString = ServerConnection + ";Database=" + Database;
 
     public WarehouseFactory()
     {
         using (var connection = new NpgsqlConnection(ServerConnection + ";Database=postgres"))
         {
             connection.Open();
-            using var drop = new NpgsqlCommand("DROP DATABASE IF EXISTS warehouse_test WITH (FORCE)", connection);
+            using var drop = new NpgsqlCommand($"DROP DATABASE IF EXISTS {Database} WITH (FORCE)", connection);
             drop.ExecuteNonQuery();
-            using var create = new NpgsqlCommand("CREATE DATABASE warehouse_test", connection);
+            using var create = new NpgsqlCommand($"CREATE DATABASE {Database}", connection);
             create.ExecuteNonQuery();
         }
         Environment.SetEnvironmentVariable("ConnectionStrings__Default", ConnectionString);
