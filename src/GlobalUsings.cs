@@ -25,3 +25,5 @@ global using Furion.DependencyInjection;
 global using Furion.DynamicApiController;
 global using RenneVik.Service;
 global using RenneVik.Authentification.Abstraction;
+global using RenneVik.HardCost.Client;
+global using RenneVik.HardCost.Request;

@@ -71,6 +71,10 @@ public static class SugarQueryableExtensions
     public static ISugarQueryable<T> OrderBuilder<T>(this ISugarQueryable<T> query, PageRequest request, string selector, bool defaultOrderAsc = false) =>
         query.OrderBuilder(request, "", selector, defaultOrderAsc);
 
+    /// <summary>排序：按默认字段（defaultSortField）排序，defaultSortOrder 为 true 时升序</summary>
+    public static ISugarQueryable<T> OrderBuilder<T>(this ISugarQueryable<T> query, PageRequest request, bool defaultSortOrder, string defaultSortField) =>
+        query.OrderBuilder(request, "", defaultSortField, defaultSortOrder);
+
     /// <summary>排序：请求未给排序时按默认字段（buildFieldName）排序</summary>
     public static ISugarQueryable<T> OrderBuilder<T>(this ISugarQueryable<T> query, PageRequest request, string prefix = "",
         string buildFieldName = null, bool defaultOrderAsc = false) =>

@@ -1,5 +1,6 @@
-// Stand-ins for other platform services that can't be had here: the hard-cost budget tree (IBudgetTreesClient) and the
-// mixing station's usage service (IWarehousingsService). Each keeps what is put into it and answers from that alone.
+// Stand-ins for other platform services that can't be had here: the hard-cost budget tree (IBudgetTreesClient), the
+// hard-cost daily material statistics (IMonthStatOfMaterialsClient) and the mixing station's usage service
+// (IWarehousingsService). Each keeps what is put into it and answers from that alone.
 using System.Collections.Concurrent;
 using Furion.DependencyInjection;
 using RenneVik.Warehouse.Request;
@@ -28,6 +29,45 @@ namespace RenneVik.HardCost.Client
         public Task SetMaterialBigTypeAsync(ValueText<List<long>, MaterialBigType> request, CancellationToken cancellationToken = default)
         {
             foreach (var id in request.Value ?? []) _types[id] = request.Text;
+            return Task.CompletedTask;
+        }
+    }
+}
+
+namespace RenneVik.HardCost.Request
+{
+    /// <summary>物料日用量统计</summary>
+    public class MaterialsDayStatRequest
+    {
+        public long ProjectId { get; set; }
+        public long BMMId { get; set; }
+        public long MaterialId { get; set; }
+        public string MaterialCode { get; set; }
+        public string MaterialName { get; set; }
+        public string Unit { get; set; }
+        public decimal Quantity { get; set; }
+        public DateTime StatDate { get; set; }
+    }
+}
+
+namespace RenneVik.HardCost.Client
+{
+    using RenneVik.HardCost.Request;
+
+    /// <summary>硬成本：物料月/日统计</summary>
+    public interface IMonthStatOfMaterialsClient
+    {
+        Task SetMaterialsDayStatAsync(IEnumerable<MaterialsDayStatRequest> request, CancellationToken cancellationToken = default);
+    }
+
+    /// <summary>Stand-in for hard cost's statistics: keeps the daily statistics it is sent.</summary>
+    public class MonthStatOfMaterialsClient : IMonthStatOfMaterialsClient, ISingleton
+    {
+        public ConcurrentQueue<MaterialsDayStatRequest> Received { get; } = new();
+
+        public Task SetMaterialsDayStatAsync(IEnumerable<MaterialsDayStatRequest> request, CancellationToken cancellationToken = default)
+        {
+            foreach (var item in request) Received.Enqueue(item);
             return Task.CompletedTask;
         }
     }

@@ -107,6 +107,15 @@ namespace System
         /// <summary>是否为 null</summary>
         public static bool IsNull(this object value) => value is null;
 
+        /// <summary>转为 long：数字文本按值，其他文本为 0</summary>
+        public static long ToLong(this object value) => value switch
+        {
+            null => 0,
+            long number => number,
+            string text => long.TryParse(text.Trim(), out var number) ? number : 0,
+            _ => Convert.ToInt64(value),
+        };
+
         /// <summary>把 JSON 文本转为 T</summary>
         public static T ConvertTo<T>(this string json) => JsonConvert.DeserializeObject<T>(json, RenneVik.JsonConstant.CacheSerializerSettings)!;
     }

@@ -13,10 +13,7 @@ namespace RenneVik.Warehouse.Service;
 /// <summary>
 /// 申领记录服务类
 /// </summary>
-[Description("申领记录服务类")]
-[DisplayName("申领记录服务类")]
 [Audit(5L)]
-[ApiDescriptionSettings("Warehouse", Module = "wh")]
 public partial class ApplyListService : BaseService, IApplyListService, IAuditSubjectService
 {
 	#region 审核

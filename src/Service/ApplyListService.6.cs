@@ -20,10 +20,7 @@ namespace RenneVik.Warehouse.Service
     /// <summary>
     /// 申领记录服务类
     /// </summary>
-    [Description("申领记录服务类")]
-    [DisplayName("申领记录服务类")]
     [Audit(5L)]
-    [ApiDescriptionSettings("Warehouse", Module = "wh")]
     public partial class ApplyListService : BaseService, IDynamicApiController, IApplyListService, ITransient, IAuditSubjectService
     {
         #region 列表查询接口部分,不实现基本接口，自行参考原有的接口定义实现对应的接口方法
@@ -173,6 +170,8 @@ namespace RenneVik.Warehouse.Service
             return result;
         }
 
+        // InitiateMaterialAsync stands twice; the fuller copy in ApplyListService.cs (route StartNewAudit) is built, this one stays out of the build.
+#if DUPLICATE_MEMBER
         /// <summary>
         /// 发起申领
         /// </summary>
@@ -200,6 +199,7 @@ namespace RenneVik.Warehouse.Service
             await _WaitingApplyItemRepository.UpdateAsync(it => new() { IsCreate = true }, it => waitingMaterialIds.Contains(it.Id), cancellationToken).ConfigureAwait(false);
             return await _repository.InsertRangeAsync(list, cancellationToken).ConfigureAwait(false);
         }
+#endif
 
         public async Task<bool> UpdateApplyStatusAsync(long applyId,bool isRejected, CancellationToken cancellationToken = default)
         {

@@ -14,10 +14,7 @@ namespace RenneVik.Warehouse.Service
     /// <summary>
     /// 申领记录服务类
     /// </summary>
-    [Description("申领记录服务类")]
-    [DisplayName("申领记录服务类")]
     [Audit(5)]
-    [ApiDescriptionSettings("Warehouse", Module = "wh")]
     public partial class ApplyListService : BaseService, IDynamicApiController, IApplyListService, RenneVik.Service.IService, ITransient, IPrivateDependency, IAuditSubjectService
     {
         /// <summary>

@@ -17,11 +17,8 @@ namespace RenneVik.Warehouse.Service;
 /// <summary>
 /// 申领记录服务类
 /// </summary>
-[Description("申领记录服务类")]
-[DisplayName("申领记录服务类")]
 [Audit(5)]
-[ApiDescriptionSettings("Warehouse", Module = "wh")]
-public partial class ApplyListService : RenneVik.BaseService, IDynamicApiController, RenneVik.Warehouse.IApplyListService, IAuditSubjectService
+public partial class ApplyListService : RenneVik.BaseService, IDynamicApiController, IApplyListService, IAuditSubjectService
 {
     /// <summary>
     /// 撤销

@@ -175,6 +175,8 @@ public partial class ApplyListService: BaseService, IApplyListService
         return await ApplyAsync(reqeust, cancellationToken);
     }
 
+    // WithdrawAsync stands twice; the fuller copy in ApplyListService.9.cs is built, this one stays out of the build.
+#if DUPLICATE_MEMBER
     /// <summary>
     /// 撤销申领
     /// </summary>
@@ -211,6 +213,7 @@ public partial class ApplyListService: BaseService, IApplyListService
         var _args = new InsertNucleusRequest(request.ApplyId, UpperAction.Withdraw, request.Remark);
         return await InsertNucleusAsync(_args).ConfigureAwait(false);
     }
+#endif
 
     /// <summary>
     /// 发起提料
@@ -746,6 +749,8 @@ public partial class ApplyListService: BaseService, IApplyListService
         return (await DoApplyAsync(_addApply, cancellationToken).ConfigureAwait(false)).HasVal();
     }
 
+    // RenewAsync stands twice; the fuller copy in ApplyListService.Renew.cs is built, this one stays out of the build.
+#if DUPLICATE_MEMBER
     /// <summary>
     /// 重新申领
     /// </summary>
@@ -781,6 +786,7 @@ public partial class ApplyListService: BaseService, IApplyListService
         }
         return true;
     }
+#endif
 
     /// <summary>
     /// 确认领取
