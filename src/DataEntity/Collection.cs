@@ -12,7 +12,7 @@ namespace RenneVik.Warehouse.DataEntity;
 [SqlSugar.SugarTable("Collection", "物资收藏列表")]
 [System.ComponentModel.DataAnnotations.Schema.Table("Collection")]
 [SysTable]
-public class Collection : IDataEntity
+public class Collection : IDataEntity, ICreateBy
 {
     /// <summary>
     /// 主键
