@@ -268,5 +268,173 @@ namespace RenneVik.Warehouse.DataEntity
         [System.ComponentModel.DisplayName("希望送达")]
         [SqlSugar.SugarColumn(ColumnName = "hope_arrive_time", ColumnDescription = "希望送达")]
         public virtual DateTime? HopeArriveTime { get; set; } = DateTime.Now;
+
+        /// <summary>
+        /// 出库数量
+        /// </summary>
+        [SugarColumn(ColumnName = "out_num", ColumnDescription = "出库数量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal? OutNum { get; set; }
+
+        /// <summary>
+        /// 采购数量
+        /// </summary>
+        [SugarColumn(ColumnName = "purchase_num", ColumnDescription = "采购数量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal? PurchaseNum { get; set; }
+
+        /// <summary>
+        /// 年份
+        /// </summary>
+        [SugarColumn(ColumnName = "year", ColumnDescription = "年份", DefaultValue = "0")]
+        public virtual int Year { get; set; }
+
+        /// <summary>
+        /// 是否当月
+        /// </summary>
+        [SugarColumn(ColumnName = "is_curreny_month", ColumnDescription = "是否当月")]
+        public virtual bool IsCurrenyMonth { get; set; }
+
+        /// <summary>
+        /// 存放位置（不是列）
+        /// </summary>
+        [SugarColumn(IsIgnore = true)]
+        public virtual List<LocationItem> LocationItems { get; set; }
+
+        /// <summary>
+        /// 带名称的存放位置
+        /// </summary>
+        [SugarColumn(ColumnName = "location_items_with_name", ColumnDescription = "带名称的存放位置", Length = 600)]
+        public virtual string LocationItemsWithName { get; set; }
+
+        /// <summary>
+        /// 采购人
+        /// </summary>
+        [SugarColumn(ColumnName = "buy_by", ColumnDescription = "采购人", Length = 600)]
+        public virtual string BuyBy { get; set; }
+
+        /// <summary>
+        /// 计划采购时间
+        /// </summary>
+        [SugarColumn(ColumnName = "plan_purchase_time", ColumnDescription = "计划采购时间")]
+        public virtual DateTime? PlanPurchaseTime { get; set; }
+
+        /// <summary>
+        /// 实际采购时间
+        /// </summary>
+        [SugarColumn(ColumnName = "actual_purchase_time", ColumnDescription = "实际采购时间")]
+        public virtual DateTime? ActualPurchaseTime { get; set; }
+
+        /// <summary>
+        /// 到货时间
+        /// </summary>
+        [SugarColumn(ColumnName = "arrival_time", ColumnDescription = "到货时间")]
+        public virtual DateTime? ArrivalTime { get; set; }
+
+        /// <summary>
+        /// 入库时间
+        /// </summary>
+        [SugarColumn(ColumnName = "entry_time", ColumnDescription = "入库时间")]
+        public virtual DateTime? EntryTime { get; set; }
+
+        /// <summary>
+        /// 出库时间
+        /// </summary>
+        [SugarColumn(ColumnName = "out_time", ColumnDescription = "出库时间")]
+        public virtual DateTime? OutTime { get; set; }
+
+        /// <summary>
+        /// 申领时间
+        /// </summary>
+        [SugarColumn(ColumnName = "apply_time", ColumnDescription = "申领时间")]
+        public virtual DateTime ApplyTime { get; set; }
+
+        /// <summary>
+        /// 流程路径
+        /// </summary>
+        [SugarColumn(ColumnName = "path", ColumnDescription = "流程路径", Length = 600)]
+        public virtual string Path { get; set; }
+
+        /// <summary>
+        /// 上一审核人id
+        /// </summary>
+        [SugarColumn(ColumnName = "previous_id_list", ColumnDescription = "上一审核人id", Length = 600)]
+        public virtual string PreviousIdList { get; set; }
+
+        /// <summary>
+        /// 上一审核人
+        /// </summary>
+        [SugarColumn(ColumnName = "previous_name_list", ColumnDescription = "上一审核人", Length = 600)]
+        public virtual string PreviousNameList { get; set; }
+
+        /// <summary>
+        /// 下一审核人id
+        /// </summary>
+        [SugarColumn(ColumnName = "next_id_list", ColumnDescription = "下一审核人id", Length = 600)]
+        public virtual string NextIdList { get; set; }
+
+        /// <summary>
+        /// 下一审核人
+        /// </summary>
+        [SugarColumn(ColumnName = "next_name_list", ColumnDescription = "下一审核人", Length = 600)]
+        public virtual string NextNameList { get; set; }
+
+        /// <summary>
+        /// 流程节点级别
+        /// </summary>
+        [SugarColumn(ColumnName = "nucleus_level", ColumnDescription = "流程节点级别", DefaultValue = "0")]
+        public virtual int NucleusLevel { get; set; }
+
+        /// <summary>
+        /// 申领图片
+        /// </summary>
+        [SugarColumn(ColumnName = "apply_pics", ColumnDescription = "申领图片", Length = 600)]
+        public virtual string ApplyPics { get; set; }
+
+        /// <summary>
+        /// 数据状态
+        /// </summary>
+        [SugarColumn(ColumnName = "data_state", ColumnDescription = "数据状态", DefaultValue = "0")]
+        public virtual int DataState { get; set; }
+
+        /// <summary>
+        /// 仓库id
+        /// </summary>
+        [SugarColumn(ColumnName = "warehouse_id", ColumnDescription = "仓库id", DefaultValue = "0")]
+        public virtual long WarehouseId { get; set; }
+
+        /// <summary>
+        /// 施工标段id
+        /// </summary>
+        [SugarColumn(ColumnName = "construction_section_id", ColumnDescription = "施工标段id", DefaultValue = "0")]
+        public virtual long ConstructionSectionId { get; set; }
+
+        /// <summary>
+        /// 区域id
+        /// </summary>
+        [SugarColumn(ColumnName = "area_id", ColumnDescription = "区域id", DefaultValue = "0")]
+        public virtual long AreaId { get; set; }
+
+        /// <summary>
+        /// 分部工程id
+        /// </summary>
+        [SugarColumn(ColumnName = "section_engineering_id", ColumnDescription = "分部工程id", DefaultValue = "0")]
+        public virtual long SectionEngineeringId { get; set; }
+
+        /// <summary>
+        /// 仓库审核签名
+        /// </summary>
+        [SugarColumn(ColumnName = "warehouse_audit_sign_url", ColumnDescription = "仓库审核签名", Length = 600)]
+        public virtual string WarehouseAuditSignUrl { get; set; }
+
+        /// <summary>
+        /// 审批人签名
+        /// </summary>
+        [SugarColumn(ColumnName = "approver_audit_sign_url", ColumnDescription = "审批人签名", Length = 600)]
+        public virtual string ApproverAuditSignUrl { get; set; }
+
+        /// <summary>
+        /// 是否待申领生成
+        /// </summary>
+        [SugarColumn(ColumnName = "is_waiting_apply", ColumnDescription = "是否待申领生成")]
+        public virtual bool IsWaitingApply { get; set; }
     }
 }

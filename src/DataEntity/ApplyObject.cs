@@ -112,5 +112,23 @@ namespace RenneVik.Warehouse.DataEntity
         [System.ComponentModel.DisplayName("领用时间")]
         [SqlSugar.SugarColumn(ColumnDescription = "领用时间", DefaultValue = "1753-01-01 00:00:00")]
         public virtual DateTime DrawTime { get; set; }
+
+        /// <summary>
+        /// 类型：1班组；2个人
+        /// </summary>
+        [SugarColumn(ColumnDescription = "类型：1班组；2个人", DefaultValue = "0")]
+        public virtual int TypeId { get; set; }
+
+        /// <summary>
+        /// 领用对象名称
+        /// </summary>
+        [SugarColumn(ColumnDescription = "领用对象名称", Length = 600)]
+        public virtual string CollectName { get; set; }
+
+        /// <summary>
+        /// 领用对象id
+        /// </summary>
+        [SugarColumn(ColumnDescription = "领用对象id", Length = 600)]
+        public virtual string CollectId { get; set; }
     }
 }

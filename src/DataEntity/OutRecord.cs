@@ -379,6 +379,36 @@ namespace RenneVik.Warehouse.DataEntity
         [Display(Name = "创建时间")]
         [DisplayName("创建时间")]
         public virtual DateTime CreateTime { get; set; } = DateTime.Now;
+
+        /// <summary>
+        /// 是否撤销
+        /// </summary>
+        [SugarColumn(ColumnName = "is_cancel", ColumnDescription = "是否撤销")]
+        public virtual bool IsCancel { get; set; }
+
+        /// <summary>
+        /// 领用对象id
+        /// </summary>
+        [SugarColumn(ColumnName = "collect_id", ColumnDescription = "领用对象id", Length = 600)]
+        public virtual string CollectId { get; set; }
+
+        /// <summary>
+        /// 领用对象名称
+        /// </summary>
+        [SugarColumn(ColumnName = "collect_name", ColumnDescription = "领用对象名称", Length = 600)]
+        public virtual string CollectName { get; set; }
+
+        /// <summary>
+        /// 出库数量
+        /// </summary>
+        [SugarColumn(ColumnName = "out_num", ColumnDescription = "出库数量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal OutNum { get; set; }
+
+        /// <summary>
+        /// 出库备注
+        /// </summary>
+        [SugarColumn(ColumnName = "out_remark", ColumnDescription = "出库备注", Length = 600)]
+        public virtual string OutRemark { get; set; }
 		#endregion
 	}
 }
