@@ -27,3 +27,5 @@ global using RenneVik.Service;
 global using RenneVik.Authentification.Abstraction;
 global using RenneVik.HardCost.Client;
 global using RenneVik.HardCost.Request;
+global using RenneVik.CBP.Client;
+global using RenneVik.CBP.Request;

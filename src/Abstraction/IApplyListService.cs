@@ -137,9 +137,6 @@ public interface IApplyListService : IDynamicApiController, ITransient
     /// <summary>进入下一个审核环节</summary>
     Task<(bool, int)> NextAuditAsync(NextAuditRequest request, CancellationToken cancellationToken = default);
 
-    /// <summary>变更材料申领计划</summary>
-    Task<bool> RenewPlan(RenewRequest request, CancellationToken cancellationToken);
-
     /// <summary>释放申领锁定的库存</summary>
     Task<bool> BatchWithdraw(long applyId, CancellationToken cancellationToken);
 }

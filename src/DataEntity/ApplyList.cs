@@ -290,7 +290,7 @@ namespace RenneVik.Warehouse.DataEntity
         /// <summary>
         /// 是否当月
         /// </summary>
-        [SugarColumn(ColumnName = "is_curreny_month", ColumnDescription = "是否当月")]
+        [SugarColumn(ColumnName = "is_curreny_month", ColumnDescription = "是否当月", DefaultValue = "false")]
         public virtual bool IsCurrenyMonth { get; set; }
 
         /// <summary>
@@ -344,7 +344,7 @@ namespace RenneVik.Warehouse.DataEntity
         /// <summary>
         /// 申领时间
         /// </summary>
-        [SugarColumn(ColumnName = "apply_time", ColumnDescription = "申领时间")]
+        [SugarColumn(ColumnName = "apply_time", ColumnDescription = "申领时间", DefaultValue = "1753-01-01 00:00:00")]
         public virtual DateTime ApplyTime { get; set; }
 
         /// <summary>
@@ -434,7 +434,49 @@ namespace RenneVik.Warehouse.DataEntity
         /// <summary>
         /// 是否待申领生成
         /// </summary>
-        [SugarColumn(ColumnName = "is_waiting_apply", ColumnDescription = "是否待申领生成")]
+        [SugarColumn(ColumnName = "is_waiting_apply", ColumnDescription = "是否待申领生成", DefaultValue = "false")]
         public virtual bool IsWaitingApply { get; set; }
+
+        /// <summary>
+        /// 创建时间（外部）
+        /// </summary>
+        [SugarColumn(ColumnName = "creation_time", ColumnDescription = "创建时间（外部）", DefaultValue = "1753-01-01 00:00:00")]
+        public virtual DateTime CreationTime { get; set; }
+
+        /// <summary>
+        /// 编码名称
+        /// </summary>
+        [SugarColumn(ColumnName = "code_name", ColumnDescription = "编码名称", Length = 600)]
+        public virtual string CodeName { get; set; }
+
+        /// <summary>
+        /// 部位
+        /// </summary>
+        [SugarColumn(ColumnName = "position", ColumnDescription = "部位", Length = 600)]
+        public virtual string Position { get; set; }
+
+        /// <summary>
+        /// 物料编码
+        /// </summary>
+        [SugarColumn(ColumnName = "material_code", ColumnDescription = "物料编码", Length = 600)]
+        public virtual string MaterialCode { get; set; }
+
+        /// <summary>
+        /// 物料名称
+        /// </summary>
+        [SugarColumn(ColumnName = "material_name", ColumnDescription = "物料名称", Length = 600)]
+        public virtual string MaterialName { get; set; }
+
+        /// <summary>
+        /// 物料规格
+        /// </summary>
+        [SugarColumn(ColumnName = "material_spec", ColumnDescription = "物料规格", Length = 600)]
+        public virtual string MaterialSpec { get; set; }
+
+        /// <summary>
+        /// 物料固定编码
+        /// </summary>
+        [SugarColumn(ColumnName = "material_fixed_code", ColumnDescription = "物料固定编码", Length = 600)]
+        public virtual string MaterialFixedCode { get; set; }
     }
 }

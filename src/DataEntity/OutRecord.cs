@@ -383,7 +383,7 @@ namespace RenneVik.Warehouse.DataEntity
         /// <summary>
         /// 是否撤销
         /// </summary>
-        [SugarColumn(ColumnName = "is_cancel", ColumnDescription = "是否撤销")]
+        [SugarColumn(ColumnName = "is_cancel", ColumnDescription = "是否撤销", DefaultValue = "false")]
         public virtual bool IsCancel { get; set; }
 
         /// <summary>

@@ -9,6 +9,8 @@ namespace RenneVik.DataAccess.SqlSugar;
 /// <summary>实体仓储</summary>
 public interface ISqlSugarRepository<T> : ISimpleClient<T> where T : class, new()
 {
+    /// <summary>数据库客户端</summary>
+    ISqlSugarClient Db => Context;
 }
 
 /// <summary>实体仓储：每个请求（作用域）共用一个数据库客户端</summary>

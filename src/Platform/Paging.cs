@@ -46,6 +46,18 @@ namespace RenneVik
         public int Page { get; set; }
         public int PageSize { get; set; }
 
+        /// <summary>总数（Total 的别名）</summary>
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int TotalCount { get => Total; set => Total = value; }
+
+        /// <summary>页码（Page 的别名）</summary>
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int PageIndex { get => Page; set => Page = value; }
+
+        /// <summary>本页数据（Items 的别名）</summary>
+        [System.Text.Json.Serialization.JsonIgnore]
+        public List<T> ListJson { get => Items; set => Items = value; }
+
         public IEnumerator<T> GetEnumerator() => Items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

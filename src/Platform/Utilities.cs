@@ -116,6 +116,21 @@ namespace System
             _ => Convert.ToInt64(value),
         };
 
+        /// <summary>是否为数字文本</summary>
+        public static bool IsNumeric(this string value) => !string.IsNullOrWhiteSpace(value) && decimal.TryParse(value.Trim(), out _);
+
+        /// <summary>日期文本转为日期（不能识别时为当前时间）</summary>
+        public static DateTime DateToDateTime(this string value) => DateTime.TryParse(value, out var date) ? date : DateTime.Now;
+
+        /// <summary>枚举的整数值</summary>
+        public static int ToInt32(this Enum value) => Convert.ToInt32(value);
+
+        /// <summary>枚举的描述</summary>
+        public static string ToDescription(this Enum value) => value.GetDescription();
+
+        /// <summary>错误码或文本转为可抛出的友好异常</summary>
+        public static Exception ToOops(this object errorCodeOrMessage) => Furion.FriendlyException.Oops.Oh(errorCodeOrMessage);
+
         /// <summary>把 JSON 文本转为 T</summary>
         public static T ConvertTo<T>(this string json) => JsonConvert.DeserializeObject<T>(json, RenneVik.JsonConstant.CacheSerializerSettings)!;
     }

@@ -49,8 +49,8 @@ namespace RenneVik
 
 namespace RenneVik.Service
 {
-    /// <summary>平台服务标记</summary>
-    public interface IService
+    /// <summary>平台服务标记（按瞬时服务注册，如 IConcretesService 的实现）</summary>
+    public interface IService : Furion.DependencyInjection.ITransient
     {
     }
 }

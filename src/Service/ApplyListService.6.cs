@@ -35,7 +35,7 @@ namespace RenneVik.Warehouse.Service
             return _repository.AsQueryable().Where(it => it.DataState == (int)EntityState.Available)
                 .WhereIF(request.ProjectId != 0, it => it.ProjectId == request.ProjectId)
                 .WhereIF(request.WarehouseId != 0, it => it.WarehouseId == request.WarehouseId)
-                .Where(it => it.ApplyState == (int)ApproverState.Default || it.ApplyState == (int)ApproverState.UsageApprover)
+                .Where(it => (int)it.ApplyState == (int)ApproverState.Default || (int)it.ApplyState == (int)ApproverState.UsageApprover)
                 .WhereIF(request.ConstructionSectionId != 0, it => it.ConstructionSectionId == request.ConstructionSectionId)
                 .WhereIF(request.AreaId != 0, it => it.AreaId == request.AreaId)
                 .WhereIF(request.SectionEngineeringIds != null && request.SectionEngineeringIds.Any(), it => request.SectionEngineeringIds.Contains((long)it.SectionEngineeringId))
@@ -60,7 +60,7 @@ namespace RenneVik.Warehouse.Service
                     .WhereIF(request.AreaId != 0, (ad, al) => al.AreaId == request.AreaId)
                     .WhereIF(request.SectionEngineeringIds != null && request.SectionEngineeringIds.Any(), (ad, al) => request.SectionEngineeringIds.Contains((long)al.SectionEngineeringId))
                     .WhereIF(!string.IsNullOrWhiteSpace(request.KeyWords), (ad, al) => al.CodeName.Contains(request.KeyWords) || al.Position.Contains(request.KeyWords))
-                    .Where((ad, al) => (al.ApplyState != (int)ApproverState.NoAudit) && (al.CreationTime > request.StartDate || al.CreationTime < request.EndDate))
+                    .Where((ad, al) => ((int)al.ApplyState != (int)ApproverState.NoAudit) && (al.CreationTime > request.StartDate || al.CreationTime < request.EndDate))
                     .Select((ad, al) => new ApplyListItemDto
                     {
                         TotalNumber = ad.ApplyNum
@@ -75,7 +75,7 @@ namespace RenneVik.Warehouse.Service
                     .WhereIF(request.SectionEngineeringIds != null && request.SectionEngineeringIds.Any(), (ab, al) => request.SectionEngineeringIds.Contains((long)al.SectionEngineeringId))
                     .WhereIF(!string.IsNullOrWhiteSpace(request.KeyWords), (ab, al) => al.CodeName.Contains(request.KeyWords) || al.Position.Contains(request.KeyWords))
                     .Where((ab, al) => al.ProjectId == request.ProjectId)
-                    .Where((ab, al) => al.ApplyState != (int)ApproverState.NoAudit)
+                    .Where((ab, al) => (int)al.ApplyState != (int)ApproverState.NoAudit)
                     .Select((ab, al) => new ApplyListItemDto
                     {
                         TotalNumber = SqlSugar.SqlFunc.ToDecimal(ab.ApplyNum) - SqlSugar.SqlFunc.ToDecimal(ab.ReturnNum)
@@ -251,7 +251,7 @@ namespace RenneVik.Warehouse.Service
             if (request.UserId <= 0) request.UserId = User?.UserId ?? 0;
 
             // 已进入审批人审批及之后环节的记录不允许拒绝
-            if (await _repository.IsAnyAsync(it => it.Id == request.Id && it.ApplyState >= (int)ApplyStatus.WaitingApprover, cancellationToken)) throw Oops.Oh(ErrorCode.err123);
+            if (await _repository.IsAnyAsync(it => it.Id == request.Id && (int)it.ApplyState >= (int)ApplyStatus.WaitingApprover, cancellationToken)) throw Oops.Oh(ErrorCode.err123);
 
             var userId =request.UserId.ToString();
             // 当前状态值
@@ -262,7 +262,7 @@ namespace RenneVik.Warehouse.Service
               .SetColumns(it => it.AuditResult == (int)InspectionResult.Reject)
               .SetColumns(it => it.AuditReason == request.Remark)
               .SetColumns(it => it.AuditSignUrl == request.Sign)
-              .SetColumns(it => it.ApplyState == (int)status)
+              .SetColumns(it => (int)it.ApplyState == (int)status)
               .SetColumns(it => it.WarehouseAuditUserId == userId)
               .Where(it => it.Id == request.Id)
               .ExecuteCommandHasChangeAsync(cancellationToken).ConfigureAwait(false))
@@ -285,7 +285,7 @@ namespace RenneVik.Warehouse.Service
             }, cancellationToken).ConfigureAwait(false))
                 return (false, (int)status);
 
-            var flag = await NotifyByOuterIdAsync(request.Id, true, cancellationToken).ConfigureAwait(false);
+            var flag = await UpdateApplyStatusAsync(request.Id, true, cancellationToken).ConfigureAwait(false);
 
             // 返回审批成功和变更后的状态
             return (flag, (int)status);
@@ -308,7 +308,7 @@ namespace RenneVik.Warehouse.Service
               .SetColumns(it => it.WarehouseAuditSignUrl == (request.AuditState == ApprovalProcess.Agreed ? request.Sign : null))
               .SetColumns(it => it.WarehouseAuditUserId == (request.AuditState == ApprovalProcess.Agreed ? request.UserId.ToString() : null))
               .SetColumns(it => it.ApproverAuditSignUrl == (request.AuditState != ApprovalProcess.Agreed ? request.Sign : null))
-              .SetColumns(it => it.ApplyState == (int)request.AuditState)
+              .SetColumns(it => (int)it.ApplyState == (int)request.AuditState)
               .Where(it => it.Id == request.OuterId)
               .ExecuteCommandAsync(cancellationToken)
               .ConfigureAwait(false);

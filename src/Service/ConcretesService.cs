@@ -51,7 +51,7 @@ public partial class ConcretesService : IConcretesService
     {
         // For each distinct material id the first entry with a non-empty label wins; if none has
         // one, the first entry for that id is used, so each material is added once per batch.
-        foreach (var rebar in request.Where(x => x.MaterialId <= 0 || x.Label.IsEmpty()).Select(s => s.MaterialId).Distinct().Select(rebar => request.Where(g => g.MaterialId == rebar).FirstOrDefault(f => !f.Label.IsEmpty()) ?? request.First(f => f.MaterialId == rebar)))
+        foreach (var rebar in request.Where(x => !(x.MaterialId <= 0 || x.Label.IsEmpty())).Select(s => s.MaterialId).Distinct().Select(rebar => request.Where(g => g.MaterialId == rebar).FirstOrDefault(f => !f.Label.IsEmpty()) ?? request.First(f => f.MaterialId == rebar)))
         {
             // Goes straight to AddAsync, bypassing the duplicate-material check that SetAsync
             // does.

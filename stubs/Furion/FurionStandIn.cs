@@ -49,7 +49,9 @@ public static class FurionStandInExtensions
             services.Add(new ServiceDescriptor(type, type, lifetime));
             foreach (var iface in type.GetInterfaces().Where(i => !Markers.Contains(i)))
             {
-                if (!type.IsGenericTypeDefinition) services.Add(new ServiceDescriptor(iface, type, lifetime));
+                // A singleton answers under its interfaces with the one instance registered for the class itself.
+                if (!type.IsGenericTypeDefinition && lifetime == ServiceLifetime.Singleton) services.Add(new ServiceDescriptor(iface, sp => sp.GetRequiredService(type), lifetime));
+                else if (!type.IsGenericTypeDefinition) services.Add(new ServiceDescriptor(iface, type, lifetime));
                 else if (iface.IsGenericType && iface.GetGenericArguments().SequenceEqual(type.GetGenericArguments()))
                     services.Add(new ServiceDescriptor(iface.GetGenericTypeDefinition(), type, lifetime));
             }

@@ -154,6 +154,13 @@ public class CodeFirst
             if (exists) continue;
             typeof(CodeFirst).GetMethod(nameof(CreateTable), BindingFlags.NonPublic | BindingFlags.Instance)!
                 .MakeGenericMethod(type).Invoke(this, null);
+            foreach (var property in SugarMapping.Columns(type))
+            {
+                var column = property.GetCustomAttribute<SugarColumn>(true);
+                if (column.DefaultValue == null || column.IsIdentity) continue;
+                var value = column.DefaultValue.Replace("'", "''");
+                _connection.Execute($"ALTER TABLE \"{table}\" ALTER COLUMN \"{SugarMapping.ColumnName(property)}\" SET DEFAULT '{value}'");
+            }
             foreach (var index in type.GetCustomAttributes<SugarIndexAttribute>(true))
             {
                 var name = index.IndexName.Replace("{table}", table);

@@ -1,0 +1,49 @@
+// Tables of other platform modules that the requisition code reads (only the members it uses). The warehouse does not
+// own or create them.
+namespace RenneVik.Warehouse.DataEntity;
+
+/// <summary>申领明细（按月分表 ApplyDetail_yyyyMM）</summary>
+[SugarTable("ApplyDetail", "申领明细")]
+public class ApplyDetail
+{
+    [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
+    [SugarColumn] public long ApplyListId { get; set; }
+    [SugarColumn] public decimal ApplyNum { get; set; }
+}
+
+/// <summary>借用明细（按月分表 ApplyBorrow_yyyyMM）</summary>
+[SugarTable("ApplyBorrow", "借用明细")]
+public class ApplyBorrow
+{
+    [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
+    [SugarColumn] public long ApplyListId { get; set; }
+    [SugarColumn] public decimal ApplyNum { get; set; }
+    [SugarColumn] public decimal ReturnNum { get; set; }
+}
+
+/// <summary>待申领物品</summary>
+[SugarTable("WaitingApplyItem", "待申领物品")]
+public class WaitingApplyItem
+{
+    [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
+    [SugarColumn] public long ProjectId { get; set; }
+    [SugarColumn] public long CompoundId { get; set; }
+    [SugarColumn] public long MaterialInfoId { get; set; }
+    [SugarColumn] public long ApplyPersonNotifyId { get; set; }
+    [SugarColumn] public string Position { get; set; }
+    [SugarColumn] public DateTime? NeedDate { get; set; }
+    [SugarColumn] public decimal Num { get; set; }
+    [SugarColumn] public bool IsCreate { get; set; }
+    [SugarColumn] public bool IsCheck { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MaterialInfoId))] public WaitingMaterialInfo MaterialInfo { get; set; }
+}
+
+/// <summary>待申领物品的物料信息</summary>
+[SugarTable("WaitingMaterialInfo", "待申领物料信息")]
+public class WaitingMaterialInfo
+{
+    [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
+    [SugarColumn] public string CodeName { get; set; }
+    [SugarColumn] public string Model { get; set; }
+    [SugarColumn] public string Unique { get; set; }
+}
