@@ -129,6 +129,14 @@ internal sealed class QueryCore
             case MemberExpression m:
                 list.Add(m.Member.Name);
                 break;
+            case MethodCallExpression or InvocationExpression when lambda.Parameters.Count == 1:
+                // `it => Columns(it, x)`: a helper picks the columns; run it on a blank row and take the members it returns.
+                var blank = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(lambda.Parameters[0].Type);
+                var picked = lambda.Compile().DynamicInvoke(blank);
+                if (picked == null || picked is string || picked.GetType().IsValueType)
+                    throw new NotSupportedException("The column helper must return `new { it.X, … }`: " + lambda);
+                list.AddRange(picked.GetType().GetProperties().Select(p => p.Name));
+                break;
             default:
                 throw new NotSupportedException("Expected `it => it.X` or `it => new { it.X, … }`: " + lambda);
         }

@@ -151,16 +151,13 @@ public class CodeFirst
             var exists = _connection.Execute<int>(
                 "SELECT COUNT(*)::int FROM information_schema.tables WHERE table_schema = current_schema() AND table_name = @name",
                 new DataParameter("name", table)) > 0;
-            if (exists) continue;
-            typeof(CodeFirst).GetMethod(nameof(CreateTable), BindingFlags.NonPublic | BindingFlags.Instance)!
-                .MakeGenericMethod(type).Invoke(this, null);
-            foreach (var property in SugarMapping.Columns(type))
+            if (exists)
             {
-                var column = property.GetCustomAttribute<SugarColumn>(true);
-                if (column.DefaultValue == null || column.IsIdentity) continue;
-                var value = column.DefaultValue.Replace("'", "''");
-                _connection.Execute($"ALTER TABLE \"{table}\" ALTER COLUMN \"{SugarMapping.ColumnName(property)}\" SET DEFAULT '{value}'");
+                AddMissingColumns(type, table);
+                continue;
             }
+            CreateTable(type, table);
+            foreach (var property in SugarMapping.Columns(type)) SetDefault(table, property);
             foreach (var index in type.GetCustomAttributes<SugarIndexAttribute>(true))
             {
                 var name = index.IndexName.Replace("{table}", table);
@@ -172,5 +169,44 @@ public class CodeFirst
         }
     }
 
-    private void CreateTable<T>() where T : class => _connection.CreateTable<T>(tableOptions: TableOptions.CheckExistence);
+    private void CreateTable(Type type, string table) =>
+        typeof(CodeFirst).GetMethod(nameof(CreateTable), 1, BindingFlags.NonPublic | BindingFlags.Instance, null, [typeof(string)], null)!
+            .MakeGenericMethod(type).Invoke(this, [table]);
+
+    private void CreateTable<T>(string table) where T : class => _connection.CreateTable<T>(tableName: table, tableOptions: TableOptions.CheckExistence);
+
+    private void SetDefault(string table, PropertyInfo property)
+    {
+        var column = property.GetCustomAttribute<SugarColumn>(true);
+        if (column.DefaultValue == null || column.IsIdentity) return;
+        var value = column.DefaultValue.Replace("'", "''");
+        _connection.Execute($"ALTER TABLE \"{table}\" ALTER COLUMN \"{SugarMapping.ColumnName(property)}\" SET DEFAULT '{value}'");
+    }
+
+    /// <summary>Adds the entity's columns that an existing table lacks (types taken from a scratch table made the same way).</summary>
+    private void AddMissingColumns(Type type, string table)
+    {
+        var present = _connection.Query<string>("SELECT column_name FROM information_schema.columns WHERE table_schema = current_schema() AND table_name = @name",
+            new DataParameter("name", table)).ToHashSet();
+        var missing = SugarMapping.Columns(type).Where(p => !present.Contains(SugarMapping.ColumnName(p))).ToList();
+        if (missing.Count == 0) return;
+        var scratch = table + "__columns";
+        _connection.Execute($"DROP TABLE IF EXISTS \"{scratch}\"");
+        CreateTable(type, scratch);
+        foreach (var property in missing)
+        {
+            var name = SugarMapping.ColumnName(property);
+            var sqlType = _connection.Execute<string>(
+                "SELECT format_type(a.atttypid, a.atttypmod) FROM pg_attribute a WHERE a.attrelid = @table::regclass AND a.attname = @column",
+                new DataParameter("table", scratch), new DataParameter("column", name));
+            var column = property.GetCustomAttribute<SugarColumn>(true);
+            var clr = property.PropertyType;
+            var value = column.DefaultValue
+                ?? (!clr.IsValueType || Nullable.GetUnderlyingType(clr) != null ? null
+                    : clr == typeof(bool) ? "false" : clr == typeof(DateTime) ? "1753-01-01" : "0");
+            var fallback = value != null ? $" DEFAULT '{value.Replace("'", "''")}'" : "";
+            _connection.Execute($"ALTER TABLE \"{table}\" ADD COLUMN \"{name}\" {sqlType}{fallback}");
+        }
+        _connection.Execute($"DROP TABLE \"{scratch}\"");
+    }
 }
