@@ -29,4 +29,7 @@ public interface IProviderMaterialService : IDynamicApiController, ITransient
 
     /// <summary>删除供应商物料</summary>
     Task<bool> DeleteAsync(KeyProviderMaterialRequest request, CancellationToken cancellationToken = default);
+
+    /// <summary>批量设置供应商物料</summary>
+    Task<bool> SetRangeAsync(List<ProviderMaterial> items, CancellationToken cancellationToken = default);
 }

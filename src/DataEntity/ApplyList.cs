@@ -478,5 +478,17 @@ namespace RenneVik.Warehouse.DataEntity
         /// </summary>
         [SugarColumn(ColumnName = "material_fixed_code", ColumnDescription = "物料固定编码", Length = 600)]
         public virtual string MaterialFixedCode { get; set; }
+
+        /// <summary>
+        /// 申购来源（采购计划id）
+        /// </summary>
+        [SugarColumn(ColumnName = "app_source", ColumnDescription = "申购来源（采购计划id）", DefaultValue = "0")]
+        public virtual long AppSource { get; set; }
+
+        /// <summary>
+        /// 申购来源id
+        /// </summary>
+        [SugarColumn(ColumnName = "app_source_id", ColumnDescription = "申购来源id", DefaultValue = "0")]
+        public virtual long AppSourceId { get; set; }
     }
 }

@@ -468,5 +468,89 @@ public class PurchaseBatch : IDataEntity, IBaseId, ICreateUserName,
     [Display(Name = "创建时间")]
     [SqlSugar.SugarColumn(ColumnName = "create_time", ColumnDescription = "创建时间", DefaultValue = "1753-01-01 00:00:00", IsOnlyIgnoreUpdate = true )]
     public virtual DateTime CreateTime { get; set; } = DateTime.Now;
+
+    /// <summary>
+    /// 采购类型
+    /// </summary>
+    [SugarColumn(ColumnName = "purchase_type", ColumnDescription = "采购类型")]
+    public virtual PurchaseType PurchaseType { get; set; }
+
+    /// <summary>
+    /// 一审角色id
+    /// </summary>
+    [SugarColumn(ColumnName = "audit1_role_id", ColumnDescription = "一审角色id", DefaultValue = "0")]
+    public virtual long Audit1RoleId { get; set; }
+
+    /// <summary>
+    /// 二审角色id
+    /// </summary>
+    [SugarColumn(ColumnName = "audit2_role_id", ColumnDescription = "二审角色id", DefaultValue = "0")]
+    public virtual long Audit2RoleId { get; set; }
+
+    /// <summary>
+    /// 三审角色id
+    /// </summary>
+    [SugarColumn(ColumnName = "audit3_role_id", ColumnDescription = "三审角色id", DefaultValue = "0")]
+    public virtual long Audit3RoleId { get; set; }
+
+    /// <summary>
+    /// 四审角色id
+    /// </summary>
+    [SugarColumn(ColumnName = "audit4_role_id", ColumnDescription = "四审角色id", DefaultValue = "0")]
+    public virtual long Audit4RoleId { get; set; }
+
+    /// <summary>
+    /// 当前审核顺序
+    /// </summary>
+    [SugarColumn(ColumnName = "audit_sequence", ColumnDescription = "当前审核顺序", DefaultValue = "0")]
+    public virtual int AuditSequence { get; set; }
+
+    /// <summary>
+    /// 下一审核人id
+    /// </summary>
+    [SugarColumn(ColumnName = "next_audit_user_id", ColumnDescription = "下一审核人id", Length = 600)]
+    public virtual string NextAuditUserId { get; set; }
+
+    /// <summary>
+    /// 下一审核人
+    /// </summary>
+    [SugarColumn(ColumnName = "next_audit_user_name", ColumnDescription = "下一审核人", Length = 600)]
+    public virtual string NextAuditUserName { get; set; }
+
+    /// <summary>
+    /// 审核人员（按状态）
+    /// </summary>
+    [SugarColumn(ColumnName = "ext_data", ColumnDescription = "审核人员（按状态）")]
+    public virtual Dictionary<long, string> ExtData { get; set; }
+
+    /// <summary>
+    /// 提交日志
+    /// </summary>
+    [SugarColumn(ColumnName = "log", ColumnDescription = "提交日志", Length = 600)]
+    public virtual string Log { get; set; }
+
+    /// <summary>
+    /// 是否已提交
+    /// </summary>
+    [SugarColumn(ColumnName = "is_committed", ColumnDescription = "是否已提交", DefaultValue = "false")]
+    public virtual bool IsCommitted { get; set; }
+
+    /// <summary>
+    /// 计划提交时间
+    /// </summary>
+    [SugarColumn(ColumnName = "plan_submit_time", ColumnDescription = "计划提交时间", DefaultValue = "1753-01-01 00:00:00")]
+    public virtual DateTime? PlanSubmitTime { get; set; }
+
+    /// <summary>
+    /// 数据来源
+    /// </summary>
+    [SugarColumn(ColumnName = "data_source", ColumnDescription = "数据来源", Length = 600)]
+    public virtual string DataSource { get; set; }
+
+    /// <summary>
+    /// 月份（yyyyMM）
+    /// </summary>
+    [SugarColumn(ColumnName = "month", ColumnDescription = "月份（yyyyMM）", DefaultValue = "0")]
+    public virtual int? Month { get; set; }
     #endregion
 }

@@ -407,5 +407,77 @@ public class PurchaseDeepen : IDataEntity, ICreateUserName, ICreateUserId, ICrea
     [SugarColumn(ColumnName = "create_time", ColumnDescription = "创建时间", DefaultValue = "1753-01-01 00:00:00", IsOnlyIgnoreUpdate = true)]
     public virtual DateTime CreateTime { get; set; } = DateTime.Now;
 
+    /// <summary>
+    /// 审核顺序
+    /// </summary>
+    [SugarColumn(ColumnName = "sequence", ColumnDescription = "审核顺序", DefaultValue = "0")]
+    public virtual int Sequence { get; set; }
+
+    /// <summary>
+    /// 一审人id
+    /// </summary>
+    [SugarColumn(ColumnName = "audit1_user_id", ColumnDescription = "一审人id", Length = 600)]
+    public virtual string Audit1UserId { get; set; }
+
+    /// <summary>
+    /// 一审人
+    /// </summary>
+    [SugarColumn(ColumnName = "audit1_user_name", ColumnDescription = "一审人", Length = 600)]
+    public virtual string Audit1UserName { get; set; }
+
+    /// <summary>
+    /// 二审人id
+    /// </summary>
+    [SugarColumn(ColumnName = "audit2_user_id", ColumnDescription = "二审人id", Length = 600)]
+    public virtual string Audit2UserId { get; set; }
+
+    /// <summary>
+    /// 二审人
+    /// </summary>
+    [SugarColumn(ColumnName = "audit2_user_name", ColumnDescription = "二审人", Length = 600)]
+    public virtual string Audit2UserName { get; set; }
+
+    /// <summary>
+    /// 三审人id
+    /// </summary>
+    [SugarColumn(ColumnName = "audit3_user_id", ColumnDescription = "三审人id", Length = 600)]
+    public virtual string Audit3UserId { get; set; }
+
+    /// <summary>
+    /// 三审人
+    /// </summary>
+    [SugarColumn(ColumnName = "audit3_user_name", ColumnDescription = "三审人", Length = 600)]
+    public virtual string Audit3UserName { get; set; }
+
+    /// <summary>
+    /// 四审人id
+    /// </summary>
+    [SugarColumn(ColumnName = "audit4_user_id", ColumnDescription = "四审人id", Length = 600)]
+    public virtual string Audit4UserId { get; set; }
+
+    /// <summary>
+    /// 四审人
+    /// </summary>
+    [SugarColumn(ColumnName = "audit4_user_name", ColumnDescription = "四审人", Length = 600)]
+    public virtual string Audit4UserName { get; set; }
+
+    /// <summary>
+    /// 深化id
+    /// </summary>
+    [SugarColumn(ColumnName = "deep_id", ColumnDescription = "深化id", DefaultValue = "0")]
+    public virtual long DeepId { get; set; }
+
+    /// <summary>
+    /// 申领id
+    /// </summary>
+    [SugarColumn(ColumnName = "apply_id", ColumnDescription = "申领id", DefaultValue = "0")]
+    public virtual long ApplyId { get; set; }
+
+    /// <summary>
+    /// 采购单号
+    /// </summary>
+    [SugarColumn(ColumnName = "purchase_no", ColumnDescription = "采购单号", Length = 600)]
+    public virtual string PurchaseNo { get; set; }
+
 
 }

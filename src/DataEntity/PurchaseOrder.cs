@@ -517,4 +517,10 @@ public class PurchaseOrder : IDataEntity, ICreateUserName, ICreateBy, ICreateTim
     [DisplayName("采购订单处理日志集合")]
     [Navigate(NavigateType.OneToMany, nameof(PurchaseOrderProcess.OrderId))]
     public virtual List<PurchaseOrderProcess> Processes { get; set; }
+
+    /// <summary>
+    /// 备注
+    /// </summary>
+    [SugarColumn(ColumnDescription = "备注", Length = 600)]
+    public virtual string Remark { get; set; }
 }

@@ -11,6 +11,9 @@ public interface ISqlSugarRepository<T> : ISimpleClient<T> where T : class, new(
 {
     /// <summary>数据库客户端</summary>
     ISqlSugarClient Db => Context;
+
+    /// <summary>仓储自身的附加筛选（未配置时不筛选）</summary>
+    System.Linq.Expressions.Expression<Func<T, bool>> GetExpressionOr() => it => true;
 }
 
 /// <summary>实体仓储：每个请求（作用域）共用一个数据库客户端</summary>
@@ -63,6 +66,15 @@ public static class SugarQueryableExtensions
         RefAsync<int> total = 0;
         var items = await query.ToPageListAsync(page, size, total, cancellationToken).ConfigureAwait(false);
         return new PagedList<T>(items, total, page, size);
+    }
+
+    /// <summary>读出全部行，再把整批交给 action 补充数据（action 收到行、取消标记和客户端）</summary>
+    public static async Task<List<T>> BatchDataBindActionAsync<T>(this ISugarQueryable<T> query, Func<List<T>, CancellationToken, ISqlSugarClient, Task<bool>> action,
+        CancellationToken cancellationToken = default)
+    {
+        var items = await query.ToListAsync(cancellationToken).ConfigureAwait(false);
+        await action(items, cancellationToken, query.Context).ConfigureAwait(false);
+        return items;
     }
 
     /// <summary>按给定键升序排序</summary>

@@ -101,6 +101,9 @@ namespace RenneVik.Warehouse
 
 namespace System
 {
+    /// <summary>时间范围</summary>
+    public record DateRange(DateTime Min, DateTime Max);
+
     /// <summary>平台通用扩展方法</summary>
     public static partial class ObjectExtensions
     {
@@ -115,6 +118,75 @@ namespace System
             string text => long.TryParse(text.Trim(), out var number) ? number : 0,
             _ => Convert.ToInt64(value),
         };
+
+        /// <summary>转为 int：数字文本按值，其他为 0</summary>
+        public static int ToInt(this string value) => int.TryParse(value?.Trim(), out var number) ? number : 0;
+
+        /// <summary>转为 long</summary>
+        public static long AsLong(this object value) => value.ToLong();
+
+        /// <summary>转为文本（null 为空文本）</summary>
+        public static string AsString(this object value) => value?.ToString() ?? string.Empty;
+
+        /// <summary>可空数值取值（null 为 0）</summary>
+        public static decimal ToDecimal(this decimal? value) => value ?? 0m;
+
+        /// <summary>数值取值</summary>
+        public static decimal ToDecimal(this decimal value) => value;
+
+        /// <summary>时间筛选的起止（不限时为 null）</summary>
+        public static DateRange? GetDateRange(this RenneVik.Enums.TimeFilter filter) => filter switch
+        {
+            RenneVik.Enums.TimeFilter.Recent30Days => new DateRange(DateTime.Now.Date.AddDays(-30), DateTime.Now),
+            _ => null,
+        };
+
+        /// <summary>序列化为 JSON 文本</summary>
+        public static string ToJsonStr(this object value) => JsonConvert.SerializeObject(value);
+
+        /// <summary>JSON 文本还原为 T</summary>
+        public static T FromJsonStr<T>(this string json) => string.IsNullOrWhiteSpace(json) ? default! : JsonConvert.DeserializeObject<T>(json)!;
+
+        /// <summary>空或空白文本</summary>
+        public static bool IsNullOrWhiteSpace(this string value) => string.IsNullOrWhiteSpace(value);
+
+        /// <summary>编号的下一个值：末尾的数字加一（保留位数），没有数字时补 1</summary>
+        public static string ToNew(this string value)
+        {
+            var match = System.Text.RegularExpressions.Regex.Match(value ?? "", @"(\d+)$");
+            if (!match.Success) return (value ?? "") + "1";
+            var next = (long.Parse(match.Value) + 1).ToString().PadLeft(match.Value.Length, '0');
+            return value![..match.Index] + next;
+        }
+
+        /// <summary>文本转为日期（含 yyyyMM、yyyy-MM 等月份写法）</summary>
+        public static bool TryToDateTime(this string value, out DateTime? date)
+        {
+            date = null;
+            if (string.IsNullOrWhiteSpace(value)) return false;
+            var text = value.Trim();
+            if (DateTime.TryParseExact(text, ["yyyyMM", "yyyy-MM", "yyyy/MM", "yyyyMMdd"], null, System.Globalization.DateTimeStyles.None, out var exact)
+                || DateTime.TryParse(text, out exact))
+            {
+                date = exact;
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>所在月的起止时间</summary>
+        public static (DateTime Start, DateTime End) GetTimeRange(this DateTime date)
+        {
+            var start = new DateTime(date.Year, date.Month, 1);
+            return (start, start.AddMonths(1).AddTicks(-1));
+        }
+
+        /// <summary>对更新构造器执行一组设置（返回同一构造器）</summary>
+        public static SqlSugar.IUpdateable<T> Pipe<T>(this SqlSugar.IUpdateable<T> updateable, Action<SqlSugar.IUpdateable<T>> action) where T : class, new()
+        {
+            action(updateable);
+            return updateable;
+        }
 
         /// <summary>是否为数字文本</summary>
         public static bool IsNumeric(this string value) => !string.IsNullOrWhiteSpace(value) && decimal.TryParse(value.Trim(), out _);

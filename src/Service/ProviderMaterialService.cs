@@ -35,7 +35,7 @@ namespace RenneVik.Warehouse.Service;
 [ApiDescriptionSettings( "Warehouse", Module = "wh" )]
 [Description( "供应商物料服务类" )]
 [DisplayName( "供应商物料服务类" )]
-public class ProviderMaterialService( IServiceProvider provider, ISqlSugarRepository<ProviderMaterial> repository )
+public partial class ProviderMaterialService( IServiceProvider provider, ISqlSugarRepository<ProviderMaterial> repository )
 : BaseService( provider ), IDynamicApiController, IProviderMaterialService, ITransient
 {
     private readonly IServiceProvider _provider = provider;

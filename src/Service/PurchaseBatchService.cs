@@ -197,7 +197,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
                     .FirstOrDefault();
                 // ExtData is keyed by the smallest numeric value of PurchasePlanStatus, and the
                 // value is the full auditor list serialized as JSON.
-                item.ExtData = new Dictionary<long, AuditorDto>
+                item.ExtData = new Dictionary<long, string>
                 {
                     {
                         Enum.GetValues<PurchasePlanStatus>().ToList().Min(it => (int)it)
@@ -592,7 +592,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
             var nextAuditUserId = summaryAuditors.Where(it => it.Sequence == 0).Select(it => it.Id).FirstOrDefault()
                 .AsString();
             var nextAuditUserName = summaryAuditors.Where(it => it.Sequence == 0).Select(it => it.Name).FirstOrDefault();
-            var ExtData = new Dictionary<long, AuditorDto>
+            var ExtData = new Dictionary<long, string>
             {
                 {
                     Enum.GetValues<PurchasePlanStatus>().ToList().Min(it => (int)it).AsLong(),
@@ -1111,22 +1111,22 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
             [1] = it => it.SetColumns(i => i.Audit1UserId == userId)
                 .SetColumns(i => i.Audit1UserName == userName)
                 .SetColumns(i => i.Audit1Sign == request.Sign)
-                .SetColumns(i => i.Audit1Result == AuditResult.Agreed)
+                .SetColumns(i => i.Audit1Result == (int)AuditResult.Agreed)
                 .SetColumnsIF(!string.IsNullOrWhiteSpace(request.Remark), i => i.Audit1Remark == request.Remark),
             [2] = it => it.SetColumns(i => i.Audit2UserId == userId)
                 .SetColumns(i => i.Audit2UserName == userName)
                 .SetColumns(i => i.Audit2Sign == request.Sign)
-                .SetColumns(i => i.Audit2Result == AuditResult.Agreed)
+                .SetColumns(i => i.Audit2Result == (int)AuditResult.Agreed)
                 .SetColumnsIF(!string.IsNullOrWhiteSpace(request.Remark), i => i.Audit2Remark == request.Remark),
             [3] = it => it.SetColumns(i => i.Audit3UserId == userId)
                 .SetColumns(i => i.Audit3UserName == userName)
                 .SetColumns(i => i.Audit3Sign == request.Sign)
-                .SetColumns(i => i.Audit3Result == AuditResult.Agreed)
+                .SetColumns(i => i.Audit3Result == (int)AuditResult.Agreed)
                 .SetColumnsIF(!string.IsNullOrWhiteSpace(request.Remark), i => i.Audit3Remark == request.Remark),
             [4] = it => it.SetColumns(i => i.Audit4UserId == userId)
                 .SetColumns(i => i.Audit4UserName == userName)
                 .SetColumns(i => i.Audit4Sign == request.Sign)
-                .SetColumns(i => i.Audit4Result == AuditResult.Agreed)
+                .SetColumns(i => i.Audit4Result == (int)AuditResult.Agreed)
                 .SetColumnsIF(!string.IsNullOrWhiteSpace(request.Remark), i => i.Audit4Remark == request.Remark)
         };
         return await this._repository.AsUpdateable().Pipe(actionMap[request.AuditType]).Where(it => it.Id == request.Id)

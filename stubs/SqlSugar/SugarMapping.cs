@@ -103,6 +103,13 @@ internal sealed class SugarMetadataReader : IMetadataReader
             SkipOnUpdate = sugar.IsOnlyIgnoreUpdate,
             CanBeNull = !sugar.IsPrimaryKey && (!clr.IsValueType || Nullable.GetUnderlyingType(clr) != null),
         };
+        if (IsJson(clr))
+        {
+            column.DataType = DataType.Text;
+            column.CanBeNull = true;
+            var converter = (IValueConverter)Activator.CreateInstance(typeof(JsonColumnConverter<>).MakeGenericType(clr))!;
+            return [column, new ValueConverterAttribute { ValueConverter = converter }];
+        }
         if (underlying == typeof(string) && sugar.Length > 0) { column.DataType = DataType.NVarChar; column.Length = sugar.Length; }
         else if (underlying == typeof(string)) column.DataType = DataType.Text;
         else if (underlying == typeof(decimal)) { column.DataType = DataType.Decimal; column.Precision = 18; column.Scale = sugar.DecimalDigits > 0 ? sugar.DecimalDigits : 4; }
@@ -131,10 +138,19 @@ internal sealed class SugarMetadataReader : IMetadataReader
         return association;
     }
 
+    /// <summary>Collections and dictionaries held in one column are stored as JSON text.</summary>
+    private static bool IsJson(Type type) => type != typeof(string) && typeof(System.Collections.IEnumerable).IsAssignableFrom(type);
+
     public MemberInfo[] GetDynamicColumns(Type type) => [];
 
     public string GetObjectID() => "." + nameof(SugarMetadataReader) + ".";
 }
+
+/// <summary>Stores a collection-typed column as JSON text.</summary>
+internal sealed class JsonColumnConverter<T>() : ValueConverter<T, string>(
+    value => value == null ? null : System.Text.Json.JsonSerializer.Serialize(value, (System.Text.Json.JsonSerializerOptions)null),
+    text => string.IsNullOrEmpty(text) ? default : System.Text.Json.JsonSerializer.Deserialize<T>(text, (System.Text.Json.JsonSerializerOptions)null),
+    true);
 
 /// <summary>Creates the missing tables of the given entity types, with their SugarIndex indexes.</summary>
 public class CodeFirst
