@@ -31,6 +31,7 @@ public static class FurionStandInExtensions
             o.JsonSerializerOptions.ReferenceHandler = ReferenceHandler.IgnoreCycles;
             o.JsonSerializerOptions.NumberHandling = JsonNumberHandling.AllowReadingFromString;
             o.JsonSerializerOptions.Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping;
+            o.JsonSerializerOptions.IncludeFields = true; // value tuples such as (bool, int) answer {"item1":…,"item2":…}, not {}
         });
         mvc.ConfigureApplicationPartManager(m =>
         {
