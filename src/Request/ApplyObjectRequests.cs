@@ -39,6 +39,15 @@ public class SetApplyObjectRequest
 
     /// <summary>领取时间</summary>
     public DateTime DrawTime { get; set; }
+
+    /// <summary>类型：1班组；2个人</summary>
+    public int TypeId { get; set; }
+
+    /// <summary>领用对象名称</summary>
+    public string? CollectName { get; set; }
+
+    /// <summary>领用对象id</summary>
+    public string? CollectId { get; set; }
 }
 
 /// <summary>
