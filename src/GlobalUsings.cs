@@ -29,3 +29,6 @@ global using RenneVik.HardCost.Client;
 global using RenneVik.HardCost.Request;
 global using RenneVik.CBP.Client;
 global using RenneVik.CBP.Request;
+global using System.Text;
+global using System.Collections.Concurrent;
+global using Yitter.IdGenerator;

@@ -15,6 +15,7 @@ var connectionString = builder.Configuration.GetConnectionString("Default")
 TypeAdapterConfig.GlobalSettings.Scan(typeof(Program).Assembly);
 
 SugarMapping.TablePrefix = "wh_";
+SugarMapping.TakesPrefix = type => type.GetCustomAttribute<OtherModuleTableAttribute>() == null;
 builder.Services.AddFurionStandIn(typeof(Program).Assembly);
 builder.Services.AddScoped(_ => SqlSugarUnitOfWork.CreateClient(connectionString));
 builder.Services.AddScoped(typeof(ISqlSugarRepository<>), typeof(SqlSugarRepository<>));
@@ -31,11 +32,12 @@ foreach (var subscriber in typeof(Program).Assembly.GetTypes().Where(t => t.IsCl
 
 var app = builder.Build();
 
-// Create every missing table of the [SysTable] entities, with their indexes.
+// Create every missing table of the [SysTable] entities, with their indexes, and of the other modules' tables the
+// warehouse reads ([OtherModuleTable], unprefixed, created empty only where missing).
 using (var connection = new DataConnection(new DataOptions().UsePostgreSQL(connectionString).UseMappingSchema(SugarMapping.Schema)))
 {
     var entities = typeof(Program).Assembly.GetTypes()
-        .Where(t => t.IsClass && !t.IsAbstract && t.GetCustomAttribute<SysTableAttribute>() != null)
+        .Where(t => t.IsClass && !t.IsAbstract && (t.GetCustomAttribute<SysTableAttribute>() != null || t.GetCustomAttribute<OtherModuleTableAttribute>() != null))
         .ToArray();
     new CodeFirst(connection).InitTables(entities);
 }

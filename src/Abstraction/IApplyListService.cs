@@ -139,4 +139,7 @@ public interface IApplyListService : IDynamicApiController, ITransient
 
     /// <summary>释放申领锁定的库存</summary>
     Task<bool> BatchWithdraw(long applyId, CancellationToken cancellationToken);
+
+    /// <summary>按出库单号更新申领状态（已出库）</summary>
+    Task<bool> UpdateApplyApplyState(string orderNo, CancellationToken cancellationToken = default);
 }

@@ -56,4 +56,7 @@ public interface IMessageService : ITransient
 
     /// <summary>采购订单入库发送通知消息给申领人</summary>
     Task<bool> SendPurchaseOrderStockInToTakerAsync(SendMessageRequest request, CancellationToken cancellationToken = default);
+
+    /// <summary>发送站内消息（消息中心）</summary>
+    Task<bool> SendMessageAsync(AddMessageRequest request, CancellationToken cancellationToken = default);
 }

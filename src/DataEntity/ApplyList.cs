@@ -490,5 +490,17 @@ namespace RenneVik.Warehouse.DataEntity
         /// </summary>
         [SugarColumn(ColumnName = "app_source_id", ColumnDescription = "申购来源id", DefaultValue = "0")]
         public virtual long AppSourceId { get; set; }
+
+        /// <summary>
+        /// 建议用量
+        /// </summary>
+        [SugarColumn(ColumnName = "recommended_usage", ColumnDescription = "建议用量", Length = 600)]
+        public virtual string RecommendedUsage { get; set; }
+
+        /// <summary>
+        /// 物料类型id
+        /// </summary>
+        [SugarColumn(ColumnName = "material_type_id", ColumnDescription = "物料类型id", DefaultValue = "0")]
+        public virtual long MaterialTypeId { get; set; }
     }
 }

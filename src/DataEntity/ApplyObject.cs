@@ -130,5 +130,11 @@ namespace RenneVik.Warehouse.DataEntity
         /// </summary>
         [SugarColumn(ColumnDescription = "领用对象id", Length = 600)]
         public virtual string CollectId { get; set; }
+
+        /// <summary>
+        /// 班次id
+        /// </summary>
+        [SugarColumn(ColumnDescription = "班次id", DefaultValue = "0")]
+        public virtual long ShiftId { get; set; }
     }
 }

@@ -250,5 +250,23 @@ namespace RenneVik.Warehouse.DataEntity
         [Display(Name = "修改时间"), DisplayName("修改时间")]
         [SugarColumn(ColumnName = "modify_time", ColumnDescription = "修改时间", DefaultValue = "1753-01-01 00:00:00")]
         public virtual DateTime ModifyTime { get; set; } = DateTime.Now;
+
+        /// <summary>
+        /// 是否维修：0否，1是
+        /// </summary>
+        [SugarColumn(ColumnName = "is_repair", ColumnDescription = "是否维修：0否，1是", DefaultValue = "0")]
+        public virtual int IsRepair { get; set; }
+
+        /// <summary>
+        /// 物料类型id
+        /// </summary>
+        [SugarColumn(ColumnName = "material_type_id", ColumnDescription = "物料类型id", DefaultValue = "0")]
+        public virtual long MaterialTypeId { get; set; }
+
+        /// <summary>
+        /// 申请人姓名
+        /// </summary>
+        [SugarColumn(ColumnName = "apply_name", ColumnDescription = "申请人姓名", Length = 600)]
+        public virtual string ApplyName { get; set; }
     }
 }

@@ -219,4 +219,40 @@ public class MaterialNameList:IDataEntity
     /// </summary>
     [SugarColumn(ColumnName = "remark", ColumnDescription = "备注", Length = 600)]
     public virtual string Remark { get; set; }
+
+    /// <summary>
+    /// 物料类别id
+    /// </summary>
+    [SugarColumn(ColumnName = "material_category_id", ColumnDescription = "物料类别id", DefaultValue = "0")]
+    public virtual long MaterialCategoryId { get; set; }
+
+    /// <summary>
+    /// 型号
+    /// </summary>
+    [SugarColumn(ColumnName = "mmodel", ColumnDescription = "型号", Length = 600)]
+    public virtual string MModel { get; set; }
+
+    /// <summary>
+    /// 安全标识号
+    /// </summary>
+    [SugarColumn(ColumnName = "sfid", ColumnDescription = "安全标识号", Length = 600)]
+    public virtual string Sfid { get; set; }
+
+    /// <summary>
+    /// 有效期
+    /// </summary>
+    [SugarColumn(ColumnName = "validity_period", ColumnDescription = "有效期", Length = 600)]
+    public virtual string ValidityPeriod { get; set; }
+
+    /// <summary>
+    /// 校准到期日期
+    /// </summary>
+    [SugarColumn(ColumnName = "calibration_expiration_date", ColumnDescription = "校准到期日期", DefaultValue = "1753-01-01 00:00:00")]
+    public virtual DateTime? CalibrationExpirationDate { get; set; }
+
+    /// <summary>
+    /// 是否删除，0否，1是
+    /// </summary>
+    [SugarColumn(ColumnName = "is_delete", ColumnDescription = "是否删除，0否，1是", DefaultValue = "0")]
+    public virtual int IsDelete { get; set; }
 }

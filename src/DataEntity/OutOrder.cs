@@ -16,7 +16,7 @@ namespace RenneVik.Warehouse.DataEntity;
 [Description("出库单数据模型实体类")]
 [DisplayName("出库单数据模型实体类")]
 [Serializable]
-public class OutOrder:IDataEntity
+public class OutOrder:IDataEntity, RenneVik.ICreateTime, RenneVik.ICreateBy, RenneVik.ICreateUserName
 {
     /// <summary>
     /// 出库单 ID 

@@ -409,6 +409,150 @@ namespace RenneVik.Warehouse.DataEntity
         /// </summary>
         [SugarColumn(ColumnName = "out_remark", ColumnDescription = "出库备注", Length = 600)]
         public virtual string OutRemark { get; set; }
+
+        /// <summary>
+        /// 出库单号
+        /// </summary>
+        [SugarColumn(ColumnName = "order_no", ColumnDescription = "出库单号", Length = 600)]
+        public virtual string OrderNo { get; set; }
+
+        /// <summary>
+        /// 物料类型id
+        /// </summary>
+        [SugarColumn(ColumnName = "material_type_id", ColumnDescription = "物料类型id", DefaultValue = "0")]
+        public virtual long MaterialTypeId { get; set; }
+
+        /// <summary>
+        /// 物料类型名称
+        /// </summary>
+        [SugarColumn(ColumnName = "material_type_name", ColumnDescription = "物料类型名称", Length = 600)]
+        public virtual string MaterialTypeName { get; set; }
+
+        /// <summary>
+        /// 物料名称
+        /// </summary>
+        [SugarColumn(ColumnName = "material_name", ColumnDescription = "物料名称", Length = 600)]
+        public virtual string MaterialName { get; set; }
+
+        /// <summary>
+        /// 物料编码
+        /// </summary>
+        [SugarColumn(ColumnName = "material_name_list_code", ColumnDescription = "物料编码", Length = 600)]
+        public virtual string MaterialNameListCode { get; set; }
+
+        /// <summary>
+        /// 物料规格
+        /// </summary>
+        [SugarColumn(ColumnName = "material_name_standard", ColumnDescription = "物料规格", Length = 600)]
+        public virtual string MaterialNameStandard { get; set; }
+
+        /// <summary>
+        /// 物料型号
+        /// </summary>
+        [SugarColumn(ColumnName = "material_name_model", ColumnDescription = "物料型号", Length = 600)]
+        public virtual string MaterialNameModel { get; set; }
+
+        /// <summary>
+        /// 申领类别id
+        /// </summary>
+        [SugarColumn(ColumnName = "apply_type_id", ColumnDescription = "申领类别id", DefaultValue = "0")]
+        public virtual long ApplyTypeId { get; set; }
+
+        /// <summary>
+        /// 申领类别名称
+        /// </summary>
+        [SugarColumn(ColumnName = "apply_type_name", ColumnDescription = "申领类别名称", Length = 600)]
+        public virtual string ApplyTypeName { get; set; }
+
+        /// <summary>
+        /// 接收人姓名
+        /// </summary>
+        [SugarColumn(ColumnName = "receive_user_name", ColumnDescription = "接收人姓名", Length = 600)]
+        public virtual string ReceiveUserName { get; set; }
+
+        /// <summary>
+        /// 领用人工号
+        /// </summary>
+        [SugarColumn(ColumnName = "take_user_per_code", ColumnDescription = "领用人工号", Length = 600)]
+        public virtual string TakeUserPerCode { get; set; }
+
+        /// <summary>
+        /// 存放位置显示文本
+        /// </summary>
+        [SugarColumn(ColumnName = "location_show_txt", ColumnDescription = "存放位置显示文本", Length = 600)]
+        public virtual string LocationShowTxt { get; set; }
+
+        /// <summary>
+        /// 实验室id
+        /// </summary>
+        [SugarColumn(ColumnName = "laboratory_id", ColumnDescription = "实验室id", DefaultValue = "0")]
+        public virtual long LaboratoryId { get; set; }
+
+        /// <summary>
+        /// 实验室申领对象id
+        /// </summary>
+        [SugarColumn(ColumnName = "laboratory_applied_objects_id", ColumnDescription = "实验室申领对象id", DefaultValue = "0")]
+        public virtual long LaboratoryAppliedObjectsId { get; set; }
+
+        /// <summary>
+        /// 是否工具：0否，1是
+        /// </summary>
+        [SugarColumn(ColumnName = "is_tool", ColumnDescription = "是否工具：0否，1是", DefaultValue = "0")]
+        public virtual int IsTool { get; set; }
+
+        /// <summary>
+        /// 是否已送还：0否，1是
+        /// </summary>
+        [SugarColumn(ColumnName = "is_send_in", ColumnDescription = "是否已送还：0否，1是", DefaultValue = "0")]
+        public virtual int IsSendIn { get; set; }
+
+        /// <summary>
+        /// 首次出库时间
+        /// </summary>
+        [SugarColumn(ColumnName = "first_out_date", ColumnDescription = "首次出库时间", DefaultValue = "1753-01-01 00:00:00")]
+        public virtual DateTime? FirstOutDate { get; set; }
+
+        /// <summary>
+        /// 是否样品箱：0否，1是
+        /// </summary>
+        [SugarColumn(ColumnName = "is_sample_box", ColumnDescription = "是否样品箱：0否，1是", DefaultValue = "0")]
+        public virtual int IsSampleBox { get; set; }
+
+        /// <summary>
+        /// 出库操作人
+        /// </summary>
+        [SugarColumn(ColumnName = "out_operator", ColumnDescription = "出库操作人", Length = 600)]
+        public virtual string OutOperator { get; set; }
+
+        /// <summary>
+        /// 使用次数
+        /// </summary>
+        [SugarColumn(ColumnName = "use_count", ColumnDescription = "使用次数", DefaultValue = "0")]
+        public virtual int? UseCount { get; set; }
+
+        /// <summary>
+        /// 是否以旧换新：0否，1是
+        /// </summary>
+        [SugarColumn(ColumnName = "is_trade_in", ColumnDescription = "是否以旧换新：0否，1是", DefaultValue = "0")]
+        public virtual int IsTradeIn { get; set; }
+
+        /// <summary>
+        /// 以旧换新的旧物是否已处理：0否，1是
+        /// </summary>
+        [SugarColumn(ColumnName = "is_trade_out", ColumnDescription = "以旧换新的旧物是否已处理：0否，1是", DefaultValue = "0")]
+        public virtual int IsTradeOut { get; set; }
+
+        /// <summary>
+        /// 以旧换新的旧物入库记录id
+        /// </summary>
+        [SugarColumn(ColumnName = "change_old_instock_id", ColumnDescription = "以旧换新的旧物入库记录id", DefaultValue = "0")]
+        public virtual long ChangeOldInstockId { get; set; }
+
+        /// <summary>
+        /// 以旧换新的旧物数量
+        /// </summary>
+        [SugarColumn(ColumnName = "change_old_num", ColumnDescription = "以旧换新的旧物数量", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal ChangeOldNum { get; set; }
 		#endregion
 	}
 }

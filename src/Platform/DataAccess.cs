@@ -14,6 +14,9 @@ public interface ISqlSugarRepository<T> : ISimpleClient<T> where T : class, new(
 
     /// <summary>仓储自身的附加筛选（未配置时不筛选）</summary>
     System.Linq.Expressions.Expression<Func<T, bool>> GetExpressionOr() => it => true;
+
+    /// <summary>原生 SQL（参数化）</summary>
+    IAdo Ado => Context.Ado;
 }
 
 /// <summary>实体仓储：每个请求（作用域）共用一个数据库客户端</summary>

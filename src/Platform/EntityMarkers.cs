@@ -114,6 +114,12 @@ namespace RenneVik.Attributes
     /// <summary>平台管理的表：启动时创建缺失的表</summary>
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class SysTableAttribute : Attribute { }
+
+    /// <summary>
+    /// 其他模块的表（仓库只读取）：表名不加仓库前缀；启动时仅在缺失时建一张空表，使单独的数据库上也能联表查询
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public class OtherModuleTableAttribute : Attribute { }
 }
 
 // Namespaces the entity files import; no type of theirs is used.

@@ -18,6 +18,9 @@ namespace RenneVik.Authentification.Abstraction
     {
         public long Id { get; set; }
         public string Name { get; set; }
+
+        /// <summary>单号前缀（出库单：项目管理域名 + "Out"）</summary>
+        public string OrderNoPrefix { get; set; }
     }
 }
 

@@ -119,7 +119,8 @@ namespace System
             _ => Convert.ToInt64(value),
         };
 
-        /// <summary>转为 int：数字文本按值，其他为 0</summary>
+        /// <summary>转为 int：数字文本按值，其他为 0（查询中为 CAST(… AS integer)）</summary>
+        [LinqToDB.Sql.Expression("CAST({0} AS integer)")]
         public static int ToInt(this string value) => int.TryParse(value?.Trim(), out var number) ? number : 0;
 
         /// <summary>转为 long</summary>

@@ -460,6 +460,9 @@ public class OutRecordAddRequest
 
     /// <summary>出库单 ID</summary>
     public long OrderId { get; set; }
+
+    /// <summary>出库单号（确认出库时返回）</summary>
+    public string? OrderNo { get; set; }
 }
 
 /// <summary>

@@ -91,6 +91,48 @@ public class SetOutRecordRequest
 
     /// <summary>出库时间</summary>
     public DateTime? OutTime { get; set; }
+
+    /// <summary>出库单号</summary>
+    public string? OrderNo { get; set; }
+
+    /// <summary>是否工具：0否，1是</summary>
+    public int IsTool { get; set; }
+
+    /// <summary>是否已送还：0否，1是</summary>
+    public int IsSendIn { get; set; }
+
+    /// <summary>首次出库时间</summary>
+    public DateTime? FirstOutDate { get; set; }
+
+    /// <summary>是否样品箱：0否，1是</summary>
+    public int IsSampleBox { get; set; }
+
+    /// <summary>出库操作人</summary>
+    public string? OutOperator { get; set; }
+
+    /// <summary>使用次数</summary>
+    public int? UseCount { get; set; }
+
+    /// <summary>实验室 id</summary>
+    public long LaboratoryId { get; set; }
+
+    /// <summary>实验室申领对象 id</summary>
+    public long LaboratoryAppliedObjectsId { get; set; }
+
+    /// <summary>申领类别 id</summary>
+    public long ApplyTypeId { get; set; }
+
+    /// <summary>是否以旧换新：0否，1是</summary>
+    public int IsTradeIn { get; set; }
+
+    /// <summary>以旧换新的旧物是否已处理：0否，1是</summary>
+    public int IsTradeOut { get; set; }
+
+    /// <summary>以旧换新的旧物入库记录 id</summary>
+    public long ChangeOldInstockId { get; set; }
+
+    /// <summary>以旧换新的旧物数量</summary>
+    public decimal ChangeOldNum { get; set; }
 }
 
 /// <summary>

@@ -48,7 +48,7 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
         }
 
         SqlSugar.Expressionable<OutOrder> queryable = SqlSugar.Expressionable.Create<OutOrder>()
-           .And(x => x.Id == request.Id)
+           .AndIF(request.Id > 0, x => x.Id == request.Id)
            .AndIF(request.ApplyUserId > 0, x => x.ApplyUserId == request.ApplyUserId)
            .AndIF(request.Status > 0, x => x.Status == request.Status)
            .And(x => x.Status > OutOrderStatus.Pending ||
@@ -291,7 +291,7 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
 
         // 一次性查询所有申请的审核记录
         var latestProcesses = await processRepository.AsQueryable()
-            .Where(ap => ap.SubjectType == SubjectType.Apply && applyIds.Contains(ap.SubjectId))
+            .Where(ap => ap.SceneId == (long)SubjectType.Apply && applyIds.Contains(ap.SubjectId))
             .Select(ap => new { ap.SubjectId, ap.Sequence })
             .ToListAsync(cancellationToken).ConfigureAwait(false);
 
@@ -482,7 +482,7 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
         var workflowRecordsBag = new ConcurrentBag<WorkflowRecord>();
         List<long> allApplyIds = orderIdApplyIds.SelectMany(x => x.Value).ToList();
         List<AuditProcess> latestProcesses = (await processRepository.AsQueryable()
-                .Where(x => x.SubjectType == SubjectType.Apply && allApplyIds.Contains(x.SubjectId))
+                .Where(x => x.SceneId == (long)SubjectType.Apply && allApplyIds.Contains(x.SubjectId))
                 .ToListAsync(cancellationToken).ConfigureAwait(false))
             .GroupBy(x => new { x.SubjectId, x.Sequence })
             .Select(g => g.OrderByDescending(x => x.CreateTime).First())

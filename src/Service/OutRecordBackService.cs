@@ -85,7 +85,7 @@ public class OutRecordBackService : BaseService, IOutRecordBackService
         // 1. 查找申领人员领到的出库记录，按物料ID过滤且未退库完的记录
         var applyUserId = request.ApplyUserId.ToString();
         var outRecords = await _outRecordRepository.AsQueryable()
-            .Where(it => it.Type == (int)OutboundType.ApplyOut
+            .Where(it => (int)it.Type == (int)OutboundType.ApplyOut
                          && it.TakeUserId == applyUserId
                          && it.MaterialNameListId == request.MaterialNameListId
                          && it.Num > it.TotalBackNum)

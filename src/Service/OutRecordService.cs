@@ -101,7 +101,7 @@ namespace RenneVik.Warehouse.Service
                 .InnerJoin<MaterialType>((o, m, t) => t.Id == m.MaterialTypeId)
                 .Where((o, m, t) => o.IsDelete == 0 && o.Type == OutRecordType.出库)
                 .WhereIF(request.Key > 0, (o, m, t) => m.MaterialTypeId == request.Key)
-                .WhereIF(request.Value?.Any() == true, (o, m, t) => request.Value.Contains(o.TakeUserTeamId));
+                .WhereIF(request.Value?.Any() == true, (o, m, t) => request.Value.Select(v => v.ToString()).Contains(o.TakeUserTeamId));
 
             // This list gives the dates each team drew the filtered materials, newest first, with
             // one entry per team and day.
@@ -171,7 +171,7 @@ namespace RenneVik.Warehouse.Service
                 .InnerJoin<MaterialType>((o, m, t) => t.Id == m.MaterialTypeId)
                 .Where((o, m, t) => o.IsDelete == 0 && o.Type == OutRecordType.出库)
                 .WhereIF(request.Key > 0, (o, m, t) => m.MaterialTypeId == request.Key)
-                .WhereIF(request.Value?.Any() == true, (o, m, t) => request.Value.Contains(o.TakeUserTeamId));
+                .WhereIF(request.Value?.Any() == true, (o, m, t) => request.Value.Select(v => v.ToString()).Contains(o.TakeUserTeamId));
 
             var _groups = await query
                 .Select(o => new { key = o.TakeUserTeamId, date = o.OutTime.Value.Date })
@@ -302,7 +302,7 @@ namespace RenneVik.Warehouse.Service
             // material qualifies, the method throws further down instead of confirming anything.
             var _repeatGroupData = _records.GroupBy(it => new { it.MaterialNameListId }).Where(it => it.Sum(a => a.Num) > 0).ToList();
             // A missing price cache becomes an empty map, so the lookups below never see null.
-            var _consumptionMaterialPriceCache = (await CacheChemistry.TryGetOutPriceCache(_records.Select(it => it.MaterialNameListId))) ?? new Dictionary<long, KeyValue<long, string>>();
+            var _consumptionMaterialPriceCache = (await CacheChemistry.TryGetOutPriceCache(_records.Select(it => it.MaterialNameListId))) ?? new Dictionary<long, ValueText<long, string>>();
             // All records in one confirmation share this timestamp. The batch number is the
             // timestamp down to milliseconds, so records confirmed together can be found by the
             // same BatchNo.
@@ -401,7 +401,7 @@ namespace RenneVik.Warehouse.Service
             {
                 // The selected material type is expanded through the Pid tree to the Ids it
                 // covers. Only enabled types are included.
-                _mTypeIds = await _materialTypeRepository.AsQueryable().Where(it => it.Status == StatusEnum.Enable).Select(it => new { it.Id, it.Pid }).GetPidListAsync(request.MaterialTypeId, cancellationToken);
+                _mTypeIds = await _materialTypeRepository.AsQueryable().Where(it => it.State == (int)StatusEnum.Enable).Select(it => new { it.Id, it.ParentId }).GetPidListAsync(request.MaterialTypeId, cancellationToken);
             }
             var _items = await _repository.AsQueryable()
                 .LeftJoin<MaterialNameList>((o, m) => o.MaterialNameListId == m.Id)
@@ -410,7 +410,7 @@ namespace RenneVik.Warehouse.Service
                 .LeftJoin<ApplyList>((o, m, a, mc, ap) => ap.Id == o.ApplyListId)
                 .LeftJoin<MaterialSafetyCheck>((o, m, a, mc, ap, msc) => msc.OutRecordId == o.Id)
                 .Where((o, m, a, mc, ap) => o.IsTool == 1 && o.IsSendIn == 0 && o.IsDelete == 0 && m.IsDelete == 0)
-                .WhereIF(!_mTypeIds.IsEmpty(), (o, m) => _mTypeIds.Contains(m.MaterialTypeId!.Value))
+                .WhereIF(!_mTypeIds.IsEmpty(), (o, m) => _mTypeIds.Contains(m.MaterialTypeId))
                 .WhereIF(!string.IsNullOrWhiteSpace(request.Keywords), (o, m) => m.Name.Contains(request.Keywords))
                 .OrderByDescending((o, m, a, mc, ap, msc) => new { o.FirstOutDate })
                 .Select((o, m, a, mc, ap, msc) => new WhoHasToolVoResponse()
@@ -419,7 +419,7 @@ namespace RenneVik.Warehouse.Service
                     TakeUserId = o.TakeUserId,
                     Name = m.Name,
                     RecommendedUsage = ap.RecommendedUsage,
-                    Url = m.Url,
+                    Url = m.PhotoUrl,
                     Num = o.Num,
                     IsSampleBox = o.IsSampleBox,
                     ValidityPeriod = m.ValidityPeriod,
@@ -621,7 +621,7 @@ namespace RenneVik.Warehouse.Service
                  .InnerJoin<MaterialNameList>((r, m) => r.MaterialNameListId == m.Id)
                  .InnerJoin<MaterialType>((r, m, t) => m.MaterialTypeId == t.Id)
                  .InnerJoin<MaterialCategory>((r, m, t, c) => m.MaterialCategoryId == c.Id)
-                 .Where((r, m, t, c) => r.IsDelete == 0 && r.Type == OutRecordType.出库 && m.IsDelete == 0 && t.Status != StatusEnum.Forbid && c.Status == StatusEnum.Enable)
+                 .Where((r, m, t, c) => r.IsDelete == 0 && r.Type == OutRecordType.出库 && m.IsDelete == 0 && t.State != (int)StatusEnum.Forbid && c.Status == StatusEnum.Enable)
                  .Where((r, m, t, c) => r.TakeUserTeamId == request.TeamId)
                  .WhereIF(request.FilterMonth.HasValue, r => r.Month == request.FilterMonth.Value.ToString("yyyyMM").ToInt())
                  .WhereIF(request.MaterialCategoryId > 0, (r, m, t, c) => c.Id == request.MaterialCategoryId)
@@ -746,7 +746,7 @@ namespace RenneVik.Warehouse.Service
             RefAsync<int> _total = 0;
             var _items = await _repository.AsQueryable().Where(it => it.Type == OutRecordType.临时出库 && it.IsDelete != 1)
                 .WhereIF(request.MaterialTypeId > 0, it => it.MaterialTypeId == request.MaterialTypeId)
-                .WhereIF(request.TakeUserTeamId > 0, it => it.TakeUserTeamId == request.TakeUserTeamId)
+                .WhereIF(request.TakeUserTeamId > 0, it => it.TakeUserTeamId == request.TakeUserTeamId.ToString())
                 .WhereIF(!request.TakeUserName.IsEmpty(), it => it.TakeUserName.Contains(request.TakeUserName))
                 .WhereIF(request.FilterMonth.HasValue, it => it.IsDelete == 0 && it.Type == OutRecordType.临时出库 && it.Month == request.FilterMonth.Value.ToString("yyyyMM").ToInt())
                 .WhereIF(!string.IsNullOrWhiteSpace(request.KeyWord), it => it.BatchNo.Contains(request.KeyWord) || it.ApplyTypeName.Contains(request.KeyWord)
@@ -855,7 +855,7 @@ namespace RenneVik.Warehouse.Service
             List<long>? _mTypeIds = null;
             if (!request.MaterialTypeId.IsEmpty())
             {
-                _mTypeIds = await _materialTypeRepository.AsQueryable().Where(it => it.Status == StatusEnum.Enable).Select(it => new { it.Id, it.Pid }).GetPidListAsync(request.MaterialTypeId, cancellationToken).ConfigureAwait(false);
+                _mTypeIds = await _materialTypeRepository.AsQueryable().Where(it => it.State == (int)StatusEnum.Enable).Select(it => new { it.Id, it.ParentId }).GetPidListAsync(request.MaterialTypeId, cancellationToken).ConfigureAwait(false);
             }
             var _items = await _repository.AsQueryable().InnerJoin<Laboratory>((o, l) => o.LaboratoryId == l.Id)
                 .InnerJoin<InRecord>((o, l, i) => o.IsTradeIn == 1 && i.Id == o.ChangeOldInstockId)
@@ -901,7 +901,7 @@ namespace RenneVik.Warehouse.Service
             List<long>? _mTypeIds = null;
             if (!request.MaterialTypeId.IsEmpty())
             {
-                _mTypeIds = await _materialTypeRepository.AsQueryable().Where(it => it.Status == StatusEnum.Enable).Select(it => new { it.Id, it.Pid }).GetPidListAsync(request.MaterialTypeId, cancellationToken).ConfigureAwait(false);
+                _mTypeIds = await _materialTypeRepository.AsQueryable().Where(it => it.State == (int)StatusEnum.Enable).Select(it => new { it.Id, it.ParentId }).GetPidListAsync(request.MaterialTypeId, cancellationToken).ConfigureAwait(false);
             }
             var _items = await _repository.AsQueryable().InnerJoin<Laboratory>((o, l) => o.LaboratoryId == l.Id)
                 .InnerJoin<InRecord>((o, l, i) => o.ChangeOldInstockId == i.Id)
@@ -941,7 +941,7 @@ namespace RenneVik.Warehouse.Service
         {
             // Here the type and category Id lists are always looked up, but they filter the query
             // only when the matching request Id is positive.
-            var _mTypeIds = await _materialTypeRepository.AsQueryable().Select(it => new { it.Id, it.Pid }).GetPidListAsync(request.MaterialTypeId, cancellationToken).ConfigureAwait(false);
+            var _mTypeIds = await _materialTypeRepository.AsQueryable().Select(it => new { it.Id, it.ParentId }).GetPidListAsync(request.MaterialTypeId, cancellationToken).ConfigureAwait(false);
             List<long> allLevelChildrens = null;
             int? month = null;
             if (request.FilterMonth.HasValue)
@@ -959,7 +959,7 @@ namespace RenneVik.Warehouse.Service
                 .WhereIF(request.MaterialTypeId > 0, (o, m, t, c) => _mTypeIds.Contains(t.Id))
                 .WhereIF(request.MaterialNameListId > 0, (o, m) => o.MaterialNameListId == request.MaterialNameListId)
                 .WhereIF(request.Type > 0, r => r.Type == request.Type)
-                .WhereIF(request.TakeUserTeamId > 0, o => o.TakeUserTeamId == request.TakeUserTeamId)
+                .WhereIF(request.TakeUserTeamId > 0, o => o.TakeUserTeamId == request.TakeUserTeamId.ToString())
                 .Where((o, m) => m.IsDelete == 0)
                  .WhereIF(!request.KeyWord.IsEmpty(), (o, m, t, c) =>
                 SqlFunc.Contains(m.Code, request.KeyWord) ||
@@ -1367,7 +1367,7 @@ namespace RenneVik.Warehouse.Service
                         // pointer keeps its in-record with a zero balance.
                         var _in = await _inRecordRepository
                             .AsQueryable()
-                            .Where(g => g.Type == 3 && g.Num > 0 && g.Id > _first.InRecordId && g.MaterialNameListId == materialNameListId)
+                            .Where(g => (int)g.Type == 3 && g.Num > 0 && g.Id > _first.InRecordId && g.MaterialNameListId == materialNameListId)
                             .Select(g => new { g.Id, g.Num, g.SinglePrice, g.InDate })
                             .OrderBy(g => g.InDate)
                             .FirstAsync(cancellationToken).ConfigureAwait(false);
@@ -1417,7 +1417,7 @@ namespace RenneVik.Warehouse.Service
                 var _list =
                     await _inRecordRepository
                         .AsQueryable()
-                        .Where(g => g.Type == 3 && g.Num > 0 && g.Id > _nextInRecordId && g.MaterialNameListId == materialNameListId)
+                        .Where(g => (int)g.Type == 3 && g.Num > 0 && g.Id > _nextInRecordId && g.MaterialNameListId == materialNameListId)
                         .OrderBy(g => g.InDate)
                         .ToPageListAsync(_pageIndex, 10, totalNumber, cancellationToken).ConfigureAwait(false);
                 if (!_list.HasVal())
@@ -1545,7 +1545,7 @@ namespace RenneVik.Warehouse.Service
         /// <returns></returns>
         private async Task<IPagedList<OutRecordItemResponse>> GetFlowsAsync(PageOutRecordRequest request, CancellationToken cancellationToken = default)
         {
-            var _mTypeIds = await _materialTypeRepository.AsQueryable().Select(it => new { it.Id, it.Pid }).GetPidListAsync(request.MaterialTypeId, cancellationToken).ConfigureAwait(false);
+            var _mTypeIds = await _materialTypeRepository.AsQueryable().Select(it => new { it.Id, it.ParentId }).GetPidListAsync(request.MaterialTypeId, cancellationToken).ConfigureAwait(false);
             List<long>? allLevelChildrens = null;
             int? month = null;
             if (request.FilterMonth.HasValue)
@@ -1572,7 +1572,7 @@ namespace RenneVik.Warehouse.Service
                .WhereIF(request.MaterialTypeId > 0, (o, m, t, c) => _mTypeIds.Contains(t.Id))
                .WhereIF(request.MaterialNameListId > 0, (o, m) => o.MaterialNameListId == request.MaterialNameListId)
                .WhereIF(request.Type > 0, r => r.Type == request.Type)
-               .WhereIF(request.TakeUserTeamId > 0, o => o.TakeUserTeamId == request.TakeUserTeamId)
+               .WhereIF(request.TakeUserTeamId > 0, o => o.TakeUserTeamId == request.TakeUserTeamId.ToString())
                .Where((o, m) => m.IsDelete == 0)
                 .WhereIF(!request.KeyWord.IsEmpty(), (o, m, t, c) =>
                SqlFunc.Contains(m.Code, request.KeyWord) ||

@@ -8,7 +8,13 @@ using LinqToDB.Internal.Async;
 
 namespace SqlSugar;
 
-public interface ISugarQueryable<T>
+/// <summary>A query whatever its row type: projects by member names (the platform's paging with a projection binds to it).</summary>
+public interface ISugarQueryable
+{
+    ISugarQueryable<TResult> Select<TResult>();
+}
+
+public interface ISugarQueryable<T> : ISugarQueryable
 {
     ISqlSugarClient Context { get; }
 
@@ -31,7 +37,7 @@ public interface ISugarQueryable<T>
 
     ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, TResult>> expression);
     /// <summary>Maps TResult's properties by name (case-insensitive) from the query's tables, the first table that has one wins.</summary>
-    ISugarQueryable<TResult> Select<TResult>();
+    new ISugarQueryable<TResult> Select<TResult>();
     /// <summary>The platform's overload (TagService): maps by name as Select&lt;TResult&gt;(); the flag selects nothing more here.</summary>
     ISugarQueryable<TResult> Select<TResult>(bool detailed);
 

@@ -18,6 +18,9 @@ public static class SugarMapping
     /// <summary>Prefix put before every table name; the host sets it before the first query.</summary>
     public static string TablePrefix { get; set; } = "";
 
+    /// <summary>Whether a type's table takes the prefix (the host leaves other modules' tables unprefixed).</summary>
+    public static Func<Type, bool> TakesPrefix { get; set; } = _ => true;
+
     private static readonly Lazy<MappingSchema> _schema = new(() =>
     {
         var schema = new MappingSchema("SqlSugarStandIn");
@@ -37,7 +40,7 @@ public static class SugarMapping
     public static string TableName(Type type)
     {
         var table = type.GetCustomAttribute<SugarTable>(true);
-        return TablePrefix + SnakeCase(table?.TableName ?? type.Name);
+        return (TakesPrefix(type) ? TablePrefix : "") + SnakeCase(table?.TableName ?? type.Name);
     }
 
     public static string ColumnName(PropertyInfo property)
