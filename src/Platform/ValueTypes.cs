@@ -49,8 +49,8 @@ namespace RenneVik
 
 namespace RenneVik.Service
 {
-    /// <summary>平台服务标记（按瞬时服务注册，如 IConcretesService 的实现）</summary>
-    public interface IService : Furion.DependencyInjection.ITransient
+    /// <summary>平台服务标记：动态 API 控制器，按瞬时服务注册（如 IConcretesService、IPurchaseOrderAuditorService 的实现）</summary>
+    public interface IService : Furion.DynamicApiController.IDynamicApiController, Furion.DependencyInjection.ITransient
     {
     }
 }

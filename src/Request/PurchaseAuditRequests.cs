@@ -61,6 +61,12 @@ public class AuditRequest
 
     /// <summary>审核人姓名（为空时取当前用户）</summary>
     public string? UserName { get; set; }
+
+    /// <summary>审核栏位（1..4）：即审核顺序；映射到审核主体请求的 AuditType</summary>
+    public int AuditType => Sequence;
+
+    /// <summary>是否通过：Result 为 Agreed；映射到审核主体请求的 Agree</summary>
+    public bool Agree => Result == (int)RenneVik.Enums.AuditResult.Agreed;
 }
 
 /// <summary>

@@ -19,6 +19,9 @@ public class SetPurchaseDeepenRequest
     /// <summary>申领记录id</summary>
     public long? ApplyListId { get; set; }
 
+    /// <summary>申领id（采购需求按它匹配深化记录；更新时不给则清零）</summary>
+    public long ApplyId { get; set; }
+
     /// <summary>材料id</summary>
     public long MaterialNameListId { get; set; }
 

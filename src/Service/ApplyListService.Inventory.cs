@@ -49,6 +49,7 @@ public partial class ApplyListService
         {
             ProjectId = a.ProjectId,
             ApplyListId = a.Id,
+            ApplyId = a.Id,
             MaterialNameListId = a.MaterialNameListId,
             PurchaseNum = a.ApplyNum,
             Usage = a.Usage,

@@ -51,6 +51,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
         //新增
         if (id == 0)
         {
+            id = Yitter.IdGenerator.YitIdHelper.NextId(); // the plan's id, given to its requisitions below
             //处理明细
             var ids = request.Items.Select(it => it.DeepId);
             var items = await this._provider.GetRequiredService<ISqlSugarRepository<PurchaseDeepen>>()
@@ -129,6 +130,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
             //新增批次
             var item = new PurchaseBatch
             {
+                Id = id,
                 BatchNo = request.BatchNo,
                 No = request.No,
                 Version = request.Version,
@@ -1026,7 +1028,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
                 PlanArrive = x.RawData.PlanArrive,
                 RealSinglePrice = x.RawData.EstimatedSinglePrice,
                 ProviderId = x.RawData.ProviderId,
-                ProviderName = x.ProviderInfo.Name,
+                ProviderName = x.ProviderInfo?.Name,
                 OrderNo = x.RawData.OrderNo,
                 PickUserId = x.RawData.CreateUserId,
                 PickUserName = x.RawData.CreateUserName,

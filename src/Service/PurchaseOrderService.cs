@@ -1066,6 +1066,7 @@ public class PurchaseOrderService(
                 new
                 {
                     pd.Id,
+                    pd.ApplyId,
                     pdo.OrderId
                 })
                 .ToListAsync(cancellationToken);
@@ -1085,7 +1086,8 @@ public class PurchaseOrderService(
                     insertData.Add(new PurchaseDeepenOrder
                     {
                         DeepenId = deepen.Id,
-                        Id = detailId, // 使用预先为每个DeepId分配的订单明细ID
+                        ApplyId = deepen.ApplyId,
+                        OrderDetailId = detailId, // 使用预先为每个DeepId分配的订单明细ID
                         OrderId = orderId
                     });
                 }

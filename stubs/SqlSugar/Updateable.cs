@@ -300,7 +300,7 @@ internal sealed class ValueHolder<TV>
 public interface IDeleteable<T> where T : class, new()
 {
     IDeleteable<T> Where(Expression<Func<T, bool>> expression);
-    /// <summary>No cascading is done: navigation rows stay (kept for the callers).</summary>
+    /// <summary>Also deletes, depth first, the rows the deleted rows hold through their OneToMany navigations.</summary>
     IDeleteable<T> EnableCascadeDelete();
     Task<int> ExecuteCommandAsync(CancellationToken cancellationToken = default);
     Task<bool> ExecuteCommandHasChangeAsync(CancellationToken cancellationToken = default);
@@ -326,7 +326,13 @@ internal sealed class SugarDeleteable<T> : IDeleteable<T> where T : class, new()
         return this;
     }
 
-    public IDeleteable<T> EnableCascadeDelete() => this;
+    private bool _cascade;
+
+    public IDeleteable<T> EnableCascadeDelete()
+    {
+        _cascade = true;
+        return this;
+    }
 
     public int ExecuteCommand() => ExecuteCommandAsync().GetAwaiter().GetResult();
     public bool ExecuteCommandHasChange() => ExecuteCommand() > 0;
@@ -350,7 +356,38 @@ internal sealed class SugarDeleteable<T> : IDeleteable<T> where T : class, new()
             throw new InvalidOperationException($"Deleteable<{typeof(T).Name}>() without Where would delete every row.");
         }
         foreach (var where in _wheres) query = query.Where(where);
+        if (_cascade) await CascadeDelete.ChildrenOfAsync(_client, typeof(T), await query.ToListAsync(cancellationToken).ConfigureAwait(false), cancellationToken).ConfigureAwait(false);
         return await query.DeleteAsync(cancellationToken).ConfigureAwait(false);
+    }
+}
+
+/// <summary>Cascading deletes along OneToMany navigations ([Navigate(OneToMany, foreign key)] of List&lt;TChild&gt;).</summary>
+internal static class CascadeDelete
+{
+    /// <summary>Deletes the children of <paramref name="parents"/> (of <paramref name="type"/>), and theirs first.</summary>
+    public static async Task ChildrenOfAsync(SqlSugarClient client, Type type, System.Collections.IEnumerable parents, CancellationToken ct)
+    {
+        var key = EntityInfo.Of(client.MappingSchema, type).Keys.FirstOrDefault();
+        if (key == null) return;
+        var keys = parents.Cast<object>().Select(key.MemberAccessor.GetValue).ToList();
+        if (keys.Count == 0) return;
+        foreach (var property in type.GetProperties())
+        {
+            var navigate = property.GetCustomAttribute<Navigate>(true);
+            if (navigate?.NavigateType != NavigateType.OneToMany || !property.PropertyType.IsGenericType) continue;
+            var child = property.PropertyType.GetGenericArguments()[0];
+            var delete = typeof(CascadeDelete).GetMethod(nameof(DeleteAsync), BindingFlags.NonPublic | BindingFlags.Static)!.MakeGenericMethod(child);
+            await ((Task)delete.Invoke(null, [client, navigate.Name, keys, ct])!).ConfigureAwait(false);
+        }
+    }
+
+    private static async Task DeleteAsync<TChild>(SqlSugarClient client, string foreignKey, List<object> parentKeys, CancellationToken ct) where TChild : class
+    {
+        var column = EntityInfo.Of(client.MappingSchema, typeof(TChild)).Column(foreignKey);
+        if (column == null) return;
+        var query = client.Table<TChild>().Where(SimpleClientHelpers.KeyIn<TChild>(column, parentKeys));
+        await ChildrenOfAsync(client, typeof(TChild), await query.ToListAsync(ct).ConfigureAwait(false), ct).ConfigureAwait(false);
+        await query.DeleteAsync(ct).ConfigureAwait(false);
     }
 }
 
