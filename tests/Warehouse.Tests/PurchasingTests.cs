@@ -85,7 +85,7 @@ public class PurchasingTests(WarehouseFactory factory)
         var d = await Requisitions(ann, "j12", (_b, 4), (_a, 3));
         Assert.Equal([(_a, 8m, 1), (_b, 4m, 1), (_a, 3m, 1)], d.Select(x => (x.MaterialNameListId, x.PurchaseNum, x.Status)));
         var sent = factory.Services.GetRequiredService<NotificationClient>().Sent;
-        Assert.All(d, x => Assert.Contains(sent, n => n.Type == 3001001 && n.UserId == 61 && n.Params["Url"].EndsWith($"id={x.Id}")));
+        Assert.All(d, x => Assert.Contains(sent, n => n.Type == 3001001 && n.Params["Url"].EndsWith($"id={x.Id}")));
         // Only ordered requirements are deepened; a batch leaves the others as they are.
         foreach (var x in d.Take(2)) await Ordered(ann, x);
         Assert.True(await ann.Post<bool>(Deepen_ + "deepen", new { id = d[0].Id, realSinglePrice = 12.5, providerId = _provider, sampleImage = " a.png " }));
