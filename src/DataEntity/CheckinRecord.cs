@@ -270,4 +270,34 @@ public class CheckinRecord : IDataEntity, ICreateUserName, ICreateUserId, ICreat
     [DisplayName("创建时间")]
     [SugarColumn(ColumnName = "create_time", ColumnDescription = "创建时间",IsOnlyIgnoreUpdate = true)]
     public virtual DateTime CreateTime { get; set; } = DateTime.Now;
+
+    /// <summary>
+    /// 客户id
+    /// </summary>
+    [SugarColumn(ColumnName = "main_customer_id", ColumnDescription = "客户id", DefaultValue = "0")]
+    public virtual long MainCustomerId { get; set; }
+
+    /// <summary>
+    /// 产品id
+    /// </summary>
+    [SugarColumn(ColumnName = "product_id", ColumnDescription = "产品id", DefaultValue = "0")]
+    public virtual long ProductId { get; set; }
+
+    /// <summary>
+    /// 合格数
+    /// </summary>
+    [SugarColumn(ColumnName = "qualified_count", ColumnDescription = "合格数", DefaultValue = "0")]
+    public virtual int QualifiedCount { get; set; }
+
+    /// <summary>
+    /// 问题数
+    /// </summary>
+    [SugarColumn(ColumnName = "problem_count", ColumnDescription = "问题数", DefaultValue = "0")]
+    public virtual int ProblemCount { get; set; }
+
+    /// <summary>
+    /// 不合格数
+    /// </summary>
+    [SugarColumn(ColumnName = "ng_count", ColumnDescription = "不合格数", DefaultValue = "0")]
+    public virtual int NgCount { get; set; }
 }

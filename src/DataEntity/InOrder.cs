@@ -12,7 +12,7 @@ namespace RenneVik.Warehouse.DataEntity;
 [SqlSugar.SugarTable("InOrder", "入库单表")]
 [System.ComponentModel.DataAnnotations.Schema.Table("InOrder")]
 [SysTable]
-public class InOrder : IDataEntity
+public class InOrder : IDataEntity, RenneVik.ICreateTime, RenneVik.ICreateBy, RenneVik.ICreateUserName
 {
     /// <summary>
     /// 入库单 ID

@@ -15,7 +15,7 @@ namespace RenneVik.Warehouse.DataEntity
     [SysTable]
     [Description("入库记录数据模型实体类")]
     [DisplayName("入库记录数据模型实体类")]
-    public class InRecord : RenneVik.IDataEntity
+    public class InRecord : RenneVik.IDataEntity, RenneVik.ICreateTime, RenneVik.ICreateUserId, RenneVik.ICreateUserName
     {
         /// <summary>
         /// 主键
@@ -268,5 +268,101 @@ namespace RenneVik.Warehouse.DataEntity
         /// </summary>
         [SugarColumn(ColumnName = "apply_name", ColumnDescription = "申请人姓名", Length = 600)]
         public virtual string ApplyName { get; set; }
+
+        /// <summary>
+        /// 暂存标记：1暂存（待入库），0已入库
+        /// </summary>
+        [SugarColumn(ColumnName = "is_hold", ColumnDescription = "暂存标记：1暂存（待入库），0已入库", DefaultValue = "0")]
+        public virtual int IsHold { get; set; }
+
+        /// <summary>
+        /// 供应商id（入库价值报表）
+        /// </summary>
+        [SugarColumn(ColumnName = "supplier_id", ColumnDescription = "供应商id（入库价值报表）", DefaultValue = "0")]
+        public virtual long SupplierId { get; set; }
+
+        /// <summary>
+        /// 结算价
+        /// </summary>
+        [SugarColumn(ColumnName = "settlement_price", ColumnDescription = "结算价", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal SettlementPrice { get; set; }
+
+        /// <summary>
+        /// 不含税单价
+        /// </summary>
+        [SugarColumn(ColumnName = "price_no_tax", ColumnDescription = "不含税单价", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal PriceNoTax { get; set; }
+
+        /// <summary>
+        /// 金额
+        /// </summary>
+        [SugarColumn(ColumnName = "total_money", ColumnDescription = "金额", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal TotalMoney { get; set; }
+
+        /// <summary>
+        /// 采购税率
+        /// </summary>
+        [SugarColumn(ColumnName = "in_tax_rate", ColumnDescription = "采购税率", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal InTaxRate { get; set; }
+
+        /// <summary>
+        /// 创建人id（数值）
+        /// </summary>
+        [SugarColumn(ColumnName = "created_user_id", ColumnDescription = "创建人id（数值）", DefaultValue = "0")]
+        public virtual long CreatedUserId { get; set; }
+
+        /// <summary>
+        /// 创建部门id
+        /// </summary>
+        [SugarColumn(ColumnName = "created_dept_id", ColumnDescription = "创建部门id", DefaultValue = "0")]
+        public virtual long CreatedDeptId { get; set; }
+
+        /// <summary>
+        /// 订单号
+        /// </summary>
+        [SugarColumn(ColumnName = "order_no", ColumnDescription = "订单号", Length = 600)]
+        public virtual string OrderNo { get; set; }
+
+        /// <summary>
+        /// 验收单号
+        /// </summary>
+        [SugarColumn(ColumnName = "check_no", ColumnDescription = "验收单号", Length = 600)]
+        public virtual string CheckNo { get; set; }
+
+        /// <summary>
+        /// 规格型号
+        /// </summary>
+        [SugarColumn(ColumnName = "model", ColumnDescription = "规格型号", Length = 600)]
+        public virtual string Model { get; set; }
+
+        /// <summary>
+        /// 规格型号id
+        /// </summary>
+        [SugarColumn(ColumnName = "model_id", ColumnDescription = "规格型号id", DefaultValue = "0")]
+        public virtual long? ModelId { get; set; }
+
+        /// <summary>
+        /// 是否过期
+        /// </summary>
+        [SugarColumn(ColumnName = "is_expire", ColumnDescription = "是否过期", DefaultValue = "false")]
+        public virtual bool? IsExpire { get; set; }
+
+        /// <summary>
+        /// 出库时间
+        /// </summary>
+        [SugarColumn(ColumnName = "out_date", ColumnDescription = "出库时间", DefaultValue = "1753-01-01 00:00:00")]
+        public virtual DateTime? OutDate { get; set; }
+
+        /// <summary>
+        /// 含税成本单价
+        /// </summary>
+        [SugarColumn(ColumnName = "cost_tax_unit_price", ColumnDescription = "含税成本单价", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal? CostTaxUnitPrice { get; set; }
+
+        /// <summary>
+        /// 含税总金额
+        /// </summary>
+        [SugarColumn(ColumnName = "in_tax_total_money", ColumnDescription = "含税总金额", DefaultValue = "0", DecimalDigits = 2)]
+        public virtual decimal? InTaxTotalMoney { get; set; }
     }
 }

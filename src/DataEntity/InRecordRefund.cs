@@ -23,7 +23,7 @@ namespace RenneVik.Warehouse.DataEntity
     [SysTable]
     [Description("退货记录数据模型实体类")]
     [DisplayName("退货记录数据模型实体类")]
-    public class InRecordRefund : RenneVik.IDataEntity
+    public class InRecordRefund : RenneVik.IDataEntity, RenneVik.ICreateTime, RenneVik.ICreateUserId, RenneVik.ICreateUserName
     {
         /// <summary>
         /// 自增id
@@ -105,5 +105,29 @@ namespace RenneVik.Warehouse.DataEntity
         [Display(Name = "创建时间"), DisplayName("创建时间")]
         [SugarColumn(ColumnName = "create_time", ColumnDescription = "创建时间", DefaultValue = "1753-01-01 00:00:00", IsOnlyIgnoreUpdate = true)]
         public virtual DateTime CreateTime { get; set; } = DateTime.Now;
+
+        /// <summary>
+        /// 材料id
+        /// </summary>
+        [SugarColumn(ColumnName = "material_name_list_id", ColumnDescription = "材料id", DefaultValue = "0")]
+        public virtual long MaterialNameListId { get; set; }
+
+        /// <summary>
+        /// 部门id
+        /// </summary>
+        [SugarColumn(ColumnName = "dept_id", ColumnDescription = "部门id", DefaultValue = "0")]
+        public virtual long DeptId { get; set; }
+
+        /// <summary>
+        /// 创建部门id
+        /// </summary>
+        [SugarColumn(ColumnName = "created_dept_id", ColumnDescription = "创建部门id", DefaultValue = "0")]
+        public virtual long CreatedDeptId { get; set; }
+
+        /// <summary>
+        /// 创建人id（数值）
+        /// </summary>
+        [SugarColumn(ColumnName = "created_user_id", ColumnDescription = "创建人id（数值）", DefaultValue = "0")]
+        public virtual long CreatedUserId { get; set; }
     }
 }

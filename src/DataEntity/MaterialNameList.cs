@@ -255,4 +255,10 @@ public class MaterialNameList:IDataEntity
     /// </summary>
     [SugarColumn(ColumnName = "is_delete", ColumnDescription = "是否删除，0否，1是", DefaultValue = "0")]
     public virtual int IsDelete { get; set; }
+
+    /// <summary>
+    /// 供应商名称
+    /// </summary>
+    [SugarColumn(ColumnName = "supplier_name", ColumnDescription = "供应商名称", Length = 600)]
+    public virtual string SupplierName { get; set; }
 }

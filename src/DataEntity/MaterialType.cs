@@ -188,6 +188,12 @@ public class MaterialType:IDataEntity
     [SugarColumn(ColumnName = "labour_state",ColumnDescription = "劳保用品状态：0禁用；1启用", DefaultValue = "0")]
     public virtual int? LabourState { get; set; }
 
+    /// <summary>
+    /// 是否删除，0否，1是
+    /// </summary>
+    [SugarColumn(ColumnName = "is_delete", ColumnDescription = "是否删除，0否，1是", DefaultValue = "0")]
+    public virtual int IsDelete { get; set; }
+
 
 
 }

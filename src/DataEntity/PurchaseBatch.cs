@@ -552,5 +552,89 @@ public class PurchaseBatch : IDataEntity, IBaseId, ICreateUserName,
     /// </summary>
     [SugarColumn(ColumnName = "month", ColumnDescription = "月份（yyyyMM）", DefaultValue = "0")]
     public virtual int? Month { get; set; }
+
+    /// <summary>
+    /// 批次状态
+    /// </summary>
+    [SugarColumn(ColumnName = "status", ColumnDescription = "批次状态", DefaultValue = "0")]
+    public virtual PurchaseBatchStatus Status { get; set; }
+
+    /// <summary>
+    /// 材料id
+    /// </summary>
+    [SugarColumn(ColumnName = "material_name_list_id", ColumnDescription = "材料id", DefaultValue = "0")]
+    public virtual long MaterialNameListId { get; set; }
+
+    /// <summary>
+    /// 海运批号
+    /// </summary>
+    [SugarColumn(ColumnName = "sea_transportation_batch_no", ColumnDescription = "海运批号", Length = 600)]
+    public virtual string SeaTransportationBatchNo { get; set; }
+
+    /// <summary>
+    /// 发货日期
+    /// </summary>
+    [SugarColumn(ColumnName = "shipment_date", ColumnDescription = "发货日期", DefaultValue = "1753-01-01 00:00:00")]
+    public virtual DateTime? ShipmentDate { get; set; }
+
+    /// <summary>
+    /// 目的库位id
+    /// </summary>
+    [SugarColumn(ColumnName = "destination_id", ColumnDescription = "目的库位id", DefaultValue = "0")]
+    public virtual long? DestinationId { get; set; }
+
+    /// <summary>
+    /// 单价
+    /// </summary>
+    [SugarColumn(ColumnName = "single_price", ColumnDescription = "单价", DefaultValue = "0", DecimalDigits = 2)]
+    public virtual decimal? SinglePrice { get; set; }
+
+    /// <summary>
+    /// 供应商id
+    /// </summary>
+    [SugarColumn(ColumnName = "provider_id", ColumnDescription = "供应商id", DefaultValue = "0")]
+    public virtual long? ProviderId { get; set; }
+
+    /// <summary>
+    /// 合格数量
+    /// </summary>
+    [SugarColumn(ColumnName = "qualified_num", ColumnDescription = "合格数量", DefaultValue = "0", DecimalDigits = 2)]
+    public virtual decimal QualifiedNum { get; set; }
+
+    /// <summary>
+    /// 单据号种子
+    /// </summary>
+    [SugarColumn(ColumnName = "bill_no_seed", ColumnDescription = "单据号种子", Length = 600)]
+    public virtual string BillNoSeed { get; set; }
+
+    /// <summary>
+    /// 采购订单号
+    /// </summary>
+    [SugarColumn(ColumnName = "purchase_order_no", ColumnDescription = "采购订单号", Length = 600)]
+    public virtual string PurchaseOrderNo { get; set; }
+
+    /// <summary>
+    /// 附件
+    /// </summary>
+    [SugarColumn(ColumnName = "attachments", ColumnDescription = "附件", Length = 600)]
+    public virtual string Attachments { get; set; }
+
+    /// <summary>
+    /// 计划类型
+    /// </summary>
+    [SugarColumn(ColumnName = "plan_type", ColumnDescription = "计划类型", DefaultValue = "0")]
+    public virtual int? PlanType { get; set; }
+
+    /// <summary>
+    /// 采购编码号
+    /// </summary>
+    [SugarColumn(ColumnName = "purchase_code", ColumnDescription = "采购编码号", Length = 600)]
+    public virtual string PurchaseCode { get; set; }
+
+    /// <summary>
+    /// 物资状态
+    /// </summary>
+    [SugarColumn(ColumnName = "material_state", ColumnDescription = "物资状态", DefaultValue = "0")]
+    public virtual int? MaterialState { get; set; }
     #endregion
 }

@@ -479,5 +479,107 @@ public class PurchaseDeepen : IDataEntity, ICreateUserName, ICreateUserId, ICrea
     [SugarColumn(ColumnName = "purchase_no", ColumnDescription = "采购单号", Length = 600)]
     public virtual string PurchaseNo { get; set; }
 
+    /// <summary>
+    /// 公司id
+    /// </summary>
+    [SugarColumn(ColumnName = "company_id", ColumnDescription = "公司id", DefaultValue = "0")]
+    public virtual long CompanyId { get; set; }
+
+    /// <summary>
+    /// 分类
+    /// </summary>
+    [SugarColumn(ColumnName = "classify", ColumnDescription = "分类", DefaultValue = "0")]
+    public virtual int Classify { get; set; }
+
+    /// <summary>
+    /// 材料名称
+    /// </summary>
+    [SugarColumn(ColumnName = "material_name", ColumnDescription = "材料名称", Length = 600)]
+    public virtual string MaterialName { get; set; }
+
+    /// <summary>
+    /// 型号
+    /// </summary>
+    [SugarColumn(ColumnName = "model", ColumnDescription = "型号", Length = 600)]
+    public virtual string Model { get; set; }
+
+    /// <summary>
+    /// 单位
+    /// </summary>
+    [SugarColumn(ColumnName = "unit", ColumnDescription = "单位", Length = 600)]
+    public virtual string Unit { get; set; }
+
+    /// <summary>
+    /// 规格
+    /// </summary>
+    [SugarColumn(ColumnName = "specification", ColumnDescription = "规格", Length = 600)]
+    public virtual string Specification { get; set; }
+
+    /// <summary>
+    /// 规格（简）
+    /// </summary>
+    [SugarColumn(ColumnName = "spec", ColumnDescription = "规格（简）", Length = 600)]
+    public virtual string Spec { get; set; }
+
+    /// <summary>
+    /// 保管类型
+    /// </summary>
+    [SugarColumn(ColumnName = "unkeep_type", ColumnDescription = "保管类型", Length = 600)]
+    public virtual string UnkeepType { get; set; }
+
+    /// <summary>
+    /// 实际开始时间
+    /// </summary>
+    [SugarColumn(ColumnName = "real_begin_time", ColumnDescription = "实际开始时间", DefaultValue = "1753-01-01 00:00:00")]
+    public virtual DateTime? RealBeginTime { get; set; }
+
+    /// <summary>
+    /// 实际结束时间
+    /// </summary>
+    [SugarColumn(ColumnName = "real_end_time", ColumnDescription = "实际结束时间", DefaultValue = "1753-01-01 00:00:00")]
+    public virtual DateTime? RealEndTime { get; set; }
+
+    /// <summary>
+    /// 需求人id
+    /// </summary>
+    [SugarColumn(ColumnName = "demander_id", ColumnDescription = "需求人id", DefaultValue = "0")]
+    public virtual long DemanderId { get; set; }
+
+    /// <summary>
+    /// 物资状态
+    /// </summary>
+    [SugarColumn(ColumnName = "material_state_type", ColumnDescription = "物资状态", DefaultValue = "0")]
+    public virtual int? MaterialStateType { get; set; }
+
+    /// <summary>
+    /// 采购来源
+    /// </summary>
+    [SugarColumn(ColumnName = "source", ColumnDescription = "采购来源", DefaultValue = "0")]
+    public virtual PurchaseSource Source { get; set; }
+
+    /// <summary>
+    /// 采购入库来源
+    /// </summary>
+    [SugarColumn(ColumnName = "purchase_in_source", ColumnDescription = "采购入库来源", DefaultValue = "0")]
+    public virtual PurchaseInSource PurchaseInSource { get; set; }
+
+    /// <summary>
+    /// 作业id
+    /// </summary>
+    [SugarColumn(ColumnName = "job_id", ColumnDescription = "作业id", DefaultValue = "0")]
+    public virtual long? JobId { get; set; }
+
+    /// <summary>
+    /// 供应商（文本）
+    /// </summary>
+    [SugarColumn(ColumnName = "providers", ColumnDescription = "供应商（文本）", Length = 600)]
+    public virtual string Providers { get; set; }
+
+    /// <summary>
+    /// 出厂编号
+    /// </summary>
+    [SugarColumn(ColumnName = "manufacture_no", ColumnDescription = "出厂编号", Length = 600)]
+    public virtual string ManufactureNo { get; set; }
+
 
 }

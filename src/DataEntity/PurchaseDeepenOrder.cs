@@ -62,4 +62,16 @@ public class PurchaseDeepenOrder : IDataEntity
     [DisplayName("订单明细 ID")]
     [SugarColumn(ColumnDescription = "订单明细 ID", DefaultValue = "0")]
     public virtual long OrderDetailId { get; set; } = default!;
+
+    /// <summary>
+    /// 采购订单号
+    /// </summary>
+    [SugarColumn(ColumnDescription = "采购订单号", Length = 600)]
+    public virtual string PurchaseOrderNo { get; set; }
+
+    /// <summary>
+    /// 采购深化记录
+    /// </summary>
+    [Navigate(NavigateType.OneToOne, nameof(DeepenId))]
+    public virtual PurchaseDeepen PurchaseDeepen { get; set; }
 }

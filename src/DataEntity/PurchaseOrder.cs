@@ -523,4 +523,88 @@ public class PurchaseOrder : IDataEntity, ICreateUserName, ICreateBy, ICreateTim
     /// </summary>
     [SugarColumn(ColumnDescription = "备注", Length = 600)]
     public virtual string Remark { get; set; }
+
+    /// <summary>
+    /// 材料id（平台订单）
+    /// </summary>
+    [SugarColumn(ColumnDescription = "材料id（平台订单）", DefaultValue = "0")]
+    public virtual long MaterialNameListId { get; set; }
+
+    /// <summary>
+    /// 订单编码（平台订单）
+    /// </summary>
+    [SugarColumn(ColumnDescription = "订单编码（平台订单）", Length = 600)]
+    public virtual string Code { get; set; }
+
+    /// <summary>
+    /// 订购数量（平台订单）
+    /// </summary>
+    [SugarColumn(ColumnDescription = "订购数量（平台订单）", DefaultValue = "0", DecimalDigits = 2)]
+    public virtual decimal Num { get; set; }
+
+    /// <summary>
+    /// 暂存入库数量（平台订单）
+    /// </summary>
+    [SugarColumn(ColumnDescription = "暂存入库数量（平台订单）", DefaultValue = "0", DecimalDigits = 2)]
+    public virtual decimal InHoldNum { get; set; }
+
+    /// <summary>
+    /// 已入库数量（平台订单）
+    /// </summary>
+    [SugarColumn(ColumnDescription = "已入库数量（平台订单）", DefaultValue = "0", DecimalDigits = 2)]
+    public virtual decimal InNum { get; set; }
+
+    /// <summary>
+    /// 挂单标记
+    /// </summary>
+    [SugarColumn(ColumnDescription = "挂单标记", DefaultValue = "0")]
+    public virtual int IsHold { get; set; }
+
+    /// <summary>
+    /// 调拨数量
+    /// </summary>
+    [SugarColumn(ColumnDescription = "调拨数量", DefaultValue = "0", DecimalDigits = 2)]
+    public virtual decimal TransferNum { get; set; }
+
+    /// <summary>
+    /// 订单仓库状态
+    /// </summary>
+    [SugarColumn(ColumnDescription = "订单仓库状态", DefaultValue = "0")]
+    public virtual PurchaseState State { get; set; }
+
+    /// <summary>
+    /// 创建人id（平台订单）
+    /// </summary>
+    [SugarColumn(ColumnDescription = "创建人id（平台订单）", Length = 600)]
+    public virtual string CreateUserId { get; set; }
+
+    /// <summary>
+    /// 经办人id
+    /// </summary>
+    [SugarColumn(ColumnDescription = "经办人id", Length = 600)]
+    public virtual string CreateUserIdAt { get; set; }
+
+    /// <summary>
+    /// 部门id
+    /// </summary>
+    [SugarColumn(ColumnDescription = "部门id", DefaultValue = "0")]
+    public virtual long DeptId { get; set; }
+
+    /// <summary>
+    /// 可修改人id集合
+    /// </summary>
+    [SugarColumn(ColumnDescription = "可修改人id集合")]
+    public virtual List<string> UpdaterList { get; set; }
+
+    /// <summary>
+    /// 更新时间
+    /// </summary>
+    [SugarColumn(ColumnDescription = "更新时间", DefaultValue = "1753-01-01 00:00:00")]
+    public virtual DateTime? UpdateTime { get; set; }
+
+    /// <summary>
+    /// 计划到货时间
+    /// </summary>
+    [SugarColumn(ColumnDescription = "计划到货时间", DefaultValue = "1753-01-01 00:00:00")]
+    public virtual DateTime? InTime { get; set; }
 }

@@ -273,5 +273,11 @@ public class PurchaseOrderDetail : IDataEntity, ICreateUserName, ICreateBy, ICre
     [Navigate(NavigateType.OneToMany, nameof(PurchaseDeepenOrder.OrderDetailId))]
     public virtual List<PurchaseDeepenOrder> DeepenOrders { get; set; }
 
+    /// <summary>
+    /// 删除状态
+    /// </summary>
+    [SugarColumn(ColumnName = "soft_delete_status", ColumnDescription = "删除状态", DefaultValue = "0")]
+    public virtual PurchaseSoftDeleteStatus SoftDeleteStatus { get; set; }
+
     #endregion
 }

@@ -98,4 +98,9 @@ public static class SugarQueryableExtensions
         string.IsNullOrWhiteSpace(buildFieldName)
             ? query
             : query.OrderBy($"{(string.IsNullOrEmpty(prefix) ? "" : prefix + ".")}{buildFieldName} {(defaultOrderAsc ? "asc" : "desc")}");
+
+    /// <summary>排序：请求未给排序时按默认字段（defaultOrderFiled）排序，defaultOrderDesc 为 true 时降序</summary>
+    public static ISugarQueryable<T> OrderBuilder<T>(this ISugarQueryable<T> query, PageRequest request, string defaultOrderFiled,
+        bool defaultOrderDesc, string prefix = "") =>
+        query.OrderBuilder(request, prefix, defaultOrderFiled, !defaultOrderDesc);
 }

@@ -21,10 +21,13 @@ namespace RenneVik
     [System.Text.Json.Serialization.JsonConverter(typeof(PagedListJsonConverter))]
     public interface IPagedList<T> : IEnumerable<T>
     {
-        List<T> Items { get; }
+        List<T> Items { get; set; }
         int Total { get; }
         int Page { get; }
         int PageSize { get; }
+
+        /// <summary>页码（Page 的别名）</summary>
+        int Numbers => Page;
     }
 
     /// <summary>分页结果</summary>
@@ -57,6 +60,10 @@ namespace RenneVik
         /// <summary>本页数据（Items 的别名）</summary>
         [System.Text.Json.Serialization.JsonIgnore]
         public List<T> ListJson { get => Items; set => Items = value; }
+
+        /// <summary>页码（Page 的别名）</summary>
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Numbers { get => Page; set => Page = value; }
 
         public IEnumerator<T> GetEnumerator() => Items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -50,6 +50,13 @@ namespace RenneVik
         /// <summary>当前用户（匿名时 UserId 为 0）</summary>
         protected CurrentUser User => App.User;
 
+        /// <summary>当前请求的上下文（当前用户）</summary>
+        protected ServiceContext Context => new(App.User);
+
+        /// <summary>实体仓储（从当前请求的作用域取）</summary>
+        protected ISqlSugarRepository<T> Repository<T>() where T : class, new() =>
+            Provider.GetRequiredService<RenneVik.DataAccess.SqlSugar.ISqlSugarRepository<T>>();
+
         /// <summary>导出为 Excel 文件</summary>
         protected FileResult Excel<T>(IEnumerable<T> rows, string sheetName = "Sheet1")
         {
@@ -58,5 +65,12 @@ namespace RenneVik
             stream.Position = 0;
             return new FileStreamResult(stream, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet") { FileDownloadName = $"{typeof(T).Name}.xlsx" };
         }
+    }
+
+    /// <summary>服务的请求上下文</summary>
+    public sealed class ServiceContext(CurrentUser user)
+    {
+        /// <summary>当前用户</summary>
+        public CurrentUser User { get; } = user;
     }
 }

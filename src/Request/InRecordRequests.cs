@@ -67,6 +67,9 @@ public class SetInRecordRequest
     /// <summary>打印次数</summary>
     public int PrintTimes { get; set; }
 
+    /// <summary>暂存标记：1 暂存（待入库，由 AddInRecordIn 入库），0 已入库</summary>
+    public int IsHold { get; set; }
+
     /// <summary>类型:1正常出入库，2直入直出</summary>
     public OpType OpType { get; set; }
 

@@ -65,6 +65,9 @@ public class InRecordResponse
     /// <summary>打印次数</summary>
     public int PrintTimes { get; set; }
 
+    /// <summary>暂存标记：1 暂存（待入库），0 已入库</summary>
+    public int IsHold { get; set; }
+
     /// <summary>类型:1正常出入库，2直入直出</summary>
     public OpType OpType { get; set; }
 
@@ -256,6 +259,9 @@ public class InRecordVoResponse
 
     /// <summary>打印次数</summary>
     public int PrintTimes { get; set; }
+
+    /// <summary>暂存标记：1 暂存（待入库），0 已入库</summary>
+    public int IsHold { get; set; }
 
     /// <summary>类型:1正常出入库，2直入直出</summary>
     public OpType OpType { get; set; }

@@ -103,6 +103,7 @@ public partial class InRecordRefundService : IDynamicApiController, IInRecordRef
                       .WhereIF(request.InMatNameItemId < 0 && request.IsCrossDey == true, x => x.CreatedDeptId == x.DeptId)
                       .WhereIF(request.InMatNameItemId < 0 && request.CreatedDeptId > 0, a => a.CreatedDeptId == request.CreatedDeptId)
                       .WhereIF(request.InMatNameItemId < 0 && request.CreatedUserId > 0, a => a.CreatedUserId == request.CreatedUserId)
+                      .Select<InRecordRefundVoResponse>()
                       .ToPagedListAsync(request, cancellationToken);
 
 

@@ -57,11 +57,11 @@ public partial class InRecordService : BaseService, IInRecordService {
         // 获取采购订单详情
         var purchaseDeepenOrders = await Repository<PurchaseDeepenOrder>().AsQueryable()
             .Where(x => purchaseOrderNos.Contains(x.PurchaseOrderNo))
-            .Where(x => x.PurchaseDeepen.ApplyStatus.In(ApplyStatus.InspectionCompleted, ApplyStatus.IsFulfilled))
+            .Where(x => x.PurchaseDeepen.ApplyState.In(ApplyStatus.InspectionCompleted, ApplyStatus.IsFulfilled))
             .Select(x => new {
                 x.PurchaseOrderNo,
                 x.PurchaseDeepen.CompanyId,
-                x.PurchaseDeepenId
+                PurchaseDeepenId = x.DeepenId
             })
             .Distinct()
             .ToListAsync(cancellationToken).ConfigureAwait(false);
@@ -170,9 +170,9 @@ public partial class InRecordService : BaseService, IInRecordService {
         // 获取采购订单详情
         var purchaseDeepenOrders = await Repository<PurchaseDeepenOrder>().AsQueryable()
             .Where(x => x.PurchaseOrderNo == batch.PurchaseOrderNo)
-            .Where(x => x.PurchaseDeepen.ApplyStatus.In(ApplyStatus.InspectionCompleted, ApplyStatus.IsFulfilled))
+            .Where(x => x.PurchaseDeepen.ApplyState.In(ApplyStatus.InspectionCompleted, ApplyStatus.IsFulfilled))
             .Select(x => new {
-                x.PurchaseDeepenId,
+                PurchaseDeepenId = x.DeepenId,
                 x.PurchaseDeepen.Classify,
                 x.PurchaseDeepen.MaterialName,
                 x.PurchaseDeepen.Model,
@@ -184,9 +184,9 @@ public partial class InRecordService : BaseService, IInRecordService {
                 x.PurchaseDeepen.EstimatedSinglePrice,
                 x.PurchaseDeepen.RealBeginTime,
                 x.PurchaseDeepen.RealEndTime,
-                x.PurchaseDeepen.PurchaseNum,
+                PurchaseNum = (decimal?)x.PurchaseDeepen.PurchaseNum,
                 x.PurchaseDeepen.DemanderId,
-                x.PurchaseDeepen.MaterialNameListId,
+                MaterialNameListId = (long?)x.PurchaseDeepen.MaterialNameListId,
                 x.PurchaseDeepen.MaterialStateType,
                 x.PurchaseDeepen.ApplyState,
                 x.PurchaseDeepen.Source,
@@ -357,6 +357,8 @@ public partial class InRecordService : BaseService, IInRecordService {
     }
 
     /// <inheritdoc />
+    // Both this and RejectInboundAsync (.9) take the route POST reject-inbound/{id}; the route is left to RejectInboundAsync.
+    [NonAction]
     public async Task<bool> RejectInbound(long id,
         [FromServices] ISqlSugarRepository<PurchaseDeepen> repository,
         [FromServices] ISqlSugarRepository<CheckinRecord> checkinRepository,

@@ -143,9 +143,9 @@ namespace RenneVik.Warehouse.Service
                 MName = m.Name,
                 Num = i.Num,
                 UnitName = m.UnitName,
-                PriceNoTax = (decimal)SqlFunc.IIF(i.InSource == (int)GoodsSource.ProcessSubcontracting, i.SettlementPrice, i.PriceNoTax),
+                PriceNoTax = (decimal)SqlFunc.IIF((int?)i.InSource == (int)GoodsSource.ProcessSubcontracting, i.SettlementPrice, i.PriceNoTax),
                 PriceNoTaxTotal = i.TotalMoney,
-                PriceTax = (decimal)SqlFunc.IIF(i.InSource == (int)GoodsSource.ProcessSubcontracting, i.SettlementPrice, i.PriceNoTax),
+                PriceTax = (decimal)SqlFunc.IIF((int?)i.InSource == (int)GoodsSource.ProcessSubcontracting, i.SettlementPrice, i.PriceNoTax),
                 PriceTaxTotal = i.TotalMoney,
                 InDate = i.InDate,
                 TypeName = t.Name,
@@ -420,7 +420,7 @@ namespace RenneVik.Warehouse.Service
 
             var orderQuery = _repository.Context
             .Queryable<PurchaseOrder, MaterialNameList, MaterialType, Project.DataEntity.Project, User, User, Dept>((p, m, t, j, user, userat, d) => p.ProjectId == j.Id && user.Id.ToString() == p.CreateUserId && userat.Id.ToString() == p.CreateUserIdAt && d.Id == p.DeptId)
-            .Where((p, m, t, j) => (p.Status == (int)DataStatus.Normal || p.Status == (int)DataStatus.AuditSucess))
+            .Where((p, m, t, j) => ((int)p.Status == (int)DataStatus.Normal || (int)p.Status == (int)DataStatus.AuditSucess))
             .Where((p, m, t, j) => p.IsHold == (int)DataStatus.Normal)
             .Where((p, m) => m.IsDelete == (int)SelectFlag.Normal)
             .Where((p, m, t) => t.IsDelete == (int)SelectFlag.Normal)
@@ -535,7 +535,7 @@ namespace RenneVik.Warehouse.Service
                 return new List<WaitingInBatchItem>();
             }
             var orderDetails = (await _repository.Context.Queryable<PurchaseOrder, MaterialNameList, MaterialType, Project.DataEntity.Project, User, User, Dept>((p, m, t, j, user, userat, d) => p.ProjectId == j.Id && user.Id.ToString() == p.CreateUserId && userat.Id.ToString() == p.CreateUserIdAt && d.Id == p.DeptId)
-           .Where((p, m, t, j) => (p.Status == (int)DataStatus.Normal || p.Status == (int)DataStatus.AuditSucess))
+           .Where((p, m, t, j) => ((int)p.Status == (int)DataStatus.Normal || (int)p.Status == (int)DataStatus.AuditSucess))
            .Where((p, m, t, j) => p.IsHold == (int)DataStatus.Normal)
            .Where((p, m) => m.IsDelete == (int)SelectFlag.Normal)
            .Where((p, m, t) => t.IsDelete == (int)SelectFlag.Normal)

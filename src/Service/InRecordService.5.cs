@@ -77,7 +77,7 @@ public partial class InRecordService : BaseService, IInRecordService
         // AlreadyIn becomes 1 only if a non-deleted record of type 采购入库 exists. Records of any
         // other type leave it at 0.
         purchaseDeepen.AlreadyIn = await _repository.IsAnyAsync(it=>it.PurchaseDeepenId==purchaseDeepenId 
-            && it.Type == GoodsSource.采购入库 && it.IsDelete==0,cancellationToken) == true ? 1 : 0;
+            && it.Type == InRecordType.采购入库 && it.IsDelete==0,cancellationToken) == true ? 1 : 0;
         if (hasCheckinRecords)
         {
             purchaseDeepen.CheckinState = CheckInStatus.已验货;
@@ -143,7 +143,7 @@ public partial class InRecordService : BaseService, IInRecordService
             .ConfigureAwait(false);
 
         purchaseDeepen.AlreadyInTotalNum = await repository.AsQueryable()
-            .Where(it => it.PurchaseDeepenId == purchaseDeepen.Id && it.Type == GoodsSource.采购入库 && it.IsDelete == 0)
+            .Where(it => it.PurchaseDeepenId == purchaseDeepen.Id && it.Type == InRecordType.采购入库 && it.IsDelete == 0)
             .SumAsync(it => it.Num)
             .ConfigureAwait(false);
     }
@@ -163,7 +163,7 @@ public partial class InRecordService : BaseService, IInRecordService
             .ConfigureAwait(false);
 
         purchaseDeepen.AlreadyInTotalNum = await repository.AsQueryable()
-            .Where(it => it.PurchaseDeepenId == purchaseDeepen.Id && it.Type == GoodsSource.采购入库 && it.IsDelete == 0)
+            .Where(it => it.PurchaseDeepenId == purchaseDeepen.Id && it.Type == InRecordType.采购入库 && it.IsDelete == 0)
             .SumAsync(it => it.Num)
             .ConfigureAwait(false);
     }
@@ -329,7 +329,7 @@ public partial class InRecordService : BaseService, IInRecordService
         // Besides the given fields, this always forces the record's type to 采购入库.
         return _repository.AsUpdateable()
             .SetColumns(it => it.InDate == inDate)
-            .SetColumns(it => it.Type == GoodsSource.采购入库)
+            .SetColumns(it => it.Type == InRecordType.采购入库)
             .SetColumns(it => it.BatchNo == batchNo)
             .SetColumns(it => it.OrderId == orderId)
             .Where(it => it.Id == id)

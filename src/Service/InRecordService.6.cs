@@ -290,6 +290,8 @@ namespace RenneVik.Warehouse.Service
             return result;
         }
 
+        // SourceFilter and ListFilter stand twice; the copies in InRecordService.2.cs are built, these stay out of the build.
+#if DUPLICATE_MEMBER
         /// <summary>
         /// 来源过滤条件
         /// </summary>
@@ -322,5 +324,6 @@ namespace RenneVik.Warehouse.Service
 
             public string BatchNo { get; set; }
         }
+#endif
     }
 }

@@ -50,9 +50,6 @@ namespace RenneVik.Warehouse.Service;
 /// <summary>
 /// 入库记录服务类
 /// </summary>
-[ApiDescriptionSettings("Warehouse", Module = "wh")]
-[Description("入库记录服务类")]
-[DisplayName("入库记录服务类")]
 public partial class InRecordService : BaseService, IInRecordService
 {
 		/// <summary>
@@ -82,7 +79,7 @@ public partial class InRecordService : BaseService, IInRecordService
 							  .LeftJoin<MaterialNameList>((r, m) => m.Id == r.MaterialNameListId)
 							 .InnerJoin<MaterialType>((r, m, t) => t.Id == m.MaterialTypeId)
 							 .LeftJoin<PurchaseIntegrateSummary>((r, m, t, p) => p.EntryRecordId == r.Id)
-							 .LeftJoin<Project>((r, m, t, p, d) => d.Id == r.ProjectId)
+							 .LeftJoin<Project.DataEntity.Project>((r, m, t, p, d) => d.Id == r.ProjectId)
 							 .Where(r => r.IsDelete == 0 && inProjectIds.Contains(r.ProjectId))
 							 .WhereIF(!request.InDate.IsEmpty() && request.InDate.Count == 2, r => SqlFunc.Between(r.InDate, request.InDate[0], request.InDate[1]))
 							 .WhereIF(request.MaterialTypeId > 0, (r, m) => m.MaterialTypeId == request.MaterialTypeId)
@@ -114,7 +111,7 @@ public partial class InRecordService : BaseService, IInRecordService
 								 IsExpire = r.IsExpire,
 								 OutDate = r.OutDate
 							 })
-							 .ToPageListAsync(request.Page, request.Size, cancellationToken);
+							 .ToPagedListAsync(request.Page, request.Size, cancellationToken);
 			// Batch lookup runs only for the current page, so its IN list is bounded by the page
 			// size.
 			if (!list.Items.IsEmpty())
@@ -191,9 +188,9 @@ public partial class InRecordService : BaseService, IInRecordService
 				材料型号 = "",
 				规格型号 = "",
 				单位 = "合计",
-				数量 = totalNum,
+				数量 = (decimal)totalNum,
 				单价 = PriceFormat(totalPrice, totalNum),
-				总价值 = totalPrice,
+				总价值 = (decimal)totalPrice,
 				所属项目 = "",
 				入库日期 = "",
 				出库日期 = "",

@@ -170,7 +170,7 @@ public partial class InRecordService : BaseService, IInRecordService, IDynamicAp
             return false;
         }
 
-        var statusUpdated = await UpdatePurchaseDeepenStaticsAsync(GoodsSource.ReceiptAndWarehouse, id, cancellationToken: cancellationToken);
+        var statusUpdated = await UpdatePurchaseDeepenStaticsAsync(GoodsSource.ReceiptAndWarehouse, id, null, null, cancellationToken: cancellationToken);
         if (!statusUpdated)
         {
             _logger.LogWarning("采购订单明细 {Id} 拒绝入库成功，但更新统计信息失败", id);

@@ -525,14 +525,14 @@ public partial class InRecordService : BaseService, IDynamicApiController, IInRe
         {
             // Order details are tested before deepen records, so an id present in both tables is
             // rejected as an order detail.
-            return await RejectOrderDetailAsync(id, orderDetailRepository, checkinRepository,
+            return await RejectInboundAsync(id, orderDetailRepository, checkinRepository,
                 cancellationToken).ConfigureAwait(false);
         }
 
         // 检查是否为工装计划线
         if (await deepenRepository.IsAnyAsync(it => it.Id == id, cancellationToken).ConfigureAwait(false))
         {
-            return await RejectPurchaseDeepenAsync(id, deepenRepository, checkinRepository,
+            return await RejectInbound(id, deepenRepository, checkinRepository,
                  cancellationToken).ConfigureAwait(false);
         }
 
