@@ -392,8 +392,9 @@ public class MaterialItemsResponse
     /// <summary>物料类型名称</summary>
     public string? TypeName { get; set; }
 
-    /// <summary>明细项（Value 为名称，Text 为数量等显示文本）</summary>
-    public IEnumerable<ValueText<string>>? UserItems { get; set; }
+    /// <summary>明细项（Value 为名称，Text 为数量等显示文本）；declared as object so that the items' own members
+    /// (ObjectId, the photo item's Id/Code/…) are written, not only those of ValueText</summary>
+    public IEnumerable<object>? UserItems { get; set; }
 }
 
 /// <summary>
