@@ -430,8 +430,8 @@ public partial class InRecordService : BaseService, IDynamicApiController, IInRe
             .Distinct()
             .ToList();
 
-        await PreloadPurchaseDeepenInfoAsync(uniqueDeepenIds, request.InSource, deepenRepository,
-            orderDetailRepository, purchaseDeepenCache, purchaseDeepenObjects, cancellationToken)
+        await PreloadPurchaseDeepenCacheAsync(uniqueDeepenIds, request.InSource, orderDetailRepository,
+            deepenRepository, purchaseDeepenCache, purchaseDeepenObjects, cancellationToken)
             .ConfigureAwait(false);
 
         // 处理每个验收项目
