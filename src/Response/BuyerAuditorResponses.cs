@@ -30,26 +30,6 @@ public class BuyerAuditorResponse
 /// <summary>
 /// 采购审核人员列表项
 /// </summary>
-public class BuyerAuditorItemResponse
+public class BuyerAuditorItemResponse : BuyerAuditorResponse
 {
-    /// <summary>id</summary>
-    public long Id { get; set; }
-
-    /// <summary>项目id</summary>
-    public long ProjectId { get; set; }
-
-    /// <summary>审核顺序</summary>
-    public long Sequence { get; set; }
-
-    /// <summary>审核角色</summary>
-    public string? RoleName { get; set; }
-
-    /// <summary>审核人</summary>
-    public string? PersonName { get; set; }
-
-    /// <summary>审核人id</summary>
-    public string? PersonId { get; set; }
-
-    /// <summary>备注</summary>
-    public string? Remark { get; set; }
 }

@@ -47,43 +47,8 @@ public class CheckRecordResponse
 /// <summary>
 /// 盘点记录列表项
 /// </summary>
-public class CheckRecordItemResponse
+public class CheckRecordItemResponse : CheckRecordResponse
 {
-    /// <summary>id，也即盘点编码</summary>
-    public long Id { get; set; }
-
-    /// <summary>项目 id</summary>
-    public long ProjectId { get; set; }
-
-    /// <summary>材料 id</summary>
-    public long MaterialNameListId { get; set; }
-
-    /// <summary>盘点前库存数量</summary>
-    public decimal BeforeNum { get; set; }
-
-    /// <summary>盘点后库存数量</summary>
-    public decimal AfterNum { get; set; }
-
-    /// <summary>盘亏</summary>
-    public decimal? Lost { get; set; }
-
-    /// <summary>盘盈</summary>
-    public decimal? Win { get; set; }
-
-    /// <summary>存放地/仓库号 库存数量</summary>
-    public string? LocationDesc { get; set; }
-
-    /// <summary>备注</summary>
-    public string? Remark { get; set; }
-
-    /// <summary>操作人账号</summary>
-    public string? CreateUserId { get; set; }
-
-    /// <summary>操作人姓名</summary>
-    public string? CreateUserName { get; set; }
-
-    /// <summary>盘点时间</summary>
-    public DateTime CreateTime { get; set; }
 }
 
 /// <summary>

@@ -32,30 +32,8 @@ public class ConcretesResponse
 /// <summary>
 /// 混凝土物资列表项
 /// </summary>
-public class ConcretesItemResponse
+public class ConcretesItemResponse : ConcretesResponse
 {
-    /// <summary>主键</summary>
-    public long Id { get; set; }
-    /// <summary>企业ID</summary>
-    public long OwnerId { get; set; }
-    /// <summary>项目ID</summary>
-    public long ProjectId { get; set; }
-    /// <summary>物料ID</summary>
-    public long MaterialId { get; set; }
-    /// <summary>标号</summary>
-    public string? Label { get; set; }
-    /// <summary>是否使用</summary>
-    public bool IsUse { get; set; }
-    /// <summary>是否启用</summary>
-    public bool IsEnable { get; set; }
-    /// <summary>创建人</summary>
-    public long CreateBy { get; set; }
-    /// <summary>创建时间</summary>
-    public DateTime CreateTime { get; set; }
-    /// <summary>修改人</summary>
-    public long ModifyBy { get; set; }
-    /// <summary>修改时间</summary>
-    public DateTime ModifyTime { get; set; }
 }
 
 /// <summary>

@@ -51,46 +51,8 @@ public class DamageRecordResponse
 /// <summary>
 /// 废旧物资流水列表项
 /// </summary>
-public class DamageRecordItemResponse
+public class DamageRecordItemResponse : DamageRecordResponse
 {
-    /// <summary>id，也即报废编码</summary>
-    public long Id { get; set; }
-
-    /// <summary>项目 id</summary>
-    public long ProjectId { get; set; }
-
-    /// <summary>材料 id</summary>
-    public long MaterialNameListId { get; set; }
-
-    /// <summary>废旧前数量</summary>
-    public decimal BeforeNum { get; set; }
-
-    /// <summary>报废数量</summary>
-    public decimal Num { get; set; }
-
-    /// <summary>结余</summary>
-    public decimal AfterNum { get; set; }
-
-    /// <summary>存放地/仓库号 数量</summary>
-    public string? LocationDesc { get; set; }
-
-    /// <summary>状态: 1待确认，2已确认，3已撤销</summary>
-    public DamageRecordState State { get; set; }
-
-    /// <summary>附件，多个之间用半角逗号分隔</summary>
-    public string? Attachment { get; set; }
-
-    /// <summary>备注</summary>
-    public string? Remark { get; set; }
-
-    /// <summary>操作人账号</summary>
-    public string? CreateUserId { get; set; }
-
-    /// <summary>操作人姓名</summary>
-    public string? CreateUserName { get; set; }
-
-    /// <summary>创建时间</summary>
-    public DateTime CreateTime { get; set; }
 }
 
 /// <summary>

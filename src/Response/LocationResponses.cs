@@ -20,18 +20,8 @@ public class LocationResponse
 /// <summary>
 /// 库位列表项
 /// </summary>
-public class LocationItemResponse
+public class LocationItemResponse : LocationResponse
 {
-    /// <summary>主键</summary>
-    public long Id { get; set; }
-    /// <summary>项目id</summary>
-    public long ProjectId { get; set; }
-    /// <summary>位置名称</summary>
-    public string? Name { get; set; }
-    /// <summary>父级别id</summary>
-    public long ParentId { get; set; }
-    /// <summary>状态：0禁用；1启用</summary>
-    public int State { get; set; }
 }
 
 /// <summary>

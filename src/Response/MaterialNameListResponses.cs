@@ -46,40 +46,8 @@ public class MaterialNameListResponse
 /// <summary>
 /// 材料清单列表项
 /// </summary>
-public class MaterialNameListItemResponse
+public class MaterialNameListItemResponse : MaterialNameListResponse
 {
-    /// <summary>主键</summary>
-    public long Id { get; set; }
-
-    /// <summary>项目id</summary>
-    public long ProjectId { get; set; }
-
-    /// <summary>物料编码</summary>
-    public string? Code { get; set; }
-
-    /// <summary>物料名称</summary>
-    public string? Name { get; set; }
-
-    /// <summary>规格型号</summary>
-    public string? MSize { get; set; }
-
-    /// <summary>单位</summary>
-    public string? UnitName { get; set; }
-
-    /// <summary>物料分类</summary>
-    public long MaterialTypeId { get; set; }
-
-    /// <summary>状态：0禁用；1启用</summary>
-    public int State { get; set; }
-
-    /// <summary>图片url</summary>
-    public string? PhotoUrl { get; set; }
-
-    /// <summary>黄色告警数量</summary>
-    public decimal? WarningNumYellow { get; set; }
-
-    /// <summary>红色告警数量</summary>
-    public decimal? WarningNumRed { get; set; }
 }
 
 /// <summary>

@@ -48,43 +48,8 @@ public class OutRecordBackResponse
 /// <summary>
 /// 退库记录列表项
 /// </summary>
-public class OutRecordBackItemResponse
+public class OutRecordBackItemResponse : OutRecordBackResponse
 {
-    /// <summary>退库记录 id</summary>
-    public long Id { get; set; }
-
-    /// <summary>项目 id</summary>
-    public long ProjectId { get; set; }
-
-    /// <summary>出库记录 id</summary>
-    public long OutRecordId { get; set; }
-
-    /// <summary>退库数量</summary>
-    public decimal Num { get; set; }
-
-    /// <summary>结余</summary>
-    public decimal AfterNum { get; set; }
-
-    /// <summary>存放地/仓库号 退库数量</summary>
-    public string? LocationDesc { get; set; }
-
-    /// <summary>退库人 id</summary>
-    public string? BackUserId { get; set; }
-
-    /// <summary>退库人姓名</summary>
-    public string? BackUserName { get; set; }
-
-    /// <summary>备注</summary>
-    public string? Remark { get; set; }
-
-    /// <summary>操作人账号</summary>
-    public string? CreateUserId { get; set; }
-
-    /// <summary>操作人姓名</summary>
-    public string? CreateUserName { get; set; }
-
-    /// <summary>创建时间</summary>
-    public DateTime CreateTime { get; set; }
 }
 
 /// <summary>

@@ -18,14 +18,6 @@ public class RealTimeLocationResponse
 /// <summary>
 /// 物资仓储存储列表项
 /// </summary>
-public class RealTimeLocationItemResponse
+public class RealTimeLocationItemResponse : RealTimeLocationResponse
 {
-    /// <summary>主键</summary>
-    public long Id { get; set; }
-    /// <summary>物料 id</summary>
-    public long MaterialId { get; set; }
-    /// <summary>库位 id</summary>
-    public long LocationId { get; set; }
-    /// <summary>数量</summary>
-    public decimal Num { get; set; }
 }

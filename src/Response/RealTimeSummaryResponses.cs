@@ -78,76 +78,8 @@ public class RealTimeSummaryResponse
 /// <summary>
 /// 实时库存汇总列表项
 /// </summary>
-public class RealTimeSummaryItemResponse
+public class RealTimeSummaryItemResponse : RealTimeSummaryResponse
 {
-    /// <summary>自增id</summary>
-    public long Id { get; set; }
-
-    /// <summary>项目id</summary>
-    public long ProjectId { get; set; }
-
-    /// <summary>材料id</summary>
-    public long MaterialNameListId { get; set; }
-
-    /// <summary>现库存数量</summary>
-    public decimal Num { get; set; }
-
-    /// <summary>锁定数量</summary>
-    public decimal LockNum { get; set; }
-
-    /// <summary>可用数量</summary>
-    public decimal AvailableNum { get; set; }
-
-    /// <summary>库存单价</summary>
-    public decimal? PerPrice { get; set; }
-
-    /// <summary>现库存成本</summary>
-    public decimal Cost { get; set; }
-
-    /// <summary>总库存成本</summary>
-    public decimal TotalCost { get; set; }
-
-    /// <summary>入库数量</summary>
-    public decimal TotalInNum { get; set; }
-
-    /// <summary>出库数量</summary>
-    public decimal TotalOutNum { get; set; }
-
-    /// <summary>总出库成本</summary>
-    public decimal TotalOutCost { get; set; }
-
-    /// <summary>借出数量</summary>
-    public decimal TotalBorrowNum { get; set; }
-
-    /// <summary>归还数量</summary>
-    public decimal TotalBorrowBackNum { get; set; }
-
-    /// <summary>退货数量</summary>
-    public decimal TotalRefundNum { get; set; }
-
-    /// <summary>退库数量</summary>
-    public decimal TotalBackNum { get; set; }
-
-    /// <summary>盘亏</summary>
-    public decimal CheckLostNum { get; set; }
-
-    /// <summary>总盘亏成本</summary>
-    public decimal TotalLostCost { get; set; }
-
-    /// <summary>盘盈</summary>
-    public decimal CheckWinNum { get; set; }
-
-    /// <summary>总盘盈成本</summary>
-    public decimal TotalWinCost { get; set; }
-
-    /// <summary>废旧数量</summary>
-    public decimal DamageNum { get; set; }
-
-    /// <summary>总废旧成本</summary>
-    public decimal TotalDamageCost { get; set; }
-
-    /// <summary>位置描述信息</summary>
-    public string? LocationDesc { get; set; }
 }
 
 /// <summary>

@@ -39,34 +39,8 @@ public class RealValueTimeStatResponse
 /// <summary>
 /// 实时库存统计列表项
 /// </summary>
-public class RealValueTimeStatItemResponse
+public class RealValueTimeStatItemResponse : RealValueTimeStatResponse
 {
-    /// <summary>自增id</summary>
-    public long Id { get; set; }
-
-    /// <summary>项目ID</summary>
-    public long ProjectId { get; set; }
-
-    /// <summary>材料id（为0则总数量）</summary>
-    public long MaterialNameListId { get; set; }
-
-    /// <summary>总库存价值</summary>
-    public decimal TotalValue { get; set; }
-
-    /// <summary>现有库存价值</summary>
-    public decimal CurrentTotalValue { get; set; }
-
-    /// <summary>入库价值</summary>
-    public decimal InventoryValue { get; set; }
-
-    /// <summary>出库价值</summary>
-    public decimal OutboundValue { get; set; }
-
-    /// <summary>废旧价值</summary>
-    public decimal ScrapValue { get; set; }
-
-    /// <summary>统计月份</summary>
-    public DateTime Month { get; set; }
 }
 
 /// <summary>

@@ -36,34 +36,8 @@ public class RebarsResponse
 /// <summary>
 /// 钢筋物资列表项
 /// </summary>
-public class RebarsItemResponse
+public class RebarsItemResponse : RebarsResponse
 {
-    /// <summary>主键</summary>
-    public long Id { get; set; }
-    /// <summary>企业ID</summary>
-    public long OwnerId { get; set; }
-    /// <summary>项目ID</summary>
-    public long ProjectId { get; set; }
-    /// <summary>物料ID</summary>
-    public long MaterialId { get; set; }
-    /// <summary>规格</summary>
-    public string? Specifications { get; set; }
-    /// <summary>单根长度</summary>
-    public decimal SingleLength { get; set; }
-    /// <summary>每米重量</summary>
-    public decimal RiceWeight { get; set; }
-    /// <summary>是否启用</summary>
-    public bool IsEnable { get; set; }
-    /// <summary>是否使用</summary>
-    public bool IsUse { get; set; }
-    /// <summary>创建人</summary>
-    public long CreateBy { get; set; }
-    /// <summary>创建时间</summary>
-    public DateTime CreateTime { get; set; }
-    /// <summary>修改人</summary>
-    public long ModifyBy { get; set; }
-    /// <summary>修改时间</summary>
-    public DateTime ModifyTime { get; set; }
 }
 
 /// <summary>
