@@ -21,7 +21,7 @@ namespace System
         public static bool NotNullOrWhiteSpace(this string value) => !string.IsNullOrWhiteSpace(value);
 
         /// <summary>转为 long，不能转换时为 0</summary>
-        public static long ToTryLong(this string value) => long.TryParse(value?.Trim(), out var number) ? number : 0;
+        public static long ToTryLong(this string value) => value.ToLong();
 
         /// <summary>枚举值的描述（[Description]）</summary>
         public static string ValueToDescription(this Enum value) => value.GetDescription();
@@ -51,10 +51,10 @@ namespace RenneVik
     public static class SpreadsheetExtensions
     {
         /// <summary>把行写成 xlsx，返回定位在开头的内存流</summary>
-        public static MemoryStream ToExcelMemoryStream<T>(this IEnumerable<T> rows)
+        public static MemoryStream ToExcelMemoryStream<T>(this IEnumerable<T> rows, string sheetName = "Sheet1")
         {
             var stream = new MemoryStream();
-            MiniExcel.SaveAs(stream, (rows ?? []).ToList());
+            MiniExcel.SaveAs(stream, (rows ?? []).ToList(), sheetName: string.IsNullOrEmpty(sheetName) ? "Sheet1" : sheetName);
             stream.Position = 0;
             return stream;
         }

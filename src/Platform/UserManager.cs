@@ -60,10 +60,7 @@ namespace RenneVik
         /// <summary>导出为 Excel 文件</summary>
         protected FileResult Excel<T>(IEnumerable<T> rows, string sheetName = "Sheet1")
         {
-            var stream = new MemoryStream();
-            MiniExcelLibs.MiniExcel.SaveAs(stream, rows, sheetName: string.IsNullOrEmpty(sheetName) ? "Sheet1" : sheetName);
-            stream.Position = 0;
-            return new FileStreamResult(stream, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet") { FileDownloadName = $"{typeof(T).Name}.xlsx" };
+            return new FileStreamResult(rows.ToExcelMemoryStream(sheetName), "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet") { FileDownloadName = $"{typeof(T).Name}.xlsx" };
         }
     }
 

@@ -82,10 +82,7 @@ namespace RenneVik.Warehouse.Service
                 }
             }
 
-            if (items.Any(g => g.LocationItems.HasVal())) await FullLocationAsync(items, cancellationToken).ConfigureAwait(false);
-            if (items.Count > 0) await FullMaterialTypeNameAsync(items, cancellationToken).ConfigureAwait(false);
-            if (isLockInfo && items.Any(g => g.LockRealTimeVos.HasVal() && g.LockRealTimeVos!.Any(l => l.LocationId.HasValue && l.LocationItemVo.HasVal())))
-                await FullLockRealTimeLocationAsync(items, cancellationToken).ConfigureAwait(false);
+            await FullEndDataAsync(items, isLockInfo, cancellationToken).ConfigureAwait(false);
 
             return new PagedList<T>(items, total, request.Page, request.Size);
         }

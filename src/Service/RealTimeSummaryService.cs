@@ -293,7 +293,7 @@ namespace RenneVik.Warehouse.Service
         /// 补齐领用数据
         /// </summary>
         /// <param name="items">所有物资对象</param>
-        private async Task FullEndDataAsync(List<ApplyForDataVoResponse> items, bool isLockInfo = false, CancellationToken cancellationToken = default)
+        private async Task FullEndDataAsync<T>(List<T> items, bool isLockInfo = false, CancellationToken cancellationToken = default) where T : InventoryDataVoResponse
         {
             // Location names are requested only when at least one item has locations, which avoids
             // an empty call to the location service.
