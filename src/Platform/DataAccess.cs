@@ -42,6 +42,7 @@ public class SqlSugarUnitOfWork(ISqlSugarClient client) : IUnitOfWork
         if (entity is ICreateUserId createUserId && string.IsNullOrEmpty(createUserId.CreateUserId)) createUserId.CreateUserId = user.UserId.ToString();
         if (entity is ICreateUserName createUserName && string.IsNullOrEmpty(createUserName.CreateUserName)) createUserName.CreateUserName = user.UserName;
         if (entity is ICreateBy createBy && createBy.CreateBy == 0) createBy.CreateBy = user.UserId;
+        if (entity is IProjectId project && project.ProjectId == 0) project.ProjectId = user.ProjectId;
     }
 
     public Task BeginAsync(CancellationToken ct) => client.Ado.BeginTranAsync();

@@ -94,12 +94,15 @@ namespace RenneVik.Warehouse.Service
         [UnitOfWork]
         public async Task<string> AddInRecordInAsync(AddInRecordInRequest request, CancellationToken cancellationToken = default)
         {
-            string batchNo = await _repository.ChangeRepository<SqlSugarRepository<InRecord>>()
+            var inRecords = await _repository.ChangeRepository<SqlSugarRepository<InRecord>>()
                 .AsUpdateable()
                 .SetColumns(it => it.IsHold == 0)
                 .SetColumns(it => it.InDate == request.InDate)
                 .Where(it => it.IsHold == InHoldState.HoldFlag && request.InRecordIds.Contains(it.Id))
-                .ExecuteReturnEntityAsync(cancellationToken).ContinueWith<string>(t => t.Result.FirstOrDefault()?.BatchNo, TaskContinuationOptions.ExecuteSynchronously).ConfigureAwait(false);
+                .ExecuteReturnEntityAsync(cancellationToken).ConfigureAwait(false);
+            string batchNo = inRecords.FirstOrDefault()?.BatchNo;
+            foreach (var inRecord in inRecords)
+                await _provider.GetRequiredService<IRealTimeDetailService>().AddDetailByInRecordAsync(inRecord.Adapt<InRecordResponse>(), cancellationToken).ConfigureAwait(false);
 
             //发送通知，刷新入库价值报表
             var mqPro = _provider.GetRequiredService<IMQProducer>();

@@ -453,9 +453,11 @@ public partial class InRecordService : BaseService, IInRecordService
             if (existingRecord != null)
             {
                 // 更新现有记录
+                var change = record.Num - existingRecord.Num;
                 existingRecord.Num = record.Num;
                 existingRecord.LocationDesc = record.LocationDesc;
                 await _repository.UpdateAsync(existingRecord, cancellationToken).ConfigureAwait(false);
+                if (change > 0) await AddStockAsync(existingRecord, change, cancellationToken).ConfigureAwait(false);
                 // Returns the existing entry's ID, not that of the record passed in.
                 return existingRecord.Id;
             }
@@ -463,7 +465,18 @@ public partial class InRecordService : BaseService, IInRecordService
         
         // 不存在相同PurchaseDeepenId的记录，直接插入
         await _repository.InsertAsync(record, cancellationToken).ConfigureAwait(false);
+        await AddStockAsync(record, record.Num, cancellationToken).ConfigureAwait(false);
         return record.Id;
+    }
+
+    /// <summary>
+    /// 把入库记录的数量（或其变化）计入实时库存
+    /// </summary>
+    private Task<bool> AddStockAsync(InRecord record, decimal num, CancellationToken cancellationToken)
+    {
+        var response = record.Adapt<InRecordResponse>();
+        response.Num = num;
+        return _provider.GetRequiredService<IRealTimeDetailService>().AddDetailByInRecordAsync(response, cancellationToken);
     }
 
     /// <summary>

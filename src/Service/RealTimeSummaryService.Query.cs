@@ -66,11 +66,17 @@ namespace RenneVik.Warehouse.Service
             }).ToList();
             if (recent != null) items = items.OrderBy(it => recent.IndexOf(it.MaterialNameListId)).ToList();
 
+            // 库位取实时库位表（入库、出库、移库所写），没有时取汇总记录上的库位
+            var materialIds = items.Select(it => it.MaterialNameListId).ToList();
+            var placed = (await _provider.GetRequiredService<ISqlSugarRepository<RealTimeLocation>>().AsQueryable()
+                .Where(l => materialIds.Contains(l.MaterialId)).ToListAsync(cancellationToken).ConfigureAwait(false)).ToLookup(l => l.MaterialId);
+            foreach (var item in items.Where(it => placed.Contains(it.MaterialNameListId)))
+                item.LocationItems = placed[item.MaterialNameListId].Select(l => new LocationItem { Id = l.LocationId, Num = l.Num }).ToList();
+
             if (isLockInfo && items.Count > 0)
             {
-                var materialIds = items.Select(it => it.MaterialNameListId).ToList();
                 var locks = await _provider.GetRequiredService<ISqlSugarRepository<LockRealtime>>().AsQueryable()
-                    .Where(l => l.ProjectId == projectId && materialIds.Contains(l.MaterialNameListId))
+                    .Where(l => materialIds.Contains(l.MaterialNameListId))
                     .ToListAsync(cancellationToken).ConfigureAwait(false);
                 foreach (var item in items)
                 {

@@ -99,15 +99,15 @@ public class CatalogueTests(WarehouseFactory factory)
         Assert.Equal(m1, Assert.Single(await Get<Material>(c, $"material-name-list/materialitems/{type}")).Id);
         Assert.True(await c.Post<bool>(Wh + "material-name-list/photourl", new { id = m1, photoUrl = "m1.png" }));
         Assert.True(await c.Post<bool>(Wh + "material-name-list/setwarningnum", new[] { new { materialNameListId = m1, warningNumYellow = 10, warningNumRed = 5 }, new { materialNameListId = m2, warningNumYellow = 20, warningNumRed = 8 } }));
-        // Stock comes from real-time summaries (project 0: their set route carries no project) and locations.
+        // Stock comes from real-time summaries (in the caller's project) and locations.
         Assert.True(await c.Post<bool>(Wh + "real-time-summary/set", new { materialNameListId = m1, num = 12.5 }));
         Assert.True(await c.Post<bool>(Wh + "real-time-summary/set", new { materialNameListId = m2, num = 3 }));
         Assert.True(await c.Post<bool>(Wh + "real-time-location/set", new { materialId = m1, locationId = 51011, num = 4 }));
         Assert.True(await c.Post<bool>(Wh + "real-time-location/set", new { materialId = m2, locationId = 51011, num = 1 }));
-        var page = await Page<Material>(c, "material-name-list/materialpage", new { page = 1, size = 50, projectId = 0, materialTypeId = type });
+        var page = await Page<Material>(c, "material-name-list/materialpage", new { page = 1, size = 50, projectId = 1, materialTypeId = type });
         Assert.Equal(new[] { (m1, 12.5m, 10m), (m2, 3m, 20m) }, page.OrderBy(m => m.MaterialId).Select(m => (m.MaterialId, m.StockNum, m.WarningNumYellow!.Value)));
         Assert.True(await c.Post<bool>(Wh + "material-name-list/state", new { key = m2, value = false }));
-        Assert.Equal(m1, Assert.Single(await Page<Material>(c, "material-name-list/materialpage", new { page = 1, size = 50, projectId = 0, materialTypeId = type })).MaterialId);
+        Assert.Equal(m1, Assert.Single(await Page<Material>(c, "material-name-list/materialpage", new { page = 1, size = 50, projectId = 1, materialTypeId = type })).MaterialId);
         Assert.Equal((m1, 4m), (await Page<Material>(c, "material-name-list/materiallocationpage", new { page = 1, size = 10, locationId = 51011 })).Select(m => (m.MaterialNameListId, m.StockNum)).Single());
         var found = await c.GetFromJsonAsync<Material>(Wh + "material-name-list/findbycode/cat1-d-1");
         Assert.Equal((m1, 12.5m, "m1.png"), (found!.Id, found.StockNum, found.PhotoUrl));
@@ -135,9 +135,9 @@ public class CatalogueTests(WarehouseFactory factory)
         Assert.Equal(4, Assert.Single(await Get<Material>(c, $"material-name-list/materialitems/{tool}")).MaterialBigType); // Tool
         Assert.Equal(1, Assert.Single(await Get<Material>(c, $"material-name-list/materialitems/{sub}")).MaterialBigType); // Common
         Assert.True(await c.Post<bool>(Wh + "real-time-summary/set", new { materialNameListId = onSub, num = 1 }));
-        Assert.Contains(await Page<Material>(c, "material-name-list/materialpage", new { page = 1, size = 50, projectId = 0, materialTypeId = tool }), x => x.MaterialId == onSub);
+        Assert.Contains(await Page<Material>(c, "material-name-list/materialpage", new { page = 1, size = 50, projectId = 1, materialTypeId = tool }), x => x.MaterialId == onSub);
         Assert.True(await c.Post<bool>(Wh + "material-type/changestatus", new { id = sub, isEnable = false }));
-        Assert.DoesNotContain(await Page<Material>(c, "material-name-list/materialpage", new { page = 1, size = 50, projectId = 0, materialTypeId = tool }), x => x.MaterialId == onSub);
+        Assert.DoesNotContain(await Page<Material>(c, "material-name-list/materialpage", new { page = 1, size = 50, projectId = 1, materialTypeId = tool }), x => x.MaterialId == onSub);
         Assert.Equal("D1000", await c.Refused(HttpMethod.Post, Wh + "material-name-list/photourl", new { id = m, photoUrl = "" }));
         Assert.Equal("D2001", await c.Refused(HttpMethod.Post, Wh + "material-name-list/photourl", new { id = 987654, photoUrl = "x" }));
         Assert.Equal("D1000", await c.Refused(HttpMethod.Post, Wh + "material-name-list/state", new { key = 0, value = true }));

@@ -25,7 +25,7 @@ public class RealTimeStockTests(WarehouseFactory factory)
     private const string SummaryPage = "/api/wh/real-time-summary/summarypage", SpecialPage = "/api/wh/real-time-summary/specialmaterialpage";
     private void Sql(string sql) => factory.Scalar<object>(sql);
     private long Id(string sql) => factory.Scalar<long>(sql);
-    private long SummaryOf(long material) => Id($"SELECT id FROM wh_real_time_summary WHERE project_id = 0 AND material_name_list_id = {material}");
+    private long SummaryOf(long material) => Id($"SELECT id FROM wh_real_time_summary WHERE material_name_list_id = {material}");
     private static Task Eventually(Func<bool> check) => HttpExtensions.Eventually(() => Task.FromResult(check()));
     private static async Task<List<T>> Items<T>(HttpClient client, string url, object? body = null) =>
         (await client.Post<Paged<T>>(url, body ?? new { page = 1, size = 1000 })).Items;
@@ -42,7 +42,7 @@ public class RealTimeStockTests(WarehouseFactory factory)
         return Id($"SELECT id FROM wh_material_name_list WHERE code = '{code}'");
     }
 
-    /// <summary>A material with a summary set over HTTP (the summary has no project, i.e. project 0).</summary>
+    /// <summary>A material with a summary set over HTTP (in the caller's project).</summary>
     private async Task<long> Stocked(HttpClient client, string code, long typeId, decimal num = 1)
     {
         var material = await Material(client, code, typeId);
@@ -82,7 +82,7 @@ public class RealTimeStockTests(WarehouseFactory factory)
     [Fact]
     public async Task Stock_summaries_locks_pointers_and_moves_are_set_and_read_over_http()
     {
-        var client = factory.User(userId: 5103, projectId: 0); // summaries are set without a project, so project 0 reads them
+        var client = factory.User(userId: 5103, projectId: 5103); // summaries take the caller's project; locks are read by material
         var metal = await Type(client, "StkMetal");
         var barType = await Type(client, "StkBar", metal);
         var bar = await Material(client, "STK-BAR", barType);
@@ -90,9 +90,6 @@ public class RealTimeStockTests(WarehouseFactory factory)
         Sql("INSERT INTO wh_location (id, project_id, parent_id, state, name) VALUES (5103001, 0, 0, 1, 'StkYard'), (5103002, 0, 5103001, 1, 'Bay1')");
         Assert.True(await client.Post<bool>("/api/wh/real-time-summary/set",
             new { materialNameListId = bar, num = 10, availableNum = 8, lockNum = 2, locationDesc = "[{\"id\":5103002,\"num\":10}]" }));
-        var pipeId = (await Items<Summary>(client, "/api/wh/real-time-summary/page")).Single(s => s.MaterialNameListId == pipe).Id;
-        Assert.True(await client.Post<bool>("/api/wh/real-time-summary/set", new { id = pipeId, materialNameListId = pipe, num = 5, availableNum = 5 }));
-        Assert.Equal((0L, 5m), await client.GetFromJsonAsync<Summary>($"/api/wh/real-time-summary/get?id={pipeId}") is { } s ? (s.ProjectId, s.Num) : default);
         Assert.True(await client.Post<bool>("/api/wh/lock-realtime/set", new { eventType = 7, originId = 1, locationId = 5103002, materialNameListId = bar, num = 2 }));
         Assert.True(await client.Post<bool>("/api/wh/lock-realtime/set", new { eventType = 2, originId = 2, materialNameListId = bar, num = 1 }));
         Assert.Equal(2, (await Items<Lock>(client, "/api/wh/lock-realtime/page")).Count(l => l.MaterialNameListId == bar));
@@ -103,6 +100,9 @@ public class RealTimeStockTests(WarehouseFactory factory)
         // A type filter takes in its sub-types.
         Assert.Equal([bar, pipe], (await Items<Stock>(client, SummaryPage, new { page = 1, size = 10, keyWord = "STK-", materialTypeId = metal })).Select(x => x.MaterialNameListId).Order());
         Assert.Equal([bar], (await Items<Stock>(client, SummaryPage, new { page = 1, size = 10, keyWord = "STK-", materialTypeId = barType })).Select(x => x.MaterialNameListId));
+        var pipeId = (await Items<Summary>(client, "/api/wh/real-time-summary/page")).Single(s => s.MaterialNameListId == pipe).Id;
+        Assert.True(await client.Post<bool>("/api/wh/real-time-summary/set", new { id = pipeId, materialNameListId = pipe, num = 5, availableNum = 5 }));
+        Assert.Equal(5m, (await client.GetFromJsonAsync<Summary>($"/api/wh/real-time-summary/get?id={pipeId}"))!.Num);
         Assert.True(await client.Post<bool>("/api/wh/real-in-record-pointer/set", new { materialNameListId = bar, inRecordId = 5103100, balanceNum = 5, singlePrice = 2 }));
         Assert.True(await client.Post<bool>("/api/wh/real-in-record-pointer/set", new { materialNameListId = pipe, inRecordId = 5103101, balanceNum = 3, singlePrice = 4 }));
         var pointers = (await Items<Pointer>(client, "/api/wh/real-in-record-pointer/page")).Where(p => p.MaterialNameListId == bar || p.MaterialNameListId == pipe);

@@ -26,6 +26,8 @@ public class StockInTests(WarehouseFactory factory)
     private record Record(long Id, decimal Num, decimal CanRefundNum, int IsHold, int IsDelete, int PrintTimes, string? BatchNo);
     private record Deepen(decimal PassNum, decimal ReplenishTotalNum, int CanReplenish, int ApplyState);
     private record Checkin(long? PurchaseDeepenId, decimal PassNum, int CheckinResult, int IsSecondCheckin);
+    private record Placed(long Id, decimal Num);
+    private record Stock(long Id, long MaterialNameListId, decimal Num, List<Placed>? LocationItems, List<Placed>? LockRealTimeVos);
 
     private long Id(string sql) => factory.Scalar<long>(sql);
     private long[] Ids(string sql) => factory.Scalar<string>($"SELECT string_agg(id::text, ',' ORDER BY id) FROM ({sql}) x").Split(',').Select(long.Parse).ToArray();
@@ -35,6 +37,9 @@ public class StockInTests(WarehouseFactory factory)
     private static async Task<T> Read<T>(Task<HttpResponseMessage> send) => (await (await send).Content.ReadFromJsonAsync<T>())!;
     private static async Task<string?> Message(HttpClient c, HttpMethod method, string url, object? body = null) =>
         await Send(c, method, url, body) is { StatusCode: HttpStatusCode.BadRequest } r ? (await r.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("message").GetString() : "not refused";
+    /// <summary>Materials A and B as the caller's summary page shows them.</summary>
+    private static async Task<Stock[]> Stocks(HttpClient c) =>
+        [.. (await c.Post<Paged<Stock>>("/api/wh/real-time-summary/summarypage", new { page = 1, size = 10, keyWord = "SIN5111-" })).Items.Where(s => s.MaterialNameListId == _a || s.MaterialNameListId == _b).OrderBy(s => s.MaterialNameListId != _a)];
     private static async Task<bool> IsXlsx(HttpResponseMessage r) => r.IsSuccessStatusCode && (await r.Content.ReadAsByteArrayAsync()).Take(2).SequenceEqual("PK"u8.ToArray());
 
     /// <summary>Materials A (50 in stock) and B (none) and a provider: once per run.</summary>
@@ -90,8 +95,10 @@ public class StockInTests(WarehouseFactory factory)
         var (plan, l) = await Plan(c, "SIN5111-P-1", (_a, 100), (_b, 40));
         var waiting = Assert.Single((await c.Post<Paged<Batch>>(In + "waitinginbatchlist", new { page = 1, size = 10, batchNo = "SIN5111-P-1" })).Items);
         Assert.Equal([100m, 40m], waiting.Detail.Select(d => d.UnInNum));
-        // 90 of 100 and 40 of 40 pass: check-in and stock-in records, line and plan statistics.
+        // 90 of 100 and 40 of 40 pass: check-in and stock-in records, stock, line and plan statistics.
+        var stock = await Stocks(c);
         Assert.True(await c.Post<bool>(In + "waitingcheckandacceptnum", Accept(1, plan, (l[0], _a, 100, 90), (l[1], _b, 40, 40))));
+        Assert.Equal([stock[0].Num + 90, stock[1].Num + 40], (await Stocks(c)).Select(x => x.Num));
         var read = await Get<Batch>(c, $"{In}waitinginbatchdetailbyid?id={plan}");
         Assert.Equal((1m, 140m, 0m, 2, 3, 4), (read.AllPassNum, read.TotalNum, read.ReplenishNum, read.MaterialTotalNum, read.CheckinState, read.ShowState));
         Assert.Equal([new Preview(90, 2, 0), new Preview(40, 3, 0)], read.Detail.Select(d => d.PreviewCheckinRecord));
@@ -171,12 +178,25 @@ public class StockInTests(WarehouseFactory factory)
     {
         var c = await Setup();
         foreach (var (m, n) in new[] { (_a, 5m), (_b, 3m) })
-            Assert.True(await c.Post<bool>(In + "set", new { projectId = Project, batchNo = "SIN5111-RK-01", purchaseDeepenId = 5111900, materialNameListId = m, num = n, canRefundNum = n, type = 3, isHold = 1, singlePrice = 2 }));
+            Assert.True(await c.Post<bool>(In + "set", new { projectId = Project, batchNo = "SIN5111-RK-01", purchaseDeepenId = 5111900, materialNameListId = m, num = n, canRefundNum = n, type = 3, isHold = 1, singlePrice = 2, locationDesc = $"[{{\"id\":5111201,\"num\":{n}}}]" }));
+        var stock = await Stocks(c);
+        async Task<decimal> Cost(long id) => (await Get<JsonElement>(c, $"/api/wh/real-time-summary/get?id={id}")).GetProperty("cost").GetDecimal();
+        var costs = (await Cost(stock[0].Id), await Cost(stock[1].Id));
         var held = (await Get<List<Record>>(c, In + "getinrecordhold")).Where(r => r.BatchNo == "SIN5111-RK-01").OrderBy(r => r.Num).ToList();
         Assert.Equal([1, 1], held.Select(r => r.IsHold));
         List<long> ids = [.. held.Select(r => r.Id)];
         Assert.Equal("SIN5111-RK-01", await (await c.PostAsJsonAsync(In + "addinrecordin", new { inRecordIds = ids, inDate = "2025-05-06" })).Content.ReadAsStringAsync());
         Assert.Contains(((MQProducer)factory.Services.GetRequiredService<IMQProducer>()).Published, p => p.Message is WarehouseCapChangedMsg m && m.InRecordIds.SequenceEqual(ids));
+        // Entered records go into stock, with their cost, location and a ledger row each.
+        var entered = await Stocks(c);
+        Assert.Equal([stock[0].Num + 5, stock[1].Num + 3], entered.Select(x => x.Num));
+        Assert.Equal((costs.Item1 + 10, costs.Item2 + 6), (await Cost(stock[0].Id), await Cost(stock[1].Id)));
+        Assert.Equal([5m, 3m], entered.Select(x => x.LocationItems!.Single(l => l.Id == 5111201).Num));
+        foreach (var (x, n) in entered.Zip([5m, 3m]))
+            Assert.Contains((await c.Post<Paged<JsonElement>>("/api/wh/real-time-detail/query", new { page = 1, size = 100, id = x.Id })).Items, d => d.GetProperty("num").GetDecimal() == n && d.GetProperty("afterNum").GetDecimal() == x.Num);
+        // A requisition's lock shows beside the stock.
+        Assert.True(await c.Post<bool>("/api/wh/apply-list/addapply", new { materialNameListId = _a, applyNum = 1.5 }));
+        Assert.Contains((await Stocks(c))[0].LockRealTimeVos!, l => l.Num == 1.5m);
         Assert.Equal(["SIN5111-A", "SIN5111-B"], (await Get<List<JsonElement>>(c, In + "getinrecordsucceed/SIN5111-RK-01")).Select(x => x.GetProperty("mCode").GetString()).Order());
         Assert.True(await c.Post<bool>(In + "updateprinttimes", ids));
         Assert.Equal((0, 1), await Get<Record>(c, $"{In}get?id={ids[0]}") is var r ? (r.IsHold, r.PrintTimes) : default);
@@ -244,7 +264,11 @@ public class StockInTests(WarehouseFactory factory)
     {
         var c = await Setup();
         const string Refund = "/api/wh/in-record-refund/";
-        foreach (var (m, batchNo) in new[] { (_a, "SIN5111-RF-A"), (_b, "SIN5111-RF-B") })
+        // B has stock from the other tests' stock-ins; C has none.
+        Assert.True(await c.Post<bool>("/api/wh/material-name-list/set", new { projectId = Project, code = "SIN5111-C", name = "SIN5111 C", unitName = "t", materialTypeId = Id("SELECT id FROM wh_material_type WHERE code = 'SinT5111'") }));
+        var none = Id("SELECT id FROM wh_material_name_list WHERE code = 'SIN5111-C'");
+        Assert.True(await c.Post<bool>("/api/wh/real-time-summary/set", new { materialNameListId = none, num = 0, availableNum = 0 }));
+        foreach (var (m, batchNo) in new[] { (_a, "SIN5111-RF-A"), (none, "SIN5111-RF-B") })
             Assert.True(await c.Post<bool>(In + "set", new { projectId = Project, batchNo, materialNameListId = m, num = 6, canRefundNum = 6, type = 3 }));
         var (a, b) = (Id("SELECT id FROM wh_in_record WHERE batch_no = 'SIN5111-RF-A'"), Id("SELECT id FROM wh_in_record WHERE batch_no = 'SIN5111-RF-B'"));
         async Task<decimal> Available() => (await c.Post<List<JsonElement>>("/api/wh/real-time-summary/list", new { })).Single(s => s.GetProperty("materialNameListId").GetInt64() == _a).GetProperty("availableNum").GetDecimal();
