@@ -9,26 +9,8 @@ namespace RenneVik.Warehouse.Service;
 /// <summary>
 /// 入库单服务接口
 /// </summary>
-public interface IInOrderService : IDynamicApiController, ITransient
+public interface IInOrderService : IDynamicApiController, ITransient, IAuditSubjectService
 {
-    /// <summary>审核类型</summary>
-    SubjectType SubjectType { get; }
-
-    /// <summary>审核状态类型</summary>
-    System.Type StatusType { get; }
-
-    /// <summary>入库单是否提交（状态低于审核中）</summary>
-    Task<bool> CheckAsync(long id, CancellationToken cancellationToken = default);
-
-    /// <summary>驳回审核</summary>
-    Task<(bool, int)> RejectAsync(RejectAuditRequest request, CancellationToken cancellationToken = default);
-
-    /// <summary>同意审核</summary>
-    Task<(bool, int)> AgreeAsync(AgreeAuditRequest request, CancellationToken cancellationToken = default);
-
-    /// <summary>进入下一轮审核</summary>
-    Task<(bool, int)> NextAsync(NextAuditRequest request, CancellationToken cancellationToken = default);
-
     /// <summary>获取入库单列表</summary>
     Task<IEnumerable<InOrderItemResponse>> GetListAsync(ListInOrderRequest request, CancellationToken cancellationToken = default);
 

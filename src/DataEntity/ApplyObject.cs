@@ -114,22 +114,25 @@ namespace RenneVik.Warehouse.DataEntity
         public virtual DateTime DrawTime { get; set; }
 
         /// <summary>
-        /// 类型：1班组；2个人
+        /// 类型：1班组；2个人（未设置时按 UserId、TeamId 取，下同）
         /// </summary>
         [SugarColumn(ColumnDescription = "类型：1班组；2个人", DefaultValue = "0")]
-        public virtual int TypeId { get; set; }
+        public virtual int TypeId { get => _typeId > 0 ? _typeId : UserId > 0 ? 2 : TeamId > 0 ? 1 : 0; set => _typeId = value; }
+        private int _typeId;
 
         /// <summary>
         /// 领用对象名称
         /// </summary>
         [SugarColumn(ColumnDescription = "领用对象名称", Length = 600)]
-        public virtual string CollectName { get; set; }
+        public virtual string CollectName { get => _collectName ?? (UserId > 0 ? UserName : TeamId > 0 ? TeamName : null); set => _collectName = value; }
+        private string _collectName;
 
         /// <summary>
         /// 领用对象id
         /// </summary>
         [SugarColumn(ColumnDescription = "领用对象id", Length = 600)]
-        public virtual string CollectId { get; set; }
+        public virtual string CollectId { get => _collectId ?? (UserId > 0 ? UserId.ToString() : TeamId > 0 ? TeamId.ToString() : null); set => _collectId = value; }
+        private string _collectId;
 
         /// <summary>
         /// 班次id

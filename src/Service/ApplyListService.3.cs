@@ -342,6 +342,6 @@ public partial class ApplyListService : BaseService, IApplyListService, IAuditSu
         // Releases the whole reservation and returns only the part not issued to available stock,
         // so locking 10 and issuing 7 gives LockNum -10 and AvailableNum +3.
         record.AvailableNum += applyNum - outNum;
-        return await _realSumRepository.AsUpdateable(record).UpdateColumns(it => new { it.AvailableNum, it.LockNum }).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false) <= 0;
+        return await _realSumRepository.AsUpdateable(record).UpdateColumns(it => new { it.AvailableNum, it.LockNum }).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false) > 0;
     }
 }

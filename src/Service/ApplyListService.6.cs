@@ -316,7 +316,7 @@ namespace RenneVik.Warehouse.Service
             if (@object > 0 && request.AuditState == ApprovalProcess.Rejected)
             {
                 long applyId = request.OuterId;
-                await Task.Factory.StartNew(async () => await UpdateApplyStatusAsync(applyId, request.AuditState == ApprovalProcess.Rejected, cancellationToken).ConfigureAwait(false));
+                await Task.Factory.StartNew(async () => await UpdateApplyStatusAsync(applyId, request.AuditState == ApprovalProcess.Rejected, cancellationToken).ConfigureAwait(false)).Unwrap();
             }
             return (@object>0,(int)request.AuditState);
         }

@@ -748,8 +748,8 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
         var success = await this.UpdatePurchaseBatchAuditInfoAsync(request, cancellationToken).ConfigureAwait(false);
         if (!success) return (false, (int)targetStatus);
 
-        // Continues only while PurchaseState is 0.
-        if (!await this._repository.IsAnyAsync(it => it.Id == request.Id && it.PurchaseState == 0, cancellationToken))
+        // Continues only while the plan is Unplanned or Pending, as CheckAsync allows.
+        if (!await this._repository.IsAnyAsync(it => it.Id == request.Id && (it.PurchaseState == PurchasePlanStatus.Unplanned || it.PurchaseState == PurchasePlanStatus.Pending), cancellationToken))
             return (false, (int)targetStatus);
 
         // 更新采购深化状态为未满足
@@ -805,7 +805,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
         var success = await this.UpdatePurchaseBatchAuditInfoAsync(request, cancellationToken).ConfigureAwait(false);
         if (!success) return (false, (int)targetStatus);
 
-        if (!await this._repository.IsAnyAsync(it => it.Id == request.Id && it.PurchaseState == 0, cancellationToken))
+        if (!await this._repository.IsAnyAsync(it => it.Id == request.Id && (it.PurchaseState == PurchasePlanStatus.Unplanned || it.PurchaseState == PurchasePlanStatus.Pending), cancellationToken))
             return (false, (int)targetStatus);
 
         // 更新采购深化状态为已满足

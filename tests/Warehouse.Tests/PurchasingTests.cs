@@ -160,11 +160,14 @@ public class PurchasingTests(WarehouseFactory factory)
         Assert.Contains((await bea.Post<Paged<JsonElement>>(Batch + "queryappmypurchaseaudit", new { page = 1, size = 10 })).Items, x => x.GetProperty("id").GetInt64() == id);
         Assert.True(await ann.Post<bool>(Audit_ + "urgereview", new { id, sceneId = 1 }));
         Assert.Contains(factory.Services.GetRequiredService<NotificationClient>().Sent, n => n.Type == 7001 && n.UserId == 62 && n.Params["Id"] == id.ToString());
+        // The second step's auditor agrees: the plan passes.
+        Assert.True(await cal.Post<bool>(Audit_ + "audit", Audit(id, 1, 2, 1)));
+        Assert.Equal(2, (await Get<Plan>(ann, $"{Batch}getdetail?id={id}")).PurchaseState);
         // A rejected plan hands its requirements back; reinitiated, its first step is due again.
         Assert.True(await ann.Post<bool>(Batch + "createplan", new { batchNo = "BUY5109-P-002", auditDays = 2, items = new[] { new { deepId = d[2].Id, estimatedSinglePrice = 4 } } }));
         var second = await Option(ann, "BUY5109-P-002");
         var checks = (await bea.Post<JsonElement>(Audit_ + "batchcheck", new { ids = new[] { id, second }, sceneId = 1 })).GetProperty("items").Deserialize<List<Check>>(JsonSerializerOptions.Web);
-        Assert.Equal([new Check(id, false, 2), new Check(second, true, 1)], checks);
+        Assert.Equal([new Check(id, false, 3), new Check(second, true, 1)], checks);
         Assert.True(await bea.Post<bool>(Audit_ + "audit", Audit(second, 1, 1, 2, remark: "too dear")));
         Assert.Equal(3, (await Get<Plan>(ann, $"{Batch}getdetail?id={second}")).PurchaseState);
         Assert.Equal((1, 3), (await Deepens(ann, "j13"))[2] is var back ? (back.Status, back.PlanStatus ?? 0) : default);

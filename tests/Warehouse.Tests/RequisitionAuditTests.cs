@@ -114,8 +114,8 @@ public class RequisitionAuditTests(WarehouseFactory factory)
         var local = await Requisition(c, material, "aud-outer-d", outerId: "local");
         Assert.Equal(new Outcome(true, 3), await c.Post<Outcome>(Wh + "apply-list/reject-audit", new { id = rejected, auditNum = 1, remark = "no" }));
         Assert.Equal(2, batches.Statuses[770001]);
-        // (next-audit's rejection also tells the batch, in a background task that outlives the request: not checked, see the report)
         Assert.Equal(new Outcome(true, 4), await c.Post<Outcome>(Wh + "apply-list/next-audit", new { outerId = turnedDown, auditNum = 1, sign = "x", auditState = 4 }));
+        Assert.Equal(2, batches.Statuses[770002]);
         Assert.Equal(4, (await Get(c, turnedDown)).ApplyState);
         // apply-status: a numeric outer id goes to the batch; any other answers true without a call
         Assert.True(await (await c.PutAsync($"{Wh}apply-list/apply-status/{passed}/false", null)).Content.ReadFromJsonAsync<bool>());

@@ -109,6 +109,10 @@ public class RequisitionTests(WarehouseFactory factory)
         // A team requisition drops the user of its objects.
         Assert.Equal([(501L, 0L, 2m), (502L, 0L, 1m), (0L, 88L, 2m)], objects.OrderBy(o => o.Id).Select(o => (o.UserId, o.TeamId, o.ApplyNum)));
         Assert.Equal((0, true), await DetailOf(client, first.Id) is var d ? (d.ApplyState, d.IsCollect) : default);
+        // The detail and the recipient list name the people, or the team, the requisition was filed for.
+        Assert.Equal([new Person(501, "Bo", 2), new Person(502, "Cy", 1)], d.UserApplies.OrderBy(p => p.UserId));
+        Assert.Equal([new Team(88, "Red", 2)], (await DetailOf(client, rows[1].Id)).TeamApplies);
+        Assert.Equal([1m, 2m], (await client.Post<List<Num>>(Url + "applyobjectitems", new { key = first.Id, value = true })).Select(n => n.ApplyNum).Order());
     }
 
     [Fact]

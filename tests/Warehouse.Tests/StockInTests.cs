@@ -221,6 +221,13 @@ public class StockInTests(WarehouseFactory factory)
         var got = await Get<JsonElement>(c, $"/api/wh/in-order/get?id={io}");
         Assert.Equal(("SIN5111-IN-1b", "gate", "r", "SIN5111 Supply"), (got.GetProperty("orderNo").GetString(), got.GetProperty("address").GetString(), got.GetProperty("remark").GetString(), got.GetProperty("providerName").GetString()));
         Assert.Equal(("SIN5111-B", 7m), Assert.Single(got.GetProperty("records").EnumerateArray()) is var rec ? (rec.GetProperty("materialCode").GetString(), rec.GetProperty("num").GetDecimal()) : default);
+        // An in-order goes through its audit (scene 7) and leaves workflow records.
+        Assert.True(await c.Post<bool>("/api/wh/audit-scene/set", new { id = 7, name = "in-order", startSequence = 1, isMandatorySign = false }));
+        Assert.True(await c.Post<bool>("/api/wh/audit-roles/set", new { sceneId = 7, sequence = 1, name = "SIN5111-io" }));
+        Assert.True(await c.Post<bool>("/api/wh/auditors/set", new { sceneId = 7, roleId = Id("SELECT id FROM wh_audit_roles WHERE name = 'SIN5111-io'"), personnelId = 51, name = "Ivy", projectId = Project }));
+        Assert.True(await c.Post<bool>("/api/wh/purchase-audit/audit", new { id = io, sceneId = 7, sequence = 1, result = 1 }));
+        Assert.Equal(2, (await Get<JsonElement>(c, $"/api/wh/in-order/get?id={io}")).GetProperty("status").GetInt32());
+        Assert.Contains(await c.Post<List<JsonElement>>("/api/wh/workflow-record/list", new { }), w => w.GetProperty("subjectId").GetInt64() == io);
     }
 
     [Fact]

@@ -1,9 +1,9 @@
 // Tables of other platform modules that the purchasing code reads (only the members it uses). The warehouse does not
-// own or create them.
+// own them; marked [OtherModuleTable]: named without the warehouse prefix, created empty at start only where missing.
 namespace RenneVik.Warehouse.DataEntity;
 
 /// <summary>采购订单明细（采购模块）</summary>
-[SugarTable("PurchaseOrderItems", "采购订单明细")]
+[SugarTable("PurchaseOrderItems", "采购订单明细"), OtherModuleTable]
 public class PurchaseOrderItems
 {
     [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
@@ -24,7 +24,7 @@ public class PurchaseOrderItems
 }
 
 /// <summary>工区材料申请（施工模块）</summary>
-[SugarTable("WorkareaMaterialApply", "工区材料申请")]
+[SugarTable("WorkareaMaterialApply", "工区材料申请"), OtherModuleTable]
 public class WorkareaMaterialApply
 {
     [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
@@ -32,7 +32,7 @@ public class WorkareaMaterialApply
 }
 
 /// <summary>工区（施工模块）</summary>
-[SugarTable("Workarea", "工区")]
+[SugarTable("Workarea", "工区"), OtherModuleTable]
 public class Workarea
 {
     [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
@@ -41,7 +41,7 @@ public class Workarea
 }
 
 /// <summary>站点（施工模块）</summary>
-[SugarTable("Site", "站点")]
+[SugarTable("Site", "站点"), OtherModuleTable]
 public class Site
 {
     [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
