@@ -42,6 +42,9 @@ using (var connection = new DataConnection(new DataOptions().UsePostgreSQL(conne
     new CodeFirst(connection).InitTables(entities);
 }
 
+// What the stand-ins of other platform services answer (stubs/Platform/platform-data.json).
+RenneVik.Warehouse.PlatformData.Load(app.Services, Path.Combine(AppContext.BaseDirectory, "platform-data.json"));
+
 app.UseFurionStandIn();
 app.Run();
 

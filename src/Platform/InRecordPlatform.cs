@@ -1,8 +1,6 @@
 // Platform members the stock-in services (InRecordService and its pieces, CheckinRecordService, InRecordRefundService)
-// call and nobody declares: small extension methods, spreadsheet export helpers, constants, the check-in record filters,
-// and two stand-ins for other platform services: the MQ producer (IMQProducer; keeps every message it is asked to
-// publish, Published) and the warehouse authenticator (IWarehouseAuthenticator; the projects a caller may read: the
-// caller's own project plus those granted through Grant).
+// call and nobody declares: small extension methods, spreadsheet export helpers, constants and the check-in record
+// filters. The stand-ins of the MQ producer and the warehouse authenticator are in stubs/Platform/StockInClients.cs.
 using System.Collections.Concurrent;
 using System.Data;
 using System.Linq.Expressions;
@@ -88,54 +86,6 @@ namespace RenneVik.Constanst
     {
         /// <summary>仓库变动（入库价值报表据此刷新）</summary>
         public const string WarehouseChanged = "RenneVik.Warehouse.Changed";
-    }
-}
-
-namespace RenneVik.CAP.Abstraction
-{
-    /// <summary>消息队列生产者（平台服务）</summary>
-    public interface IMQProducer
-    {
-        void Publish(string channel, object message, string callbackName = null);
-    }
-
-    /// <summary>Stand-in for the platform MQ producer: keeps every message it is asked to publish.</summary>
-    public class MQProducer : IMQProducer, ISingleton
-    {
-        public ConcurrentQueue<(string Channel, object Message)> Published { get; } = new();
-
-        public void Publish(string channel, object message, string callbackName = null) => Published.Enqueue((channel, message));
-    }
-}
-
-namespace RenneVik.Project.Integration.Authenticate
-{
-    /// <summary>仓库数据权限：调用者可看的项目</summary>
-    public interface IWarehouseAuthenticator
-    {
-        Task<List<long>> GetAllProjectIdAsync();
-    }
-
-    /// <summary>Stand-in for the warehouse authenticator: the caller's own project (X-Project-Id, 0 when absent) plus the
-    /// projects granted to the caller through Grant.</summary>
-    public class WarehouseAuthenticator : IWarehouseAuthenticator, ISingleton
-    {
-        private readonly ConcurrentDictionary<long, ConcurrentDictionary<long, bool>> _grants = new();
-
-        /// <summary>Lets a user read the warehouse data of these projects.</summary>
-        public void Grant(long userId, params long[] projectIds)
-        {
-            var set = _grants.GetOrAdd(userId, _ => new());
-            foreach (var id in projectIds) set[id] = true;
-        }
-
-        public Task<List<long>> GetAllProjectIdAsync()
-        {
-            var user = App.User;
-            var ids = new List<long> { user.ProjectId };
-            if (_grants.TryGetValue(user.UserId, out var granted)) ids.AddRange(granted.Keys);
-            return Task.FromResult(ids.Distinct().ToList());
-        }
     }
 }
 

@@ -1,5 +1,6 @@
 // Platform members the stock-out, return and order code calls: small extension methods, the tree walk over {Id, parent}
-// queries, paging with a projection, the per-date order-number sequence and the out-price cache.
+// queries, paging with a projection and the per-date order-number sequence. The out-price cache's stand-in
+// (CacheChemistry) is in stubs/Platform/OutPriceCache.cs.
 using System.Reflection;
 using RenneVik.Request;
 using SqlSugar;
@@ -56,26 +57,6 @@ namespace RenneVik
             var date = DateTime.Now.ToString("yyyyMMdd");
             var next = Sequences.AddOrUpdate($"{prefix}{date}", 1, (_, current) => current + 1);
             return Task.FromResult($"{date}{next:D4}");
-        }
-    }
-
-    /// <summary>
-    /// The out-price cache (a platform cache of other products): per material the last consumption material (id, name)
-    /// used to price an outbound. Stand-in: keeps what is put in through SetOutPrice and answers from it.
-    /// </summary>
-    public static class CacheChemistry
-    {
-        private static readonly ConcurrentDictionary<long, ValueText<long, string>> OutPrices = new();
-
-        /// <summary>Puts in the last consumption material of a material.</summary>
-        public static void SetOutPrice(long materialId, long consumptionMaterialId, string consumptionMaterialName) =>
-            OutPrices[materialId] = new ValueText<long, string>(consumptionMaterialId, consumptionMaterialName);
-
-        /// <summary>The cached entries of the given materials (materials without one are left out); null when none is cached.</summary>
-        public static Task<Dictionary<long, ValueText<long, string>>?> TryGetOutPriceCache(IEnumerable<long> materialIds)
-        {
-            var found = (materialIds ?? []).Distinct().Where(OutPrices.ContainsKey).ToDictionary(id => id, id => OutPrices[id]);
-            return Task.FromResult(found.Count == 0 ? null : found);
         }
     }
 }

@@ -162,6 +162,8 @@ public class ListPurchaseDeepenRequest
 /// </summary>
 public class PurchaseRequisitionRequest : PageRequest
 {
+    /// <summary>关键字（物料名称或编码）</summary>
+    public string? Keyword { get; set; }
 }
 
 /// <summary>
@@ -169,6 +171,8 @@ public class PurchaseRequisitionRequest : PageRequest
 /// </summary>
 public class PurchasePlanItemsRequest : PageRequest
 {
+    /// <summary>关键字（物料名称或编码）</summary>
+    public string? Keyword { get; set; }
 }
 
 /// <summary>

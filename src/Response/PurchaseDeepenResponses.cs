@@ -198,6 +198,12 @@ public class PurchaseRequisitionItemResponse : IPurchaseRequisitionItemResponse
 /// </summary>
 public class PurchasePlanItemsResponse : IPurchaseRequisitionItemResponse
 {
+    /// <summary>物料名称</summary>
+    public string? MaterialName { get; set; }
+
+    /// <summary>物料编码</summary>
+    public string? MaterialCode { get; set; }
+
     /// <summary>序号（本页内从 1 起）</summary>
     public int Sequence { get; set; }
 

@@ -99,8 +99,8 @@ public class PurchasingTests(WarehouseFactory factory)
             .OrderBy(p => p.GetProperty("materialId").GetInt64()).Select(p => p.GetProperty("sampleImage").GetString()));
         // The purchasing platform's requirements are numbered per page and carry who deepened them.
         var platform = factory.Services.GetRequiredService<PurchasePlatformService>();
-        platform.Add(new PurchaseRequisitionItemResponse { Id = 1, MaterialName = "Buy A", ApplyId = d[0].ApplyListId!.Value });
-        platform.Add(new PurchaseRequisitionItemResponse { Id = 2, MaterialName = "elsewhere", ApplyId = 424242 });
+        platform.Add(new PurchaseRequisitionItemResponse { Id = 1, MaterialName = "Buy A", ApplyId = d[0].ApplyListId!.Value }, Project);
+        platform.Add(new PurchaseRequisitionItemResponse { Id = 2, MaterialName = "elsewhere", ApplyId = 424242 }, Project);
         var requisitions = (await ann.Post<Paged<PurchaseRequisitionItemResponse>>(Deepen_ + "getrequisitions", new { page = 1, size = 50 })).Items;
         Assert.Equal([(1, "Ann", PurchaseRequisitionStatus.已下单), (2, null, default)], requisitions.Select(r => (r.Sequence, r.PickUser, r.Status)));
         Assert.True(await ann.Post<bool>(Deepen_ + "setredeepen", new { id = d[1].Id, realPurchaseNum = 5, auditPurchaseNum = 5, estimatedSinglePrice = 12, orderNo = "PO5109-J12" }));

@@ -1,8 +1,10 @@
 // Stand-ins for other platform services that can't be had here: the notification centre (INotificationClient) and
 // the sign-in service's user directory (IAuthClient). The notification stand-in keeps every notification it is given
-// (Sent); the directory answers the users granted a menu or permission through Grant.
+// (Sent) and logs one line for each; the directory answers the users granted a menu or permission through Grant
+// (platform-data.json's "grants", or a test).
 using System.Collections.Concurrent;
 using Furion.DependencyInjection;
+using Microsoft.Extensions.Logging;
 
 namespace RenneVik.Message.Request
 {
@@ -30,14 +32,15 @@ namespace RenneVik.Message.Client
         Task SendAsync(SendTypeNotificationRequest request, CancellationToken cancellationToken = default);
     }
 
-    /// <summary>Stand-in for the notification centre: keeps what it is asked to send.</summary>
-    public class NotificationClient : INotificationClient, ISingleton
+    /// <summary>Stand-in for the notification centre: keeps and logs what it is asked to send.</summary>
+    public class NotificationClient(ILogger<NotificationClient> logger) : INotificationClient, ISingleton
     {
         public ConcurrentQueue<SendTypeNotificationRequest> Sent { get; } = new();
 
         public Task SendAsync(SendTypeNotificationRequest request, CancellationToken cancellationToken = default)
         {
             Sent.Enqueue(request);
+            logger.LogInformation("Notification {Type} to user {UserId}: {Params}", request.Type, request.UserId, JsonConvert.SerializeObject(request.Params));
             return Task.CompletedTask;
         }
     }

@@ -1,8 +1,9 @@
 // Stand-in for the platform's message centre (its in-app notices, not rebuilt here): the notice request and enums the
-// stock-out code sends, and a client that keeps every notice it is given (Sent). MessageService.SendMessageAsync
+// stock-out code sends, and a client that keeps (Sent) and logs every notice it is given. MessageService.SendMessageAsync
 // hands the notices to it.
 using System.Collections.Concurrent;
 using Furion.DependencyInjection;
+using Microsoft.Extensions.Logging;
 
 namespace RenneVik.Enums
 {
@@ -65,14 +66,15 @@ namespace RenneVik.Message.Client
         Task<bool> AddAsync(AddMessageRequest request, CancellationToken cancellationToken = default);
     }
 
-    /// <summary>Stand-in for the message centre: keeps what it is asked to send.</summary>
-    public class MessageCentreClient : IMessageCentreClient, ISingleton
+    /// <summary>Stand-in for the message centre: keeps and logs what it is asked to send.</summary>
+    public class MessageCentreClient(ILogger<MessageCentreClient> logger) : IMessageCentreClient, ISingleton
     {
         public ConcurrentQueue<AddMessageRequest> Sent { get; } = new();
 
         public Task<bool> AddAsync(AddMessageRequest request, CancellationToken cancellationToken = default)
         {
             Sent.Enqueue(request);
+            logger.LogInformation("Message-centre notice {Type} to project {ProjectId}: {Title} {Content} {Datas}", request.Type, request.ProjectId, request.Title, request.Content, JsonConvert.SerializeObject(request.Datas));
             return Task.FromResult(true);
         }
     }

@@ -1,6 +1,6 @@
 // Stand-ins for other platform services that can't be had here: the project directory (IProjectClient) and the
 // purchase-requisition and purchase-plan services of the purchasing platform. Each keeps what is put into it (Set /
-// Add) and answers from that alone.
+// Add, from platform-data.json or a test) and answers from that alone.
 using System.Collections.Concurrent;
 using Furion;
 using Furion.DependencyInjection;
@@ -59,28 +59,30 @@ namespace RenneVik.Client
         Task<IPagedList<PurchasePlanItemsResponse>> GetItemListAsync(PurchasePlanItemsRequest request, CancellationToken cancellationToken = default);
     }
 
-    /// <summary>Stand-in for the purchasing platform's requisitions and plan items: pages what was put in through Add.</summary>
+    /// <summary>Stand-in for the purchasing platform's requisitions and plan items: pages what was put in through Add
+    /// for the caller's project, filtered by the keyword (material name or code).</summary>
     public class PurchasePlatformService : IPurchaseRequisitionService, IPurchasePlanService, ISingleton
     {
-        private readonly ConcurrentQueue<PurchaseRequisitionItemResponse> _requisitions = new();
-        private readonly ConcurrentQueue<PurchasePlanItemsResponse> _planItems = new();
+        private readonly ConcurrentQueue<(long ProjectId, PurchaseRequisitionItemResponse Item)> _requisitions = new();
+        private readonly ConcurrentQueue<(long ProjectId, PurchasePlanItemsResponse Item)> _planItems = new();
 
-        public void Add(PurchaseRequisitionItemResponse item) => _requisitions.Enqueue(item);
+        public void Add(PurchaseRequisitionItemResponse item, long projectId) => _requisitions.Enqueue((projectId, item));
 
-        public void Add(PurchasePlanItemsResponse item) => _planItems.Enqueue(item);
+        public void Add(PurchasePlanItemsResponse item, long projectId) => _planItems.Enqueue((projectId, item));
 
-        private static IPagedList<T> Page<T>(IEnumerable<T> items, PageRequest request)
+        private static IPagedList<T> Page<T>(IEnumerable<(long ProjectId, T Item)> entries, PageRequest request, string? keyword, Func<T, string?[]> names)
         {
-            var all = items.ToList();
+            var all = entries.Where(e => e.ProjectId == App.User.ProjectId && (string.IsNullOrWhiteSpace(keyword) || names(e.Item).Any(n => n?.Contains(keyword.Trim()) == true)))
+                .Select(e => e.Item).ToList();
             var page = request.Page < 1 ? 1 : request.Page;
             var size = request.Size < 1 ? 20 : request.Size;
             return new PagedList<T>(all.Skip((page - 1) * size).Take(size), all.Count, page, size);
         }
 
         public Task<IPagedList<PurchaseRequisitionItemResponse>> GetListAsync(PurchaseRequisitionRequest request, CancellationToken cancellationToken = default) =>
-            Task.FromResult(Page(_requisitions, request));
+            Task.FromResult(Page(_requisitions, request, request.Keyword, it => [it.MaterialName, it.MaterialCode]));
 
         public Task<IPagedList<PurchasePlanItemsResponse>> GetItemListAsync(PurchasePlanItemsRequest request, CancellationToken cancellationToken = default) =>
-            Task.FromResult(Page(_planItems, request));
+            Task.FromResult(Page(_planItems, request, request.Keyword, it => [it.MaterialName, it.MaterialCode]));
     }
 }
