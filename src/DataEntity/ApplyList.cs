@@ -502,5 +502,23 @@ namespace RenneVik.Warehouse.DataEntity
         /// </summary>
         [SugarColumn(ColumnName = "material_type_id", ColumnDescription = "物料类型id", DefaultValue = "0")]
         public virtual long MaterialTypeId { get; set; }
+
+        /// <summary>
+        /// CBP 任务卡片id
+        /// </summary>
+        [SugarColumn(ColumnName = "card_id", ColumnDescription = "CBP 任务卡片id", DefaultValue = "0")]
+        public virtual long CardId { get; set; }
+
+        /// <summary>
+        /// 申领标记
+        /// </summary>
+        [SugarColumn(ColumnName = "apply_flag", ColumnDescription = "申领标记", DefaultValue = "0")]
+        public virtual ApplyFlag ApplyFlag { get; set; }
+
+        /// <summary>
+        /// 是否流程中
+        /// </summary>
+        [SugarColumn(ColumnName = "is_process", ColumnDescription = "是否流程中", DefaultValue = "false")]
+        public virtual bool IsProcess { get; set; }
     }
 }

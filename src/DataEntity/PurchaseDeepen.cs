@@ -581,5 +581,41 @@ public class PurchaseDeepen : IDataEntity, ICreateUserName, ICreateUserId, ICrea
     [SugarColumn(ColumnName = "manufacture_no", ColumnDescription = "出厂编号", Length = 600)]
     public virtual string ManufactureNo { get; set; }
 
+    /// <summary>
+    /// 数据类型
+    /// </summary>
+    [SugarColumn(ColumnName = "data_type", ColumnDescription = "数据类型", DefaultValue = "0")]
+    public virtual int DataType { get; set; }
+
+    /// <summary>
+    /// 数据id
+    /// </summary>
+    [SugarColumn(ColumnName = "entity_id", ColumnDescription = "数据id", DefaultValue = "0")]
+    public virtual long EntityId { get; set; }
+
+    /// <summary>
+    /// 关键id
+    /// </summary>
+    [SugarColumn(ColumnName = "key_id", ColumnDescription = "关键id", DefaultValue = "0")]
+    public virtual long KeyId { get; set; }
+
+    /// <summary>
+    /// 关键类型
+    /// </summary>
+    [SugarColumn(ColumnName = "key_type", ColumnDescription = "关键类型", DefaultValue = "0")]
+    public virtual int KeyType { get; set; }
+
+    /// <summary>
+    /// 操作
+    /// </summary>
+    [SugarColumn(ColumnName = "operate", ColumnDescription = "操作", DefaultValue = "0")]
+    public virtual int Operate { get; set; }
+
+    /// <summary>
+    /// 数据内容（JSON）
+    /// </summary>
+    [SugarColumn(ColumnName = "payload", ColumnDescription = "数据内容（JSON）")]
+    public virtual string Payload { get; set; }
+
 
 }

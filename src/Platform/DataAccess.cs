@@ -105,3 +105,10 @@ public static class SugarQueryableExtensions
         bool defaultOrderDesc, string prefix = "") =>
         query.OrderBuilder(request, prefix, defaultOrderFiled, !defaultOrderDesc);
 }
+
+/// <summary>实体的保存</summary>
+public static class SugarEntityExtensions
+{
+    /// <summary>按主键更新整个实体（当前请求的仓储）</summary>
+    public static Task<bool> SaveAsync<T>(this T entity) where T : class, new() => App.GetRequiredService<ISqlSugarRepository<T>>().UpdateAsync(entity);
+}

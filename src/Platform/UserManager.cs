@@ -50,6 +50,12 @@ namespace RenneVik
         /// <summary>当前用户（匿名时 UserId 为 0）</summary>
         protected CurrentUser User => App.User;
 
+        /// <summary>当前用户（同 <see cref="User"/>）</summary>
+        protected CurrentUser _user => App.User;
+
+        /// <summary>当前请求中止时取消</summary>
+        protected CancellationToken GlobalCancellationToken => App.HttpContext?.RequestAborted ?? default;
+
         /// <summary>当前请求的上下文（当前用户）</summary>
         protected ServiceContext Context => new(App.User);
 

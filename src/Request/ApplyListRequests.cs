@@ -286,6 +286,21 @@ public class RenewRequest
 }
 
 /// <summary>
+/// 变更计划后的申领状态（消息 Operate.ApplyList.SetApplyStatusMix）
+/// </summary>
+public class SetApplyStatusMixRequest
+{
+    /// <summary>申领记录 id</summary>
+    public long ApplyId { get; set; }
+
+    /// <summary>当前申请状态</summary>
+    public ApplyStatus NowStatus { get; set; }
+
+    /// <summary>数据 id</summary>
+    public long DataId { get; set; }
+}
+
+/// <summary>
 /// 确认领取
 /// </summary>
 public class TakeConfirmRequest

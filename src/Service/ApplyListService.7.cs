@@ -45,7 +45,7 @@ public partial class ApplyListService : RenneVik.BaseService, IDynamicApiControl
 
         // 1. 获取申请记录和材料信息
         var applyItem = await _repository.AsQueryable()
-            .Where(it => it.Id == applyId && it.ApplyType == 1)
+            .Where(it => it.Id == applyId && (int)it.ApplyType == 1)
             .Select(it => new
             { MaterialId = it.MaterialNameListId, ApplyNum = it.ApplyNum, it.OuterId, CreateUserId = it.CreateUserId, CreateUserName = it.CreateUserName, CreateTime = it.CreateTime })
             .FirstAsync(cancellationToken).ConfigureAwait(false);
@@ -99,14 +99,14 @@ public partial class ApplyListService : RenneVik.BaseService, IDynamicApiControl
         if (apply is null)
             throw Oops.Bah("变更计划故障");
 
-        var status = await _repository.AsQueryable().Where(t => t.Id == request.Id).Select(t => t.ApplyStatus).FirstAsync(cancellationToken).ConfigureAwait(false);
+        var status = await _repository.AsQueryable().Where(t => t.Id == request.Id).Select(t => t.ApplyState).FirstAsync(cancellationToken).ConfigureAwait(false);
         if (status == Enums.ApplyStatus.Exchanged) throw Oops.Bah("已兑换的记录不能发起变更流程");
 
         OutRecord? response = null;
         if (request != null && request.Id > 0)
         {
             var db = _provider.GetRequiredService<ISqlSugarRepository<OutRecord>>();
-            response = await db.GetFirstAsync(t => t.ApplyID == request.Id, cancellationToken);
+            response = await db.GetFirstAsync(t => t.ApplyListId == request.Id, cancellationToken);
 
             if (response != null)
             {
@@ -155,7 +155,7 @@ public partial class ApplyListService : RenneVik.BaseService, IDynamicApiControl
                     throw Oops.Bah("无当前记录");
 
                 if (request.IsMeasure)
-                    await _repository.AsUpdateable().SetColumns(t => t.ApplyNum == request.ApplyCount).SetColumns(t => t.ApplyType == 8)
+                    await _repository.AsUpdateable().SetColumns(t => t.ApplyNum == request.ApplyCount).SetColumns(t => (int)t.ApplyType == 8)
                         .Where(t => t.Id == request.Id).ExecuteCommandAsync(CancellationToken.None).ConfigureAwait(false);
 
                 foreach (var item in target)
@@ -202,7 +202,7 @@ public partial class ApplyListService : RenneVik.BaseService, IDynamicApiControl
                 var test = new SetApplyStatusMixRequest()
                 {
                     ApplyId = request.Id,
-                    NowStatus = await _repository.AsQueryable().Where(t => t.Id == request.Id).Select(t => t.ApplyStatus).FirstAsync(cancellationToken).ConfigureAwait(false),
+                    NowStatus = await _repository.AsQueryable().Where(t => t.Id == request.Id).Select(t => t.ApplyState).FirstAsync(cancellationToken).ConfigureAwait(false),
                     DataId = request.EntityId
                 };
 

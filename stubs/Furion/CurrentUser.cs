@@ -1,7 +1,7 @@
 // Stand-in for Furion (outside code not served here) AND for sign-in: sign-in is another platform service that is not
 // rebuilt, so the caller is read from request headers instead of a token. Header values may be percent-encoded UTF-8.
 // Headers: X-User-Id, X-User-Name, X-Project-Id, X-Project-Name, X-Team-Id, X-Team-Name, X-Role, X-Department-Id,
-// X-Department-Name, X-Device-Id, X-Owner-Id, X-Corp-Id, X-Person-Id. No header (or no request): anonymous, id 0.
+// X-Department-Name, X-Device-Id, X-Owner-Id, X-Corp-Id, X-Person-Id, X-CBP-Task-Id. No header (or no request): anonymous, id 0.
 using Microsoft.AspNetCore.Http;
 
 namespace Furion;
@@ -12,7 +12,7 @@ public sealed class CurrentUser
     public const string UserIdHeader = "X-User-Id", UserNameHeader = "X-User-Name", ProjectIdHeader = "X-Project-Id",
         ProjectNameHeader = "X-Project-Name", TeamIdHeader = "X-Team-Id", TeamNameHeader = "X-Team-Name", RoleHeader = "X-Role",
         DepartmentIdHeader = "X-Department-Id", DepartmentNameHeader = "X-Department-Name", DeviceIdHeader = "X-Device-Id",
-        OwnerIdHeader = "X-Owner-Id", CorpIdHeader = "X-Corp-Id", PersonIdHeader = "X-Person-Id";
+        OwnerIdHeader = "X-Owner-Id", CorpIdHeader = "X-Corp-Id", PersonIdHeader = "X-Person-Id", CBPTaskIdHeader = "X-CBP-Task-Id";
 
     /// <summary>An anonymous caller: ids 0, empty strings.</summary>
     public static readonly CurrentUser Anonymous = new(null);
@@ -32,7 +32,7 @@ public sealed class CurrentUser
         Role = S(RoleHeader);
         DepartmentId = L(DepartmentIdHeader); DepartmentName = S(DepartmentNameHeader);
         DeviceId = S(DeviceIdHeader);
-        OwnerId = L(OwnerIdHeader); CorpId = L(CorpIdHeader); PersonId = L(PersonIdHeader);
+        OwnerId = L(OwnerIdHeader); CorpId = L(CorpIdHeader); PersonId = L(PersonIdHeader); CBPTaskId = L(CBPTaskIdHeader);
     }
 
     /// <summary>The caller of the current request (cached per request), else <see cref="Anonymous"/>.</summary>
@@ -63,6 +63,7 @@ public sealed class CurrentUser
     public long OwnerId { get; }
     public long CorpId { get; }
     public long PersonId { get; }
+    public long CBPTaskId { get; }
 
     /// <summary>A claim by type: the team-name claim (".../teamname") gives TeamName; others give default.</summary>
     public T GetValue<T>(string claimType)

@@ -235,6 +235,23 @@ public class RequisitionTests(WarehouseFactory factory)
     }
 
     [Fact]
+    public async Task A_plan_change_locks_the_new_quantity_and_closes_the_task_card()
+    {
+        var client = Client();
+        client.DefaultRequestHeaders.Add("X-CBP-Task-Id", "5104010");
+        var bolt = await Material(client, "APLR-BOLT", 10);
+        var (apply, card) = await Filed(client, bolt, 2, 1) is var a ? (a[0], a[1]) : default;
+        var held = await client.Post<long>("/api/wh/out-record/addtemp", new { applyListId = apply.Id, materialNameListId = bolt, num = 1, opType = 1 });
+        // No route binds a requisition to a CBP task; the code reads the stock summary whose id is the out record's.
+        Sql($"UPDATE wh_apply_list SET card_id = 5104010, is_process = true WHERE id = {card.Id}");
+        Sql($"UPDATE wh_real_time_summary SET id = {held} WHERE material_name_list_id = {bolt}");
+        Assert.True(await client.Post<bool>(Url + "renew-plan", new { id = apply.Id, applyCount = 3, materialId = bolt }));
+        Assert.Equal((3m, (4m, 6m)), ((await Filed(client, bolt))[0].ApplyNum, await StockOf(client, bolt)));
+        Assert.False(factory.Scalar<bool>($"SELECT is_process FROM wh_apply_list WHERE id = {card.Id}"));
+        Assert.Equal(1, Id($"SELECT COUNT(*) FROM wh_purchase_deepen WHERE key_id = {apply.Id} AND entity_id = {held}"));
+    }
+
+    [Fact]
     public async Task Withdrawal_and_renewal_refuse_strangers_unknown_ids_and_wrong_states()
     {
         var (client, anonymous, stranger) = (Client(), factory.CreateClient(), Client(5105));
