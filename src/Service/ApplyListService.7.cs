@@ -111,7 +111,7 @@ public partial class ApplyListService : RenneVik.BaseService, IDynamicApiControl
             if (response != null)
             {
                 var real = await _provider.GetRequiredService<ISqlSugarRepository<RealTimeSummary>>()
-                    .GetFirstAsync(t => t.Id == response.Id, cancellationToken).ConfigureAwait(false);
+                    .GetFirstAsync(t => t.MaterialNameListId == request.MaterialId, cancellationToken).ConfigureAwait(false);
                 if (real == null)
                     throw Oops.Bah("库存记录异常，请稍后再试");
 

@@ -242,9 +242,8 @@ public class RequisitionTests(WarehouseFactory factory)
         var bolt = await Material(client, "APLR-BOLT", 10);
         var (apply, card) = await Filed(client, bolt, 2, 1) is var a ? (a[0], a[1]) : default;
         var held = await client.Post<long>("/api/wh/out-record/addtemp", new { applyListId = apply.Id, materialNameListId = bolt, num = 1, opType = 1 });
-        // No route binds a requisition to a CBP task; the code reads the stock summary whose id is the out record's.
+        // No route binds a requisition to a CBP task (the task platform does).
         Sql($"UPDATE wh_apply_list SET card_id = 5104010, is_process = true WHERE id = {card.Id}");
-        Sql($"UPDATE wh_real_time_summary SET id = {held} WHERE material_name_list_id = {bolt}");
         Assert.True(await client.Post<bool>(Url + "renew-plan", new { id = apply.Id, applyCount = 3, materialId = bolt }));
         Assert.Equal((3m, (4m, 6m)), ((await Filed(client, bolt))[0].ApplyNum, await StockOf(client, bolt)));
         Assert.False(factory.Scalar<bool>($"SELECT is_process FROM wh_apply_list WHERE id = {card.Id}"));
