@@ -49,41 +49,8 @@ public class InRecordRefundItemResponse : InRecordRefundResponse
 /// <summary>
 /// 退货流水
 /// </summary>
-public class InRecordRefundVoResponse
+public class InRecordRefundVoResponse : InRecordRefundResponse
 {
-    /// <summary>自增id</summary>
-    public long Id { get; set; }
-
-    /// <summary>项目id</summary>
-    public long ProjectId { get; set; }
-
-    /// <summary>入库记录id</summary>
-    public long InRecordId { get; set; }
-
-    /// <summary>采购深化记录id</summary>
-    public long? PurchaseDeepenId { get; set; }
-
-    /// <summary>退货数量</summary>
-    public decimal Num { get; set; }
-
-    /// <summary>退货结余</summary>
-    public decimal AfterNum { get; set; }
-
-    /// <summary>存放地/仓库号 退货数量（JSON）</summary>
-    public string? LocationDesc { get; set; }
-
-    /// <summary>备注</summary>
-    public string? Remark { get; set; }
-
-    /// <summary>操作人账号</summary>
-    public string? CreateUserId { get; set; }
-
-    /// <summary>操作人姓名</summary>
-    public string? CreateUserName { get; set; }
-
-    /// <summary>创建时间</summary>
-    public DateTime CreateTime { get; set; }
-
     /// <summary>入库记录的存放地/仓库号 入库数量（JSON）</summary>
     public string? InLocationDesc { get; set; }
 
