@@ -102,7 +102,7 @@ namespace RenneVik.Warehouse.Service
                 .ExecuteReturnEntityAsync(cancellationToken).ConfigureAwait(false);
             string batchNo = inRecords.FirstOrDefault()?.BatchNo;
             foreach (var inRecord in inRecords)
-                await _provider.GetRequiredService<IRealTimeDetailService>().AddDetailByInRecordAsync(inRecord.Adapt<InRecordResponse>(), cancellationToken).ConfigureAwait(false);
+                await AddStockAsync(inRecord, inRecord.Num, cancellationToken).ConfigureAwait(false);
 
             //发送通知，刷新入库价值报表
             var mqPro = _provider.GetRequiredService<IMQProducer>();
