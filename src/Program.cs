@@ -5,6 +5,8 @@ using LinqToDB.Data;
 using RenneVik.Attributes;
 using Furion.DatabaseAccessor;
 using RenneVik.DataAccess.SqlSugar;
+using RenneVik.Warehouse.Config;
+using RenneVik.Warehouse.DataEntity;
 using SqlSugar;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -20,6 +22,8 @@ builder.Services.AddFurionStandIn(typeof(Program).Assembly);
 builder.Services.AddScoped(_ => SqlSugarUnitOfWork.CreateClient(connectionString));
 builder.Services.AddScoped(typeof(ISqlSugarRepository<>), typeof(SqlSugarRepository<>));
 builder.Services.AddScoped<IUnitOfWork, SqlSugarUnitOfWork>();
+builder.Services.AddSingleton(builder.Configuration.GetSection(nameof(RebarMatchConfig)).Get<RebarMatchConfig>()!);
+builder.Services.AddSingleton(builder.Configuration.GetSection(nameof(ConcreteMatchConfig)).Get<ConcreteMatchConfig>()!);
 
 // Message bus: CAP with its PostgreSQL storage over the in-process transport; every subscriber class registered once.
 builder.Services.AddCap(options =>
@@ -39,7 +43,11 @@ using (var connection = new DataConnection(new DataOptions().UsePostgreSQL(conne
     var entities = typeof(Program).Assembly.GetTypes()
         .Where(t => t.IsClass && !t.IsAbstract && (t.GetCustomAttribute<SysTableAttribute>() != null || t.GetCustomAttribute<OtherModuleTableAttribute>() != null))
         .ToArray();
-    new CodeFirst(connection).InitTables(entities);
+    var codeFirst = new CodeFirst(connection);
+    codeFirst.InitTables(entities);
+    // The requisition module's detail tables are split by month (ApplyDetail_yyyyMM, ApplyBorrow_yyyyMM): this month's.
+    foreach (var monthly in new[] { typeof(ApplyDetail), typeof(ApplyBorrow) })
+        codeFirst.InitTable(monthly, SugarMapping.SnakeCase($"{monthly.Name}_{DateTime.Now:yyyyMM}"));
 }
 
 // What the stand-ins of other platform services answer (stubs/Platform/platform-data.json).

@@ -438,12 +438,6 @@ namespace RenneVik.Warehouse.DataEntity
         public virtual bool IsWaitingApply { get; set; }
 
         /// <summary>
-        /// 创建时间（外部）
-        /// </summary>
-        [SugarColumn(ColumnName = "creation_time", ColumnDescription = "创建时间（外部）", DefaultValue = "1753-01-01 00:00:00")]
-        public virtual DateTime CreationTime { get; set; }
-
-        /// <summary>
         /// 编码名称
         /// </summary>
         [SugarColumn(ColumnName = "code_name", ColumnDescription = "编码名称", Length = 600)]

@@ -15,7 +15,7 @@ namespace RenneVik.Warehouse.DataEntity
     [SysTable]
     [Description("入库记录数据模型实体类")]
     [DisplayName("入库记录数据模型实体类")]
-    public class InRecord : RenneVik.IDataEntity, RenneVik.ICreateTime, RenneVik.ICreateUserId, RenneVik.ICreateUserName
+    public class InRecord : RenneVik.IDataEntity, RenneVik.ICreateTime, RenneVik.ICreateUserId, RenneVik.ICreateUserName, RenneVik.IProjectId
     {
         /// <summary>
         /// 主键

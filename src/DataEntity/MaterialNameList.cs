@@ -167,12 +167,6 @@ public class MaterialNameList:IDataEntity
     public virtual string Parameters { get; set; }
 
     /// <summary>
-    /// 父级id
-    /// </summary>
-    [SugarColumn(ColumnName = "parent_id", ColumnDescription = "父级id", DefaultValue = "0")]
-    public virtual long ParentId { get; set; }
-
-    /// <summary>
     /// 单位id
     /// </summary>
     [SugarColumn(ColumnName = "unit_id", ColumnDescription = "单位id", DefaultValue = "0")]

@@ -15,7 +15,7 @@ public enum CheckInResult
     [Description("全部合格")] 合格 = AllPass,
     [Description("全部合格")] 完成 = AllPass,
     [Description("不合格")] Ng = 4, // value guessed
-    [Description("不合格")] 不合格 = Ng,
+    [Description("不合格")] 不合格 = PartPass,
     Problem = 5, // value guessed
     [Description("拒收")] Rejected = 6, // value guessed
     [Description("不检")] NotChecked = 7, // value guessed

@@ -53,23 +53,24 @@ namespace RenneVik.Warehouse.Service
             return (await _repository.Db.Union(
                 _repository.Db.Queryable<ApplyDetail>().AS($"{nameof(ApplyDetail)}_" + dt.ToString("yyyyMM"))
                 .LeftJoin<ApplyList>((ad, al) => ad.ApplyListId == al.Id)
-                    .WhereIF(request.StartDate != null, (ad, al) => al.CreationTime > request.StartDate)
-                    .WhereIF(request.EndDate != null, (ad, al) => al.CreationTime < request.EndDate)
+                    .WhereIF(request.StartDate != null, (ad, al) => al.CreateTime > request.StartDate)
+                    .WhereIF(request.EndDate != null, (ad, al) => al.CreateTime < request.EndDate)
                     .Where((ad, al) => al.ProjectId == request.ProjectId)
                     .WhereIF(request.ConstructionSectionId != 0, (ad, al) => al.ConstructionSectionId == request.ConstructionSectionId)
                     .WhereIF(request.AreaId != 0, (ad, al) => al.AreaId == request.AreaId)
                     .WhereIF(request.SectionEngineeringIds != null && request.SectionEngineeringIds.Any(), (ad, al) => request.SectionEngineeringIds.Contains((long)al.SectionEngineeringId))
                     .WhereIF(!string.IsNullOrWhiteSpace(request.KeyWords), (ad, al) => al.CodeName.Contains(request.KeyWords) || al.Position.Contains(request.KeyWords))
-                    .Where((ad, al) => ((int)al.ApplyState != (int)ApproverState.NoAudit) && (al.CreationTime > request.StartDate || al.CreationTime < request.EndDate))
+                    .Where((ad, al) => ((int)al.ApplyState != (int)ApproverState.NoAudit) && (al.CreateTime > request.StartDate || al.CreateTime < request.EndDate))
                     .Select((ad, al) => new ApplyListItemDto
                     {
+                        MaterialId = al.MaterialNameListId,
                         TotalNumber = ad.ApplyNum
                     }),
 
                 _repository.Db.Queryable<ApplyBorrow>().AS($"{nameof(ApplyBorrow)}_" + dt.ToString("yyyyMM"))
                     .InnerJoin<ApplyList>((ab, al) => ab.ApplyListId == al.Id)
-                    .WhereIF(request.StartDate != null, (ab, al) => al.CreationTime > request.StartDate)
-                    .WhereIF(request.EndDate != null, (ab, al) => al.CreationTime < request.EndDate)
+                    .WhereIF(request.StartDate != null, (ab, al) => al.CreateTime > request.StartDate)
+                    .WhereIF(request.EndDate != null, (ab, al) => al.CreateTime < request.EndDate)
                     .WhereIF(request.ConstructionSectionId != 0, (ab, al) => al.ConstructionSectionId == request.ConstructionSectionId)
                     .WhereIF(request.AreaId != 0, (ab, al) => al.AreaId == request.AreaId)
                     .WhereIF(request.SectionEngineeringIds != null && request.SectionEngineeringIds.Any(), (ab, al) => request.SectionEngineeringIds.Contains((long)al.SectionEngineeringId))
@@ -78,6 +79,7 @@ namespace RenneVik.Warehouse.Service
                     .Where((ab, al) => (int)al.ApplyState != (int)ApproverState.NoAudit)
                     .Select((ab, al) => new ApplyListItemDto
                     {
+                        MaterialId = al.MaterialNameListId,
                         TotalNumber = SqlSugar.SqlFunc.ToDecimal(ab.ApplyNum) - SqlSugar.SqlFunc.ToDecimal(ab.ReturnNum)
                     })
             )

@@ -102,7 +102,10 @@ namespace RenneVik.Warehouse.Service
                 .ExecuteReturnEntityAsync(cancellationToken).ConfigureAwait(false);
             string batchNo = inRecords.FirstOrDefault()?.BatchNo;
             foreach (var inRecord in inRecords)
+            {
                 await AddStockAsync(inRecord, inRecord.Num, cancellationToken).ConfigureAwait(false);
+                await UpdateApplyList2AlreadyInByInRecordIdAsync(inRecord, cancellationToken).ConfigureAwait(false);
+            }
 
             //发送通知，刷新入库价值报表
             var mqPro = _provider.GetRequiredService<IMQProducer>();

@@ -466,6 +466,7 @@ public partial class InRecordService : BaseService, IInRecordService
         // 不存在相同PurchaseDeepenId的记录，直接插入
         await _repository.InsertAsync(record, cancellationToken).ConfigureAwait(false);
         await AddStockAsync(record, record.Num, cancellationToken).ConfigureAwait(false);
+        await UpdateApplyList2AlreadyInByInRecordIdAsync(record, cancellationToken).ConfigureAwait(false);
         return record.Id;
     }
 

@@ -263,7 +263,7 @@ namespace RenneVik.Warehouse.Service {
                 // The list holds the requested id plus rows whose ParentId equals it. Only one
                 // level below typeId is collected; deeper descendants are not.
                 var _mTypeIds = new List<long>() { typeId };
-                var _subIds = await _repository.AsQueryable()
+                var _subIds = await _repository.Db.Queryable<MaterialType>()
                     .Where((item) => item.ParentId == typeId)
                     .Select((item) => item.Id)
                     .ToListAsync(cancellationToken)
@@ -383,8 +383,6 @@ namespace RenneVik.Warehouse.Service {
         [ApiDescriptionSettings(Name = "matchRebar")]
         [HttpGet]
         public async Task<IEnumerable<BaseMaterialResponse>> GetMatchRebarItemsAsync(CancellationToken cancellationToken = default) {
-            // GetService returns null when the config is not registered. The filter below then
-            // dereferences it.
             var _matchConfig = _provider.GetService<RebarMatchConfig>();
             var rebars = await _repository.AsQueryable()
                 .LeftJoin<MaterialType>((m, t) => t.Id == m.MaterialTypeId)
@@ -413,8 +411,6 @@ namespace RenneVik.Warehouse.Service {
         [ApiDescriptionSettings(Name = "matchConcrete")]
         [HttpGet]
         public async Task<IEnumerable<BaseMaterialResponse>> GetMatchConcreteItemsAsync(CancellationToken cancellationToken = default) {
-            // GetService returns null when the config is not registered. The Contains filter below
-            // then dereferences it.
             var _matchConfig = _provider.GetService<ConcreteMatchConfig>();
             var rebars = await _repository.AsQueryable()
                 .LeftJoin<MaterialType>((m, t) => t.Id == m.MaterialTypeId)

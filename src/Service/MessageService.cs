@@ -697,7 +697,7 @@ public partial class MessageService : BaseService,IMessageService
         }
         try
         {
-            var permissions = _configuration.GetValue<string[]>("Permissions:OutboundCounting");
+            var permissions = _configuration.GetSection("Permissions:OutboundCounting").Get<string[]>();
             if (permissions.IsEmpty()) {
                 return true;
             }

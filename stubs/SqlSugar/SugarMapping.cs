@@ -164,27 +164,29 @@ public class CodeFirst
 
     public void InitTables(params Type[] types)
     {
-        foreach (var type in types)
+        foreach (var type in types) InitTable(type, SugarMapping.TableName(type));
+    }
+
+    /// <summary>Creates a type's table under the given name (e.g. a month's split table) where missing.</summary>
+    public void InitTable(Type type, string table)
+    {
+        var exists = _connection.Execute<int>(
+            "SELECT COUNT(*)::int FROM information_schema.tables WHERE table_schema = current_schema() AND table_name = @name",
+            new DataParameter("name", table)) > 0;
+        if (exists)
         {
-            var table = SugarMapping.TableName(type);
-            var exists = _connection.Execute<int>(
-                "SELECT COUNT(*)::int FROM information_schema.tables WHERE table_schema = current_schema() AND table_name = @name",
-                new DataParameter("name", table)) > 0;
-            if (exists)
-            {
-                AddMissingColumns(type, table);
-                continue;
-            }
-            CreateTable(type, table);
-            foreach (var property in SugarMapping.Columns(type)) SetDefault(table, property);
-            foreach (var index in type.GetCustomAttributes<SugarIndexAttribute>(true))
-            {
-                var name = index.IndexName.Replace("{table}", table);
-                if (!name.Contains(table)) name = $"{name}_{table}";
-                var columns = string.Join(", ", index.IndexFields.Select(f =>
-                    $"\"{SugarMapping.ColumnName(type.GetProperty(f.Key)!)}\"{(f.Value == OrderByType.Desc ? " DESC" : "")}"));
-                _connection.Execute($"CREATE {(index.IsUnique ? "UNIQUE " : "")}INDEX IF NOT EXISTS \"{name}\" ON \"{table}\" ({columns})");
-            }
+            AddMissingColumns(type, table);
+            return;
+        }
+        CreateTable(type, table);
+        foreach (var property in SugarMapping.Columns(type)) SetDefault(table, property);
+        foreach (var index in type.GetCustomAttributes<SugarIndexAttribute>(true))
+        {
+            var name = index.IndexName.Replace("{table}", table);
+            if (!name.Contains(table)) name = $"{name}_{table}";
+            var columns = string.Join(", ", index.IndexFields.Select(f =>
+                $"\"{SugarMapping.ColumnName(type.GetProperty(f.Key)!)}\"{(f.Value == OrderByType.Desc ? " DESC" : "")}"));
+            _connection.Execute($"CREATE {(index.IsUnique ? "UNIQUE " : "")}INDEX IF NOT EXISTS \"{name}\" ON \"{table}\" ({columns})");
         }
     }
 

@@ -97,6 +97,7 @@ public class CatalogueTests(WarehouseFactory factory)
         var m1 = await AddMaterial(c, "cat1-d-1", type);
         var m2 = await AddMaterial(c, "cat1-d-2", sub);
         Assert.Equal(m1, Assert.Single(await Get<Material>(c, $"material-name-list/materialitems/{type}")).Id);
+        Assert.Equal([m1, m2], (await Page<Material>(c, "material-name-list/getsimples", new { page = 1, size = 50, materialTypeId = type, status = 2 })).Select(m => m.Id).Order());
         Assert.True(await c.Post<bool>(Wh + "material-name-list/photourl", new { id = m1, photoUrl = "m1.png" }));
         Assert.True(await c.Post<bool>(Wh + "material-name-list/setwarningnum", new[] { new { materialNameListId = m1, warningNumYellow = 10, warningNumRed = 5 }, new { materialNameListId = m2, warningNumYellow = 20, warningNumRed = 8 } }));
         // Stock comes from real-time summaries (in the caller's project) and locations.
@@ -176,6 +177,10 @@ public class CatalogueTests(WarehouseFactory factory)
         factory.Services.GetRequiredService<WarehousingsService>().Record(5101, 7.5m);
         var volumes = await c.Post<List<System.Text.Json.JsonElement>>(Wh + "concretes/getshopfloorapplyvolume", new { });
         Assert.Contains(volumes, v => v.GetProperty("value").GetInt32() == 5101 && v.GetProperty("text").GetDecimal() == 7.5m);
+        // Matched by the settings: rebar diameters 6 to 50, concrete names holding 混凝土.
+        factory.Scalar<object>($"UPDATE wh_material_name_list SET parameter_rebar = CASE id WHEN {r1} THEN 12 ELSE 60 END, name = CASE id WHEN {c1} THEN 'cat1-g C30 混凝土' ELSE name END WHERE id IN ({r1}, {r2}, {c1})");
+        Assert.Equal([r1], (await Get<Material>(c, "material-name-list/matchrebar")).Select(m => m.Id).Where(id => id == r1 || id == r2));
+        Assert.Equal([c1], (await Get<Material>(c, "material-name-list/matchconcrete")).Select(m => m.Id).Where(id => id == c1 || id == c2));
     }
 
     [Fact]

@@ -234,6 +234,9 @@ public class PurchasingTests(WarehouseFactory factory)
         Assert.Equal((1, "Oda", "s71"), (ordered.Audit1Result, ordered.Audit1Name, ordered.Audit1Sign));
         foreach (var mine in new[] { oda, ann }) // an order auditor's and the creator's own orders
             Assert.Contains((await mine.Post<Paged<Order>>(Order_ + "getordereds", new { page = 1, size = 100, isMy = true })).Items, o => o.Id == pending.Id);
+        // With a provider id that is neither a provider nor a building, the creator sees his own orders of it.
+        Assert.True(await ann.Post<bool>(Order_ + "set", new { orderNo = "PO5109-M", providerId = 5109777, projectId = Project }));
+        Assert.Single((await ann.Post<Paged<Order>>(Order_ + "getordereds", new { page = 1, size = 10, isMy = true, providerId = 5109777 })).Items);
         // A line's audited quantity must equal its purchase quantity before the next step agrees.
         Assert.True(await ann.Post<bool>("/api/wh/purchase-order-detail/setauditnum", new { key = order.Items[1].Id, value = 3 }));
         Assert.Contains("存在真实采购数量与审核数量不一致", (await Send(ole, Audit_ + "audit", Audit(pending.Id, 3, 2, 1, "s72"))).Item2);

@@ -1,8 +1,10 @@
 using System.Net.Http.Json;
 using DotNetCore.CAP;
 using Microsoft.Extensions.DependencyInjection;
+using RenneVik.Authentification.Client;
 using RenneVik.CBP.Client;
 using RenneVik.HardCost.Client;
+using RenneVik.Message.Client;
 using RenneVik.Request;
 using RenneVik.Warehouse.Request;
 
@@ -75,6 +77,10 @@ public class RequisitionAuditTests(WarehouseFactory factory)
         Assert.Equal((6, 5m, "21"), await Get(c, first) is var a ? (a.ApplyState, a.AuditNum, a.WarehouseAuditUserId) : default);
         Assert.Equal(["发起申领(Begin Apply)", "发起审核", "fine"], (await Trail(c, first)).Select(s => s.Remark));
         Assert.Equal([(0, ""), (1, ""), (3, "拒绝(Rejected)")], (await Trail(c, second)).Select(s => (s.ApplyState, s.Result)));
+        // An automatically passed requisition tells the outbound counting staff (the users granted Permissions:OutboundCounting).
+        ((AuthClient)factory.Services.GetRequiredService<IAuthClient>()).Grant("warehouse:outbound:counting", 5045, "Kai");
+        await c.PostAsJsonAsync(Wh + "apply-list/addapply", new { materialNameListId = material, applyNum = 1, usage = "aud-j10-c", autoPass = true });
+        Assert.Contains(((NotificationClient)factory.Services.GetRequiredService<INotificationClient>()).Sent, n => n.Type == 5004 && n.UserId == 5045);
     }
 
     [Fact]

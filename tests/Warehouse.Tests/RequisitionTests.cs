@@ -296,14 +296,39 @@ public class RequisitionTests(WarehouseFactory factory)
         Assert.Equal("D0000", await Refusal(client, Url + "markapplyclicked", new { id = 0 }));
         Assert.Equal("W2015", await Refusal(client, Url + "markapplyclicked", new { id = 5104999 }));
         Assert.Equal("申请未入库，不能执行该操作！", await Refusal(client, Url + "markapplyclicked", new { id = purchase.Id }));
-        // Stocked in (state 9) with its purchase need: a click files a requisition of the purchased quantity and starts its audit.
-        Sql($"UPDATE wh_apply_list SET apply_state = 9 WHERE id = {purchase.Id}");
-        Sql($"INSERT INTO wh_purchase_deepen (id, apply_list_id, material_name_list_id, apply_state, real_purchase_num) VALUES (5104003, {purchase.Id}, {bolt}, 9, 2)");
+        // Its purchase line's goods go into stock, so it is stocked in (9): a click files a requisition of the purchased quantity and starts its audit.
+        Assert.True(await client.Post<bool>("/api/wh/purchase-deepen/set", new { projectId = Project, applyListId = purchase.Id, materialNameListId = bolt, purchaseNum = 2, realPurchaseNum = 2 }));
+        var line = Id($"SELECT id FROM wh_purchase_deepen WHERE apply_list_id = {purchase.Id}");
+        Assert.True(await client.Post<bool>("/api/wh/in-record/set", new { projectId = Project, batchNo = "APL9-RK", purchaseDeepenId = line, materialNameListId = bolt, num = 2, type = 3, isHold = 1 }));
+        (await client.PostAsJsonAsync("/api/wh/in-record/addinrecordin", new { inRecordIds = new[] { Id($"SELECT id FROM wh_in_record WHERE purchase_deepen_id = {line}") } })).EnsureSuccessStatusCode();
+        Assert.Equal(9, (await Filed(client, bolt))[1].ApplyState);
         Assert.True(await client.Post<bool>(Url + "markapplyclicked", new { id = purchase.Id }));
         var applies = await Filed(client, bolt);
         Assert.Equal((1, 3), (applies[1].ApplyClicked, applies.Count));
         Assert.Equal((2m, 1, 1), (applies[2].ApplyNum, applies[2].ApplyType, applies[2].ApplyState));
-        Assert.Equal((0m, 5m), await StockOf(client, bolt));
+        Assert.Equal((2m, 5m), await StockOf(client, bolt));
+    }
+
+    private record WaitingInfo(string CodeName);
+    private record Waiting(decimal Num, WaitingInfo MaterialInfo);
+    private record Usage(long MaterialId, decimal Quantity);
+
+    [Fact]
+    public async Task Waiting_items_and_this_months_usage_are_read_from_the_requisition_modules_tables()
+    {
+        var client = Client();
+        async Task<T> Read<T>(string url, object body) =>
+            (await (await client.SendAsync(new HttpRequestMessage(HttpMethod.Get, Url + url) { Content = JsonContent.Create(body) })).Content.ReadFromJsonAsync<T>())!;
+        Sql("INSERT INTO waiting_material_info (id, code_name, model, \"unique\") VALUES (5104501, 'APL-W rebar', 'HRB400', 'U1'), (5104502, 'APL-W cement', 'P42.5', 'U2');" +
+            $"INSERT INTO waiting_apply_item (id, project_id, compound_id, material_info_id, apply_person_notify_id, position, num, is_create, is_check) VALUES (5104511, {Project}, 1, 5104501, 0, 'pier', 5, false, false), (5104512, {Project}, 2, 5104502, 0, 'deck', 2, false, false), (5104513, 1, 3, 5104501, 0, 'other', 9, false, false)");
+        Assert.Equal(["APL-W cement", "APL-W rebar"], (await Read<Paged<Waiting>>("waiting-apply-item-by-page", new { page = 1, pageSize = 10 })).Items.Select(w => w.MaterialInfo.CodeName).Order());
+        Assert.Equal([2m], (await Read<Paged<Waiting>>("waiting-apply-item-by-page", new { page = 1, pageSize = 10, keyWords = "cement" })).Items.Select(w => w.Num));
+        // This month's detail and borrow tables: 3 + 2 of one material, 4 borrowed and 1 returned of another.
+        Sql($"INSERT INTO wh_apply_list (id, project_id, material_name_list_id, apply_state, create_time) VALUES (5104521, {Project}, 5104531, 1, now()), (5104522, {Project}, 5104532, 1, now());" +
+            $"INSERT INTO apply_detail_{DateTime.Now:yyyyMM} (id, apply_list_id, apply_num) VALUES (5104541, 5104521, 3), (5104542, 5104521, 2);" +
+            $"INSERT INTO apply_borrow_{DateTime.Now:yyyyMM} (id, apply_list_id, apply_num, return_num) VALUES (5104543, 5104522, 4, 1)");
+        var usage = await Read<List<Usage>>("by-page-material-apply-list-stat", new { projectId = Project, startDate = DateTime.Today.AddDays(-1), endDate = DateTime.Today.AddDays(1) });
+        Assert.Equal([new Usage(5104531, 5), new Usage(5104532, 3)], usage.Where(u => u.MaterialId > 5104530).OrderBy(u => u.MaterialId));
     }
 
     [Fact]

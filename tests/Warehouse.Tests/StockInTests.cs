@@ -21,7 +21,7 @@ public class StockInTests(WarehouseFactory factory)
 
     private record Preview(decimal PassNum, int CheckinResult, int IsSecondCheckin);
     private record Line(long Id, decimal UnInNum, Preview? PreviewCheckinRecord);
-    private record Batch(int InSource, decimal AllPassNum, decimal TotalNum, decimal ReplenishNum, int MaterialTotalNum, int CheckinState, int ShowState, List<Line> Detail);
+    private record Batch(int InSource, decimal AllPassNum, decimal PartPassNum, decimal TotalNum, decimal ReplenishNum, int MaterialTotalNum, int CheckinState, int ShowState, List<Line> Detail);
     private record Stats(int CheckinFinish, int CheckinPart, int CheckinPending);
     private record Record(long Id, decimal Num, decimal CanRefundNum, int IsHold, int IsDelete, int PrintTimes, string? BatchNo);
     private record Deepen(decimal PassNum, decimal ReplenishTotalNum, int CanReplenish, int ApplyState);
@@ -100,7 +100,8 @@ public class StockInTests(WarehouseFactory factory)
         Assert.True(await c.Post<bool>(In + "waitingcheckandacceptnum", Accept(1, plan, (l[0], _a, 100, 90), (l[1], _b, 40, 40))));
         Assert.Equal([stock[0].Num + 90, stock[1].Num + 40], (await Stocks(c)).Select(x => x.Num));
         var read = await Get<Batch>(c, $"{In}waitinginbatchdetailbyid?id={plan}");
-        Assert.Equal((1m, 140m, 0m, 2, 3, 4), (read.AllPassNum, read.TotalNum, read.ReplenishNum, read.MaterialTotalNum, read.CheckinState, read.ShowState));
+        Assert.Equal((1m, 1m, 140m, 0m, 2, 3, 4), (read.AllPassNum, read.PartPassNum, read.TotalNum, read.ReplenishNum, read.MaterialTotalNum, read.CheckinState, read.ShowState));
+        Assert.Contains((await Read<Paged<JsonElement>>(Send(c, HttpMethod.Get, In + "flows-by-date", new { page = 1, size = 100, keyWord = "SIN5111" }))).Items, x => x.GetProperty("num").GetDecimal() == 90);
         Assert.Equal([new Preview(90, 2, 0), new Preview(40, 3, 0)], read.Detail.Select(d => d.PreviewCheckinRecord));
         Assert.Equal([90m, 40m], (await Get<List<JsonElement>>(c, $"{In}waitinginbatchcheckindetailbyid?id={plan}")).Select(r => r.GetProperty("num").GetDecimal()).OrderDescending());
         Assert.Equal(before with { CheckinPart = before.CheckinPart + 1 }, await c.Post<Stats>(In + "waitinginbatchlistcountinfo", new { }));

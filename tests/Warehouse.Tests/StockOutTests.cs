@@ -110,7 +110,7 @@ public class StockOutTests(WarehouseFactory factory)
         Assert.Equal([a2, a1], await waiting(5)); // all issued
         var people = await c.Post<List<Taker>>(Wh + "out-record/outrecorditem", new { key = 0, value = new[] { 5111, 5112 } });
         Assert.Equal([("Zhang", "5111", "3.00"), ("Li", "5112", "4.00")], people.OrderBy(p => p.TeamId).Select(p => (p.Name, p.TeamId, p.MaterialItems.Single().UserItems.Single().Text)));
-        Assert.Equal(["TeamA"], (await c.Post<List<Taker>>(Wh + "out-record/teamoutrecorditem", new { key = child, value = new[] { 5111, 5112 } })).Select(t => t.Name)); // the child type: the hammer
+        Assert.Equal([("TeamA", "outt-j18 hammer")], (await c.Post<List<Taker>>(Wh + "out-record/teamoutrecorditem", new { key = child, value = new[] { 5111, 5112 } })).Select(t => (t.Name, t.MaterialItems.Single().Name))); // the child type: the hammer
         var day = Assert.Single(await c.Post<List<Day>>(Wh + "out-record/distributionrecord", new { teamIds = new[] { "5111", "5112" } }));
         Assert.Equal([("outt-j18 gloves", "TeamB", "4.00"), ("outt-j18 hammer", "TeamA", "3.00")],
             day.MaterialItems.OrderBy(m => m.Name).Select(m => (m.Name, m.UserItems.Single().Value, m.UserItems.Single().Text)));

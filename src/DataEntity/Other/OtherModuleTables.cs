@@ -1,9 +1,9 @@
 // Tables of other platform modules that the requisition code reads (only the members it uses). The warehouse does not
-// own or create them.
+// own them; marked [OtherModuleTable]: named without the warehouse prefix, created empty at start only where missing.
 namespace RenneVik.Warehouse.DataEntity;
 
 /// <summary>申领明细（按月分表 ApplyDetail_yyyyMM）</summary>
-[SugarTable("ApplyDetail", "申领明细")]
+[SugarTable("ApplyDetail", "申领明细"), OtherModuleTable]
 public class ApplyDetail
 {
     [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
@@ -12,7 +12,7 @@ public class ApplyDetail
 }
 
 /// <summary>借用明细（按月分表 ApplyBorrow_yyyyMM）</summary>
-[SugarTable("ApplyBorrow", "借用明细")]
+[SugarTable("ApplyBorrow", "借用明细"), OtherModuleTable]
 public class ApplyBorrow
 {
     [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
@@ -22,7 +22,7 @@ public class ApplyBorrow
 }
 
 /// <summary>待申领物品</summary>
-[SugarTable("WaitingApplyItem", "待申领物品")]
+[SugarTable("WaitingApplyItem", "待申领物品"), OtherModuleTable]
 public class WaitingApplyItem
 {
     [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
@@ -39,7 +39,7 @@ public class WaitingApplyItem
 }
 
 /// <summary>待申领物品的物料信息</summary>
-[SugarTable("WaitingMaterialInfo", "待申领物料信息")]
+[SugarTable("WaitingMaterialInfo", "待申领物料信息"), OtherModuleTable]
 public class WaitingMaterialInfo
 {
     [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }

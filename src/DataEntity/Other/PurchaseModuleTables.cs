@@ -49,7 +49,7 @@ public class Site
 }
 
 /// <summary>楼栋（项目模块）</summary>
-[SugarTable("Building", "楼栋")]
+[SugarTable("Building", "楼栋"), OtherModuleTable]
 public class Building
 {
     [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
