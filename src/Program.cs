@@ -47,7 +47,7 @@ using (var connection = new DataConnection(new DataOptions().UsePostgreSQL(conne
     codeFirst.InitTables(entities);
     // The requisition module's detail tables are split by month (ApplyDetail_yyyyMM, ApplyBorrow_yyyyMM): this month's.
     foreach (var monthly in new[] { typeof(ApplyDetail), typeof(ApplyBorrow) })
-        codeFirst.InitTable(monthly, SugarMapping.SnakeCase($"{monthly.Name}_{DateTime.Now:yyyyMM}"));
+        codeFirst.InitTable(monthly, SugarMapping.TableName(monthly, $"{monthly.Name}_{DateTime.Now:yyyyMM}"));
 }
 
 // What the stand-ins of other platform services answer (stubs/Platform/platform-data.json).

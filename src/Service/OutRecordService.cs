@@ -497,13 +497,13 @@ namespace RenneVik.Warehouse.Service
         [ApiDescriptionSettings(Name = "addTemp"), HttpPost,UnitOfWork]
         public async Task<long> AddTempAsync(OutRecordAddRequest request, CancellationToken cancellationToken = default)
         {
-            if (!await _provider.GetRequiredService<ISqlSugarRepository<MaterialNameList>>().IsAnyAsync(g => g.Id == request.MaterialNameListId, cancellationToken).ConfigureAwait(false))
+            var _material = await _provider.GetRequiredService<ISqlSugarRepository<MaterialNameList>>().GetByIdAsync(request.MaterialNameListId, cancellationToken).ConfigureAwait(false);
+            if (_material == null)
             {
                 throw Oops.Oh(string.Format(L.Get("Record_Does_Not_Exist", "{0}记录不存在"), "出库物资"));
             }
             var _po = request.Adapt<OutRecord>();
             // The team lists and the held list read the material's name and type from the record.
-            var _material = await _provider.GetRequiredService<ISqlSugarRepository<MaterialNameList>>().GetByIdAsync(_po.MaterialNameListId, cancellationToken).ConfigureAwait(false);
             _po.MaterialName = _material.Name;
             _po.MaterialTypeId = _material.MaterialTypeId;
             _po.MaterialTypeName = (await _materialTypeRepository.GetByIdAsync(_material.MaterialTypeId, cancellationToken).ConfigureAwait(false))?.Name;

@@ -188,7 +188,7 @@ public class SugarQueryable<T> : ISugarQueryable<T>
     {
         if (!Core.IsRawTable || Core.Arity != 1)
             throw new NotSupportedException("AS must come right after Queryable<T>().");
-        var name = (SugarMapping.TakesPrefix(typeof(T)) ? SugarMapping.TablePrefix : "") + SugarMapping.SnakeCase(tableName);
+        var name = SugarMapping.TableName(typeof(T), tableName);
         var table = (IQueryable<T>)typeof(SugarQueryable<T>).GetMethod(nameof(RenamedTable), BindingFlags.NonPublic | BindingFlags.Static)!
             .MakeGenericMethod(typeof(T)).Invoke(null, [Core.Client, name])!;
         return New(Core.WithQuery(table, isRawTable: true));

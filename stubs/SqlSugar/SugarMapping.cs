@@ -37,11 +37,10 @@ public static class SugarMapping
         return s.Replace("__", "_").ToLowerInvariant();
     }
 
-    public static string TableName(Type type)
-    {
-        var table = type.GetCustomAttribute<SugarTable>(true);
-        return (TakesPrefix(type) ? TablePrefix : "") + SnakeCase(table?.TableName ?? type.Name);
-    }
+    public static string TableName(Type type) => TableName(type, type.GetCustomAttribute<SugarTable>(true)?.TableName ?? type.Name);
+
+    /// <summary>The table name of a type's table stored under another name (e.g. a month's split table).</summary>
+    public static string TableName(Type type, string name) => (TakesPrefix(type) ? TablePrefix : "") + SnakeCase(name);
 
     public static string ColumnName(PropertyInfo property)
     {
