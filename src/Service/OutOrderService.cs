@@ -477,8 +477,7 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
     /// </summary>
     private async Task<bool> WriteWorkflowRecordsAsync(ISqlSugarRepository<AuditProcess> processRepository, IEnumerable<OutOrder> orders, IReadOnlyDictionary<long, List<long>> orderIdApplyIds, IReadOnlyDictionary<long, int> userAuditSequence, CancellationToken cancellationToken = default)
     {
-        // 将审核进度记录写入审核进度表
-        var auditProcessesBag = new ConcurrentBag<AuditProcess>();
+        // 将申领单的审核进度转为出库单的工作流记录（审核进度已在审核进度表中）
         var workflowRecordsBag = new ConcurrentBag<WorkflowRecord>();
         List<long> allApplyIds = orderIdApplyIds.SelectMany(x => x.Value).ToList();
         List<AuditProcess> latestProcesses = (await processRepository.AsQueryable()
@@ -508,7 +507,6 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
 
             foreach (AuditProcess? process in relatedProcesses)
             {
-                auditProcessesBag.Add(process);
                 WorkflowRecord workflowRecord = CreateWorkflowRecord(process, order);
                 workflowRecordsBag.Add(workflowRecord);
             }
@@ -525,7 +523,7 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
         });
 
         ISqlSugarRepository<WorkflowRecord> workflowRepository = _provider.GetRequiredService<ISqlSugarRepository<WorkflowRecord>>();
-        return await processRepository.InsertRangeAsync(auditProcessesBag.ToList(), cancellationToken).ConfigureAwait(false) &&
+        return workflowRecordsBag.IsEmpty ||
                await workflowRepository.InsertRangeAsync(workflowRecordsBag.ToList(), cancellationToken).ConfigureAwait(false);
     }
 

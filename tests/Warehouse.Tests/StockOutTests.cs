@@ -1,9 +1,12 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using RenneVik.Client;
 using RenneVik.Labor.Abstraction;
 using RenneVik.Labor.Response;
+using RenneVik.Warehouse.Service;
 
 namespace Warehouse.Tests;
 
@@ -253,5 +256,47 @@ public class StockOutTests(WarehouseFactory factory)
         Assert.Empty(await trades(new { laboratoryId = 511022, isRepair = true }));
         Assert.Equal(2, (await trades(new { materialTypeId = child })).Count);
         Assert.True(await IsXlsx(c, "out-record/exporttradeinpage", new { page = 1, size = 10 }));
+    }
+
+    [Fact]
+    public async Task Another_module_gets_one_out_order_per_taker_with_its_requisitions_audit_steps()
+    {
+        const long project = 5120;
+        var c = factory.User(projectId: project);
+        ((ProjectClient)factory.Services.GetRequiredService<IProjectClient>()).Set(project, "outt project", "site");
+        foreach (var seq in new[] { 1, 2 })
+        {
+            Assert.True(await c.Post<bool>(Wh + "audit-roles/set", new { sceneId = 5, sequence = seq, name = $"outt-s{seq}" }));
+            var role = Id($"SELECT id FROM wh_audit_roles WHERE scene_id = 5 AND sequence = {seq}");
+            Assert.True(await c.Post<bool>(Wh + "auditors/set", new { personnelId = 5120 + seq, name = $"outt-a{seq}", roleId = role, sceneId = 5, projectId = project }));
+        }
+        // The requisition module's rows: takers 5221 (two requisitions, passed at both steps), 5222 (passed at step 1),
+        // 5223 and 5224 (never audited).
+        Sql("INSERT INTO apply_info(id, create_by, project_id) VALUES (512101, 5221, 5120), (512102, 5221, 5120), (512201, 5222, 5120), (512301, 5223, 5120), (512401, 5224, 5120)");
+        Sql("INSERT INTO outbound_record(id, apply_id) VALUES (512111, 512101), (512112, 512102), (512211, 512201), (512311, 512301), (512411, 512401)");
+        foreach (var (apply, seq) in new[] { (512101, 1), (512101, 2), (512102, 1), (512102, 2), (512201, 1) })
+            Assert.True(await c.Post<bool>(Wh + "audit-process/set", new { projectId = project, sceneId = 5, subjectId = apply, sequence = seq, auditorId = 5120 + seq, auditResult = 1 }));
+        var steps = Id("SELECT count(*) FROM wh_audit_process");
+
+        // Called as another module calls it: through IOutOrderService, inside a request of user 7 of the project.
+        using var scope = factory.Services.CreateScope();
+        var request = new DefaultHttpContext { RequestServices = scope.ServiceProvider };
+        (request.Request.Headers["X-User-Id"], request.Request.Headers["X-Project-Id"]) = ("7", project.ToString());
+        var accessor = factory.Services.GetRequiredService<IHttpContextAccessor>();
+        accessor.HttpContext = request;
+        var service = scope.ServiceProvider.GetRequiredService<IOutOrderService>();
+        var map = (await service.AddWithRecordIdAsync([512101, 512102, 512201, 512301]))!;
+        Assert.Null(await service.AddWithRecordIdAsync([]));
+        var alone = (await service.AddWithRecordIdAsync([512401]))!; // no audit step at all: no workflow record to write
+        accessor.HttpContext = null;
+
+        string Order(long taker) => factory.Scalar<string>($"SELECT id || ' ' || order_no || ' ' || status FROM wh_out_order WHERE apply_user_id = {taker}");
+        string Answer(RenneVik.Request.KeyValue<long, string> order, int status) => $"{order.Key} {order.Value} {status}";
+        Assert.Equal([Order(5221), Order(5221), Order(5222), Order(5223), Order(5224)],
+            [Answer(map[512111], 2), Answer(map[512112], 2), Answer(map[512211], 0), Answer(map[512311], 0), Answer(alone[512411], 0)]); // 5221's is Configured
+        Assert.Equal(4, Id("SELECT count(*) FROM wh_out_order WHERE apply_user_id IN (5221, 5222, 5223, 5224)"));
+        string Records(long order) => factory.Scalar<string>($"SELECT coalesce(string_agg(status::text, ',' ORDER BY status), '') FROM wh_workflow_record WHERE subject_type = 6 AND subject_id = {order}");
+        Assert.Equal(["1,1,1,1,2", "1", ""], [Records(map[512111].Key), Records(map[512211].Key), Records(map[512311].Key)]);
+        Assert.Equal(steps, Id("SELECT count(*) FROM wh_audit_process")); // the steps are not written again
     }
 }

@@ -1,5 +1,5 @@
 // Tables of other platform modules that the stock-out, tool and trade-in code reads (only the members it uses). The
-// warehouse does not own them; the four the stock-out routes join are marked [OtherModuleTable]: named without the
+// warehouse does not own them; all are marked [OtherModuleTable]: named without the
 // warehouse prefix, and created empty at start only where missing, so that the joins run on a stand-alone database.
 namespace RenneVik.Warehouse.DataEntity;
 
@@ -38,7 +38,7 @@ public class MaterialSafetyCheck
 }
 
 /// <summary>出库记录（申领模块；生成出库单时读取）</summary>
-[SugarTable("OutboundRecord", "出库记录")]
+[SugarTable("OutboundRecord", "出库记录"), OtherModuleTable]
 public class OutboundRecord
 {
     [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
@@ -46,7 +46,7 @@ public class OutboundRecord
 }
 
 /// <summary>申领单（申领模块；生成出库单时读取）</summary>
-[SugarTable("ApplyInfo", "申领单")]
+[SugarTable("ApplyInfo", "申领单"), OtherModuleTable]
 public class ApplyInfo
 {
     [SugarColumn(IsPrimaryKey = true)] public long Id { get; set; }
