@@ -255,9 +255,10 @@ public partial class ApplyListService: BaseService, IApplyListService
             return false;
         }
 
-        if (await _applyObjectRepository.AsQueryable().Where(it => it.ApplyListId == _model.Id).CountAsync().ConfigureAwait(false) != (request.UserObjects.Count() + request.TeamObjects.Count()))
+        var _objectCount = await _applyObjectRepository.AsQueryable().Where(it => it.ApplyListId == _model.Id).CountAsync().ConfigureAwait(false);
+        if (_objectCount > 0 || (request.UserObjects.Count() + request.TeamObjects.Count()) > 0)
         {
-            if (!await _applyObjectRepository.AsDeleteable().Where(it => it.ApplyListId == _model.Id).ExecuteCommandHasChangeAsync().ConfigureAwait(false))
+            if (_objectCount > 0 && !await _applyObjectRepository.AsDeleteable().Where(it => it.ApplyListId == _model.Id).ExecuteCommandHasChangeAsync().ConfigureAwait(false))
             {
                 throw Oops.Oh(ErrorCode.W2033, request.ApplyId);
             }

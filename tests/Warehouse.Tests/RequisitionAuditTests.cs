@@ -156,9 +156,10 @@ public class RequisitionAuditTests(WarehouseFactory factory)
         Assert.Equal("W2027", await c.Refused(HttpMethod.Post, start, new { applyId = id, path = "Li" })); // a path of user ids
         Assert.Equal("W2035", await c.Refused(HttpMethod.Post, start, new { applyId = 987654321, path = "31" }));
         Assert.Equal("D1002", await factory.User(userId: 8).Refused(HttpMethod.Post, start, new { applyId = id, path = "31" })); // not the applicant
-        Assert.Equal("W2033", await c.Refused(HttpMethod.Post, start, new { applyId = id, path = "31", userObjects = new[] { new { userId = 5, userName = "x", applyNum = 1 } } }));
 
-        Assert.True(await c.Post<bool>(start, new { applyId = id, path = "31:Li/32:Zhao", remark = "go" }));
+        // The recipients are stored the first time, and replaced by as many others on a restart.
+        Assert.True(await c.Post<bool>(start, new { applyId = id, path = "31:Li/32:Zhao", remark = "go", userObjects = new[] { new { userId = 5, userName = "x", applyNum = 1 } } }));
+        Assert.Equal("5", Text($"SELECT collect_id FROM wh_apply_object WHERE apply_list_id = {id}"));
         Assert.Equal(1, (await Get(c, id)).ApplyState);
         Assert.Equal("31", Text($"SELECT next_id_list FROM wh_apply_list WHERE id = {id}"));
         Assert.Equal("W2013", await c.Refused(HttpMethod.Post, Wh + "apply-list/reject", new { applyId = id })); // only the first level's leader
@@ -168,8 +169,8 @@ public class RequisitionAuditTests(WarehouseFactory factory)
         Assert.Equal("W2014", await leader.Refused(HttpMethod.Post, Wh + "apply-list/reject", new { applyId = id }));
         // Rejected back to the applicant: now only the next person named (the applicant) may start it again.
         Assert.Equal("D1002", await leader.Refused(HttpMethod.Post, start, new { applyId = id, path = "31" }));
-        Assert.True(await c.Post<bool>(start, new { applyId = id, path = "33" }));
-        Assert.Equal("33", Text($"SELECT next_id_list FROM wh_apply_list WHERE id = {id}"));
+        Assert.True(await c.Post<bool>(start, new { applyId = id, path = "33", userObjects = new[] { new { userId = 6, userName = "y", applyNum = 1 } } }));
+        Assert.Equal(("33", "6"), (Text($"SELECT next_id_list FROM wh_apply_list WHERE id = {id}"), Text($"SELECT string_agg(collect_id, ',') FROM wh_apply_object WHERE apply_list_id = {id}")));
     }
 
     [Fact]
