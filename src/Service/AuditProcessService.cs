@@ -179,10 +179,12 @@ public class AuditProcessService : BaseService, IAuditProcessService
             //当根据ID查询没有但根据业务字段查询有时同步Id
             if (request.Data.SceneId.HasVal() && request.Data.SubjectId.HasVal() && request.Data.Sequence.HasVal())
             {
-                // This existence check matches ProjectId exactly, even when it is zero. The lookup
-                // below drops the project filter when ProjectId is not positive, so the two
-                // queries can disagree on which rows they match.
-                isFindByBusiness = await _repository.IsAnyAsync(x => x.ProjectId == request.Data.ProjectId && x.SceneId == request.Data.SceneId && x.SubjectId == request.Data.SubjectId && x.Sequence == request.Data.Sequence, cancellationToken);
+                // This existence check drops the project filter when ProjectId is not positive,
+                // the same as the lookup below, so the two queries match the same rows.
+                isFindByBusiness = await _repository.AsQueryable()
+                    .WhereIF(request.Data.ProjectId > 0, x => x.ProjectId == request.Data.ProjectId)
+                    .Where(x => x.SceneId == request.Data.SceneId && x.SubjectId == request.Data.SubjectId && x.Sequence == request.Data.Sequence)
+                    .AnyAsync(cancellationToken);
             }
 
             if (isFindByBusiness)
