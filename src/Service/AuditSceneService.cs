@@ -165,8 +165,8 @@ namespace RenneVik.Warehouse.Service
         [NonAction, DisplayName("同步审核场景")]
         public virtual async Task<bool> SyncAsync(SyncRequest<SetAuditSceneRequest> request, CancellationToken cancellationToken = default)
         {
-            // Starts as Fail. If the request is neither a delete with a BusinessId nor carries
-            // Data, it stays Fail and nothing is published.
+            // Starts as Fail. If the request is neither a delete with a BusinessId nor a
+            // non-delete carrying Data, it stays Fail and nothing is published.
             var result = RenneVik.SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             //判断是否删除数据
             if (request.IsDeleted && request.BusinessId > 0)
@@ -176,7 +176,7 @@ namespace RenneVik.Warehouse.Service
                     ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) 
                     : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
-            else if(request.Data.HasVal())
+            else if(!request.IsDeleted && request.Data.HasVal())
             {
                 //优先使用对方的业务主键BusinessId（也就是当前的业务主键Id）
                 if(request.BusinessId > 0) { request.Data.Id = request.BusinessId; }
