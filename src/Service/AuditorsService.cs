@@ -76,8 +76,13 @@ public partial class AuditorsService(IServiceProvider provider, ISqlSugarReposit
 
         entity.IsDisabled = request.Value;
         // Only the IsDisabled column is written, so other fields loaded with the entity are not
-        // overwritten. The scene cache is not refreshed here.
-        return await _repository.AsUpdateable(entity).UpdateColumns(it => it.IsDisabled).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false) > 0;
+        // overwritten. The scene cache is refreshed after a successful write.
+        bool result = await _repository.AsUpdateable(entity).UpdateColumns(it => it.IsDisabled).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false) > 0;
+        if (result)
+        {
+            await RefreshCacheWithSceneAuditorsAsync(entity.SceneId, cancellationToken).ConfigureAwait(false);
+        }
+        return result;
     }
 
     /// <summary>
@@ -106,9 +111,14 @@ public partial class AuditorsService(IServiceProvider provider, ISqlSugarReposit
         }
 
         entity.IsApprover = request.Value;
-        // Only the IsApprover column is written; the scene cache is not refreshed here either, so
-        // cached lists keep the old flag until the next refresh.
-        return await _repository.AsUpdateable(entity).UpdateColumns(it => it.IsApprover).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false) > 0;
+        // Only the IsApprover column is written; the scene cache is refreshed after a successful
+        // write.
+        bool result = await _repository.AsUpdateable(entity).UpdateColumns(it => it.IsApprover).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false) > 0;
+        if (result)
+        {
+            await RefreshCacheWithSceneAuditorsAsync(entity.SceneId, cancellationToken).ConfigureAwait(false);
+        }
+        return result;
     }
 
     private async Task<bool> RefreshCacheWithSceneAuditorsAsync(long sceneId, CancellationToken cancellationToken = default)

@@ -222,8 +222,8 @@ public class RequisitionAuditTests(WarehouseFactory factory)
         Assert.True(await c.Post<bool>(Wh + "auditors/approver", new { key = zhou.Id, value = true }));
         Assert.True(await c.Post<bool>(Wh + "auditors/disable", new { key = zhou.Id, value = true }));
         Assert.True((await c.Post<List<AuditorItem>>(Wh + "auditors/list", new { sceneId = scene })).Single(a => a.Id == zhou.Id).IsApprover);
-        // The per-scene list is cached: the disabled auditor leaves it once a set refreshes the cache.
-        Assert.Equal(2, (await c.GetFromJsonAsync<List<Auditor>>($"{Wh}auditors/list?sceneId={scene}"))!.Count);
+        // The per-scene list is cached, and disabling refreshes it: the disabled auditor leaves it.
+        Assert.Equal([(42L, "Wu")], (await c.GetFromJsonAsync<List<Auditor>>($"{Wh}auditors/list?sceneId={scene}"))!.Select(a => (a.Id, a.Name)));
         Assert.True(await c.Post<bool>(Wh + "auditors/set", new { sceneId = scene, roleId = manager, personnelId = 43, name = "Zheng", projectId = 1 }));
         Assert.Equal([(43L, "Zheng")], (await c.GetFromJsonAsync<List<Auditor>>($"{Wh}auditors/list?sceneId={scene}"))!.Select(a => (a.Id, a.Name)));
 
