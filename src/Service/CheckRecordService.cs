@@ -86,7 +86,7 @@ public partial class CheckRecordService(IServiceProvider provider, ISqlSugarRepo
         if (!await AddDetailAsync(_po, request.LocationId, cancellationToken))
         {
             _logger.LogWarning("根据废旧记录更新库存明细失败");
-            return false;
+            throw Oops.Oh(L.Get("Add_Check_Record_Fail", "新增物资盘点信息失败！"));
         }
         #endregion
 
