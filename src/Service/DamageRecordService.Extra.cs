@@ -75,10 +75,9 @@ public partial class DamageRecordService : BaseService, IDamageRecordService
         // 添加明细
         if (!await AddDetailAsync(_model, _totalCost, cancellationToken))
         {
-            // Returning false here does not undo the record inserted above; the unit of work is
-            // left to decide rollback.
+            // Throwing here lets the unit of work roll back the record inserted above.
             _logger.LogWarning("根据废旧记录更新库存明细失败");
-            return false;
+            throw Oops.Oh("根据废旧记录更新库存明细失败");
         }
 
         // 修正统计
@@ -326,7 +325,7 @@ public partial class DamageRecordService : BaseService, IDamageRecordService
         // 添加反向的废旧入库流水
         if (!await AddDetailAsync(_p, cancellationToken))
         {
-            return false;
+            throw Oops.Oh("添加反向的废旧入库流水失败");
         }
 
         // 删除待审核的锁定记录
