@@ -78,7 +78,7 @@ public class InRecordRefundAddRequest
 /// </summary>
 public class InRecordRefundRequest : PageRequest
 {
-    /// <summary>物料 id（大于 0 时按物料查询，小于 0 时按时间/部门/人员查询）</summary>
+    /// <summary>物料 id（大于 0 时按物料查询，不大于 0 时按时间/部门/人员查询）</summary>
     public long InMatNameItemId { get; set; }
 
     /// <summary>创建人 id（0 表示不限）</summary>

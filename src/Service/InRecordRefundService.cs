@@ -63,14 +63,14 @@ public partial class InRecordRefundService : IDynamicApiController, IInRecordRef
         if (_rec == null)
         {
             _logger.LogWarning("新增退货信息失败");
-            return false;
+            throw Oops.Oh("新增退货信息失败");
         }
 
         var _success = await AddDetailAsync(_rec, _po.MaterialNameListId, cancellationToken);
         if (!_success)
         {
             _logger.LogWarning("根据退货记录更新库存明细失败");
-            return false;
+            throw Oops.Oh("根据退货记录更新库存明细失败");
         }
 
         if (!await SetRealTimeStatAsync(_po, cancellationToken))
@@ -85,24 +85,24 @@ public partial class InRecordRefundService : IDynamicApiController, IInRecordRef
     [ApiDescriptionSettings(Name = "page"), HttpPost]
     public async Task<IPagedList<InRecordRefundVoResponse>> QueryInRecordRefundItemsAsync(InRecordRefundRequest request, CancellationToken cancellationToken = default)
     {
-        var _refundMats = (RefAsync<int>)request.InMatNameItemId;
+        var _refundMats = new List<long>();
 
-        if (_refundMats > 0)
+        if (request.InMatNameItemId > 0)
         {
             _refundMats = await _repository.Context.Queryable<InRecord>()
             .Where(a => a.MaterialNameListId == request.InMatNameItemId
             && (request.CreatedUserId <= 0 || a.CreatedUserId == request.CreatedUserId)
             && (request.CreatedDeptId <= 0 || a.CreatedDeptId == request.CreatedDeptId))
-           .Select(c => c.Id).CountAsync(cancellationToken);
+           .Select(c => c.Id).ToListAsync(cancellationToken);
         }
 
         var _page = await _repository.AsQueryable()
-                      .WhereIF(_refundMats > 0, a => a.InRecordId > 0 || a.MaterialNameListId == request.InMatNameItemId)
-                      .WhereIF(request.InMatNameItemId < 0 && request.BeginTime != null, a => a.CreateTime >= request.BeginTime)
-                      .WhereIF(request.InMatNameItemId < 0 && request.EndTime != null, a => a.CreateTime < request.EndTime)
-                      .WhereIF(request.InMatNameItemId < 0 && request.IsCrossDey == true, x => x.CreatedDeptId == x.DeptId)
-                      .WhereIF(request.InMatNameItemId < 0 && request.CreatedDeptId > 0, a => a.CreatedDeptId == request.CreatedDeptId)
-                      .WhereIF(request.InMatNameItemId < 0 && request.CreatedUserId > 0, a => a.CreatedUserId == request.CreatedUserId)
+                      .WhereIF(request.InMatNameItemId > 0, a => _refundMats.Contains(a.InRecordId))
+                      .WhereIF(request.InMatNameItemId <= 0 && request.BeginTime != null, a => a.CreateTime >= request.BeginTime)
+                      .WhereIF(request.InMatNameItemId <= 0 && request.EndTime != null, a => a.CreateTime < request.EndTime)
+                      .WhereIF(request.InMatNameItemId <= 0 && request.IsCrossDey == true, x => x.CreatedDeptId == x.DeptId)
+                      .WhereIF(request.InMatNameItemId <= 0 && request.CreatedDeptId > 0, a => a.CreatedDeptId == request.CreatedDeptId)
+                      .WhereIF(request.InMatNameItemId <= 0 && request.CreatedUserId > 0, a => a.CreatedUserId == request.CreatedUserId)
                       .Select<InRecordRefundVoResponse>()
                       .ToPagedListAsync(request, cancellationToken);
 
