@@ -186,7 +186,24 @@ namespace RenneVik.Warehouse.Service
                 .WhereIF(request.OrganizationId.HasValue, (i, p) => p.OrganizationId == request.OrganizationId)
                 .WhereIF(request.InSources?.Count > 0, (i) => request.InSources.Contains((GoodsSource)i.InSource))
                 .OrderByDescending((i) => i.InDate)
-            .Select<InventoryValueDetailResponse>().ToListAsync(cancellationToken).ConfigureAwait(false);
+            .Select((i, p, m, s, t) => new InventoryValueDetailResponse()
+            {
+                No = i.No,
+                InSource = i.InSource,
+                Supplier = s.Name,
+                MCode = m.Code,
+                MSize = m.MSize,
+                MName = m.Name,
+                Num = i.Num,
+                UnitName = m.UnitName,
+                PriceNoTax = (decimal)SqlFunc.IIF((int?)i.InSource == (int)GoodsSource.ProcessSubcontracting, i.SettlementPrice, i.PriceNoTax),
+                PriceNoTaxTotal = i.TotalMoney,
+                PriceTax = (decimal)SqlFunc.IIF((int?)i.InSource == (int)GoodsSource.ProcessSubcontracting, i.SettlementPrice, i.PriceNoTax),
+                PriceTaxTotal = i.TotalMoney,
+                InDate = i.InDate,
+                TypeName = t.Name,
+                TaxRate = i.InTaxRate,
+            }).ToListAsync(cancellationToken).ConfigureAwait(false);
 
             var tbl = new DataTable();
             tbl.Columns.Add("入场单号", Type.GetType("System.String"));
