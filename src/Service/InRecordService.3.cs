@@ -63,8 +63,10 @@ public partial class InRecordService : BaseService, IDynamicApiController, IInRe
             {
                 var item = treeFinder.FindPathFast(locationId);
                 // Each path runs from the root down to the location. locationIds is already
-                // distinct, so TryAdd never meets a duplicate key here.
-                items.TryAdd(locationId, item.Select(it => new LocationItem() { Id = it.Id, Name = it.Name }));
+                // distinct, so TryAdd never meets a duplicate key here. A location not in the tree
+                // has no path and is left out.
+                if (item != null)
+                    items.TryAdd(locationId, item.Select(it => new LocationItem() { Id = it.Id, Name = it.Name }));
             }
         }
 
@@ -117,7 +119,7 @@ public partial class InRecordService : BaseService, IDynamicApiController, IInRe
             // BuildLocationItemsAsync returns null when nothing resolves. In that case
             // LocationList keeps whatever value the mapping gave it.
             if (locations is not null)
-                result.LocationList = locations.Select(it => it.Value.ToList()).ToList();
+                result.LocationList = locations.Select(it => it.Value?.ToList() ?? new List<LocationItem>()).ToList();
         }
         return result;
     }
