@@ -91,6 +91,7 @@ public partial class InRecordService : BaseService, IInRecordService, IDynamicAp
     /// 拒绝入库并更新状态
     /// 状态更新 + 创建拒收记录 + 更新统计信息
     /// </summary>
+    [UnitOfWork]
     public async Task<bool> RejectInboundAsync(long id, [FromServices] ISqlSugarRepository<PurchaseOrderDetail> repository,
         [FromServices] ISqlSugarRepository<CheckinRecord> checkinRepository, CancellationToken cancellationToken = default)
     {
@@ -119,8 +120,8 @@ public partial class InRecordService : BaseService, IInRecordService, IDynamicAp
             return true;
         }
 
-        // The status is written before the check-in record, so if the insert below fails the line
-        // stays rejected and a retry takes the early return above without creating the record.
+        // The status is written before the check-in record; if the insert below fails the unit of
+        // work rolls the status back, so a retry creates the record instead of taking the early return.
         var updatedRows = await repository.AsUpdateable()
             .SetColumns(it => it.Status == ApplyStatus.Rejected)
             .Where(it => it.Id == id)
