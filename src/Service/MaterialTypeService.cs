@@ -65,15 +65,15 @@ public class MaterialTypeService : BaseService, IDynamicApiController, IMaterial
         var parent = parentId > 0 ? await _repository.GetByIdAsync(parentId, cancellationToken).ConfigureAwait(false) : null;
 
         // Parent1Id starts as the requested parent and is replaced by the parent's own Parent1Id
-        // when the parent exists; for a top-level parent that value decides the top ancestor kept
-        // here.
+        // when the parent exists; a top-level parent stores 0 there, so the parent itself is kept
+        // as the top ancestor.
         materialType.Parent1Id = parentId;
         if (parent.HasVal())
         {
             // Level is one below the parent, e.g. a parent at level 2 gives level 3; a parent with
             // no level counts as 0, giving level 1.
             level = parent.Level.GetValueOrDefault() + 1;
-            materialType.Parent1Id = parent.Parent1Id;
+            materialType.Parent1Id = parent.Parent1Id > 0 ? parent.Parent1Id : parentId;
         }
         materialType.Level = level;
         // New categories always start enabled (State 1).
