@@ -97,8 +97,8 @@ public class OutRecordBackService : BaseService, IOutRecordBackService
 
         // 2. 计算需要退库的总数量
         var remainingBackNum = request.Num;
-        // Only the first location entry is used. Its Num is overwritten for every issue record, so
-        // any further entries pass through unchanged on each split return.
+        // Location quantities are consumed in order across the split returns. The last entry takes
+        // whatever is left of each part.
         var locItems = !request.LocationDesc.HasVal()
             ? []
             : JsonSerializer.Deserialize<List<SimpleLocationItem>>(request.LocationDesc,
@@ -118,8 +118,19 @@ public class OutRecordBackService : BaseService, IOutRecordBackService
 
             if (locItems.HasVal())
             {
-                locItems[0].Num = backNum;
-                backLocationDesc = JsonSerializer.Serialize(locItems, JsonConstant.CacheSerializerOptions);
+                var partItems = new List<SimpleLocationItem>();
+                var partLeft = backNum;
+                for (var i = 0; i < locItems.Count && partLeft > 0; i++)
+                {
+                    var part = locItems[i].Adapt<SimpleLocationItem>();
+                    part.Num = i == locItems.Count - 1 || locItems[i].Num > partLeft ? partLeft : locItems[i].Num;
+                    if (part.Num <= 0)
+                        continue;
+                    locItems[i].Num -= part.Num;
+                    partLeft -= part.Num;
+                    partItems.Add(part);
+                }
+                backLocationDesc = JsonSerializer.Serialize(partItems, JsonConstant.CacheSerializerOptions);
             }
             else
             {
