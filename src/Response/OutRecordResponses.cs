@@ -162,7 +162,7 @@ public class BaseTakeOutRecordItemResponse
     /// <summary>班组名称</summary>
     public string? TeamName { get; set; }
 
-    /// <summary>最近领用日期的年份</summary>
+    /// <summary>最近领用日期的月份</summary>
     public int? Month { get; set; }
 
     /// <summary>最近领用日期的日</summary>

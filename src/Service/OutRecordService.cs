@@ -120,7 +120,7 @@ namespace RenneVik.Warehouse.Service
             return result.GroupBy(o => new { o.TakeUserPerCode, o.TakeUserName, o.TakeUserTeamId, o.TakeUserTeamName }, (key, items) =>
             {
                 // Each group shows the team's most recent draw date. The lookup is by team, so
-                // every person in the same team shows the same date. Month is filled from the year
+                // every person in the same team shows the same date. Month is filled from the month
                 // of that date.
                 var date = _groups.FirstOrDefault(g => g.key == key.TakeUserTeamId);
                 return new TakeUserOutRecordItemResponse()
@@ -130,7 +130,7 @@ namespace RenneVik.Warehouse.Service
                     TeamId = key.TakeUserTeamId,
                     TeamName = key.TakeUserTeamName,
                     PerCode = key.TakeUserPerCode,
-                    Month = date?.date.Year,
+                    Month = date?.date.Month,
                     Day = date?.date.Day,
                     PersonnelLabel = date?.date.ToPersonLabel(),
                     MaterialItems = items.GroupBy(o => new { o.MaterialNameListId, o.MaterialName, o.MaterialTypeId, o.MaterialTypeName }, (key, items) =>
@@ -193,7 +193,7 @@ namespace RenneVik.Warehouse.Service
                     Name = key.TakeUserTeamName,
                     TeamId = key.TakeUserTeamId,
                     TeamName = key.TakeUserTeamName,
-                    Month = date?.date.Year,
+                    Month = date?.date.Month,
                     Day = date?.date.Day,
                     PersonnelLabel = date?.date.ToPersonLabel(),
                     MaterialItems = items.GroupBy(o => new { o.MaterialNameListId, o.MaterialName, o.MaterialTypeId, o.MaterialTypeName }, (key, items) =>
@@ -296,7 +296,7 @@ namespace RenneVik.Warehouse.Service
         {
             // The staged records are loaded by Id, and the first record's OrderNo is taken as the
             // order number for the whole batch.
-            var _records = await _repository.AsQueryable().Where(it => request.Ids.Contains(it.Id)).ToListAsync(cancellationToken);
+            var _records = await _repository.AsQueryable().Where(it => request.Ids.Contains(it.Id) && it.Type == OutRecordType.临时出库 && it.IsDelete == 0).ToListAsync(cancellationToken);
             var orderNo = _records.Select(it => it.OrderNo).FirstOrDefault();
             // A material counts toward the outbound only when its summed Num is positive. If no
             // material qualifies, the method throws further down instead of confirming anything.
@@ -930,7 +930,7 @@ namespace RenneVik.Warehouse.Service
                     CreateTime = o.CreateTime,
                 }).MergeTable()
                 .OrderByDescending(it => it.CreateTime)
-                .ToPageListAsync(request.Page, request.Size, cancellationToken).ConfigureAwait(false);
+                .ToListAsync(cancellationToken).ConfigureAwait(false);
             return Excel(_items);
         }
 
@@ -1399,6 +1399,7 @@ namespace RenneVik.Warehouse.Service
                 // The current balance was short. Later in-records are searched only after the
                 // pointer's in-record, so nothing already consumed is charged twice.
                 _nextInRecordId = _first.InRecordId;
+                _first.BalanceNum = num;
             }
             // When no pointer row exists yet, one is built here and inserted at the end instead of
             // updated.
