@@ -57,11 +57,11 @@ public class PurchaseAuditService(IServiceProvider provider) : BaseService(provi
         var processRepository = _provider.GetRequiredService<ISqlSugarRepository<AuditProcess>>();
         var today = DateTime.Today;
         // Looks up the most recent non-blank signature this user left, keeping only rows that
-        // SqlFunc.DateIsSame matches to today at hour granularity. It is null when there are none,
+        // SqlFunc.DateIsSame matches to today at day granularity. It is null when there are none,
         // and it is returned as Sign whether or not the user may audit.
         var lastAudit = await processRepository.AsQueryable()
             .Where(it => it.AuditorId == currentUserId && SqlFunc.Length(SqlFunc.Trim(it.AuditSign)) > 0)
-            .Where(it => SqlFunc.DateIsSame(it.CreateTime, today, DateType.Hour))
+            .Where(it => SqlFunc.DateIsSame(it.CreateTime, today, DateType.Day))
             .OrderByDescending(it => it.CreateTime)
             .Select(it => it.AuditSign)
             .FirstAsync(cancellationToken);
@@ -142,7 +142,7 @@ public class PurchaseAuditService(IServiceProvider provider) : BaseService(provi
         var today = DateTime.Today;
         var lastAudit = await processRepository.AsQueryable()
             .Where(it => it.AuditorId == currentUserId && SqlFunc.Length(SqlFunc.Trim(it.AuditSign)) > 0)
-            .Where(it => SqlFunc.DateIsSame(it.CreateTime, today, DateType.Hour))
+            .Where(it => SqlFunc.DateIsSame(it.CreateTime, today, DateType.Day))
             .OrderByDescending(it => it.CreateTime)
             .Select(it => it.AuditSign)
             .FirstAsync(cancellationToken);
@@ -800,9 +800,17 @@ public class PurchaseAuditService(IServiceProvider provider) : BaseService(provi
         IAuditorsService auditorService, long sceneId, long subjectId,
         CancellationToken cancellationToken = default)
     {
+        DateTime? maxRejectDateTime = await processRepository.AsQueryable()
+            .Where(it => it.SceneId == sceneId && it.SubjectId == subjectId)
+            .Where(it => it.AuditResult == (int)AuditResult.Reject)
+            .OrderByDescending(it => it.CreateTime)
+            .Select(it => it.CreateTime)
+            .FirstAsync(cancellationToken).ConfigureAwait(false);
+
         // 查询最新的审核顺序
         var maxSequence = await processRepository.AsQueryable()
             .Where(it => it.SceneId == sceneId && it.SubjectId == subjectId)
+            .WhereIF(maxRejectDateTime != null, it => it.CreateTime > maxRejectDateTime)
             .OrderByDescending(it => it.Sequence)
             .Select(it => it.Sequence)
             .FirstAsync(cancellationToken).ConfigureAwait(false);
@@ -819,8 +827,8 @@ public class PurchaseAuditService(IServiceProvider provider) : BaseService(provi
         var auditors = await auditorService.GetListAsync(sceneId, cancellationToken).ConfigureAwait(false);
         // The just-inserted row is already counted in maxSequence. For example, with auditors at
         // 1, 2 and 3, approving step 3 gives nextSequence 4, no auditor is at or above 4, and the
-        // flow is complete. Reject rows are not treated specially here, unlike in
-        // GetNextAuditorAsync. A null auditor list counts as complete.
+        // flow is complete. As in GetNextAuditorAsync, only rows after the latest rejection are
+        // counted. A null auditor list counts as complete.
         return !(auditors is not null && auditors.Any(it => it.Sequence >= nextSequence));
     }
 
