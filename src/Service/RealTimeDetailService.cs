@@ -1084,13 +1084,6 @@ public partial class RealTimeDetailService : BaseService, IDynamicApiController,
         string materialInfo, List<LocationItem>? locationDesc, CancellationToken cancellationToken)
     {
         var isChanged = false;
-        // 检查是否需要根据退货影响修改库存价格
-        var priceUpdated = await UpdatePriceIfNeedByRefundIdAsync(summary, detail.OriginId, cancellationToken);
-        if (priceUpdated)
-        {
-            isChanged = true;
-        }
-        
         if (detail.Num > 0)
         {
            summary.Num -= detail.Num;
@@ -1107,6 +1100,13 @@ public partial class RealTimeDetailService : BaseService, IDynamicApiController,
                }
            }
            isChanged = true;
+        }
+
+        // 检查是否需要根据退货影响修改库存价格
+        var priceUpdated = await UpdatePriceIfNeedByRefundIdAsync(summary, detail.OriginId, cancellationToken);
+        if (priceUpdated)
+        {
+            isChanged = true;
         }
 
         if (locationDesc.HasVal())
