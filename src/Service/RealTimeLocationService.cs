@@ -81,11 +81,11 @@ namespace RenneVik.Warehouse.Service
                 }).ToList(), cancellationToken).ConfigureAwait(false);
             }
 
-            // Only the first entry per location id is kept and later duplicates are dropped, not
-            // summed. For example [{Id:5,Num:3},{Id:5,Num:4}] applies 3 to location 5, not 7.
+            // Entries with the same location id are merged and their quantities summed. For
+            // example [{Id:5,Num:3},{Id:5,Num:4}] applies 7 to location 5.
             var reqData = newLocation
                  .GroupBy(x => x.Id)
-                 .ToDictionary(g => g.Key, g => g.First());
+                 .ToDictionary(g => g.Key, g => new { Id = g.Key, Num = g.Sum(x => x.Num) });
 
             RealTimeLocation? item = null;
 
@@ -93,11 +93,15 @@ namespace RenneVik.Warehouse.Service
             {
                 // 尝试从库存中查找对应id的库位记录
                 item = _items.FirstOrDefault(g => g.LocationId == kvp.Id);
-                // A deduction may drive Num to zero or below. Negative results are not rejected
-                // here. They fall into the delete branch below, so over-deducting a location
-                // removes its row instead of failing.
+                // A deduction may drive Num to zero, and such a row falls into the delete branch
+                // below. A deduction larger than the stored quantity aborts the whole call before
+                // anything is written to the database.
                 if (item.HasVal() )
                 {
+                    if (!isAdd && item.Num < kvp.Num)
+                    {
+                        throw new InvalidOperationException($"{materialInfo}库存不足，扣减失败！位置ID: {kvp.Id}");
+                    }
                     // 该条库存数据库中存在，累加或扣减数量
                     item.Num = isAdd ? item.Num + kvp.Num : item.Num - kvp.Num;
                 }
