@@ -265,16 +265,22 @@ public class RealValueTimeStatService(IServiceProvider provider,
         var datas = await
             _repository.AsQueryable()
                 .Where(x => x.MaterialNameListId == request.MaterialNameListId &&
-                            (x.Month.Month == _dt.Month || x.Month.Month == _dt.AddMonths(-1).Month))
+                            ((x.Month.Year == _dt.Year && x.Month.Month == _dt.Month) ||
+                             (x.Month.Year == _dt.AddMonths(-1).Year && x.Month.Month == _dt.AddMonths(-1).Month)))
                 .ToListAsync(cancellationToken).ConfigureAwait(false);
         var result = false;
         if (datas.Any())
             foreach (var item in request.Items)
                 if (item.Status == 1)
                 {
-                    // The loaded rows are already limited to request.MaterialNameListId, so this
-                    // finds a row only for items whose MaterialNameListId equals the request's.
-                    var record = datas.FirstOrDefault(i => i.MaterialNameListId == item.MaterialNameListId);
+                    // The item's latest row of the current or previous month is read from the
+                    // store, so rows inserted earlier in this call are found too.
+                    var record = await _repository.AsQueryable()
+                        .Where(i => i.MaterialNameListId == item.MaterialNameListId &&
+                                    ((i.Month.Year == _dt.Year && i.Month.Month == _dt.Month) ||
+                                     (i.Month.Year == _dt.AddMonths(-1).Year && i.Month.Month == _dt.AddMonths(-1).Month)))
+                        .OrderByDescending(i => i.Month)
+                        .FirstAsync(cancellationToken).ConfigureAwait(false);
                     if (record.HasVal())
                     {
                         // A current-month row is changed in place by adding the item's figures. A
@@ -299,7 +305,7 @@ public class RealValueTimeStatService(IServiceProvider provider,
                                 .SetColumns(x => x.CurrentTotalValue == x.TotalValueIn - x.TotalValueOut)
                                 .SetColumns(x => x.CurrentTotalNum == x.TotalNumIn - x.TotalNumOut)
                                 .Where(x => x.MaterialNameListId == item.MaterialNameListId &&
-                                            x.Month.Month == _dt.Month).ExecuteCommandAsync(cancellationToken);
+                                            x.Month.Year == _dt.Year && x.Month.Month == _dt.Month).ExecuteCommandAsync(cancellationToken);
                         else
                             result = await _repository.InsertAsync(new RealValueTimeStat
                             {
@@ -328,7 +334,7 @@ public class RealValueTimeStatService(IServiceProvider provider,
                     }
                     else
                     {
-                        // This material has no row among those loaded, so the item starts the
+                        // This material has no current or previous-month row, so the item starts the
                         // current month's row. Month is stored as the first day of the month, and
                         // the current figures are In minus Out: 50 in and 20 out gives 30.
                         result = await _repository.InsertAsync(new RealValueTimeStat
@@ -379,7 +385,7 @@ public class RealValueTimeStatService(IServiceProvider provider,
                         .SetColumns(x => x.CurrentTotalValue == x.TotalValueIn - x.TotalValueOut)
                         .SetColumns(x => x.CurrentTotalNum == x.TotalNumIn - x.TotalNumOut)
                         .Where(x => x.MaterialNameListId == item.MaterialNameListId &&
-                                    x.Month.Month == _dt.Month).ExecuteCommandAsync(cancellationToken);
+                                    x.Month.Year == _dt.Year && x.Month.Month == _dt.Month).ExecuteCommandAsync(cancellationToken);
                 }
         else
             foreach (var item in request.Items.Where(x => x.MaterialNameListId > 0))
@@ -429,7 +435,7 @@ public class RealValueTimeStatService(IServiceProvider provider,
                         .SetColumns(x => x.CurrentTotalValue == x.TotalValueIn - x.TotalValueOut)
                         .SetColumns(x => x.CurrentTotalNum == x.TotalNumIn - x.TotalNumOut)
                         .Where(x => x.MaterialNameListId == item.MaterialNameListId &&
-                                    x.Month.Month == _dt.Month).ExecuteCommandAsync(cancellationToken);
+                                    x.Month.Year == _dt.Year && x.Month.Month == _dt.Month).ExecuteCommandAsync(cancellationToken);
             }
 
         // Only the insert calls assign result. The Updateable calls change rows without changing
