@@ -234,7 +234,7 @@ public partial class ApplyListService : BaseService, IApplyListService
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             // A positive BusinessId overrides whatever Id the payload carries, so the sync always
             // targets the record the caller already knows about.

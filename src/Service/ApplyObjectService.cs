@@ -183,7 +183,7 @@ namespace RenneVik.Warehouse.Service
                     SyncResult.Success(request.TableName, request.Id, request.BusinessId) :
                     SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
-            else if (request.Data.HasVal())
+            else if (!request.IsDeleted && request.Data.HasVal())
             {
                 // 如果包含业务ID，强制赋值
                 if (request.BusinessId > 0)

@@ -165,7 +165,7 @@ public class AuditProcessService : BaseService, IAuditProcessService
         {
             result = await DeleteAsync(new KeyAuditProcessRequest { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {

@@ -161,7 +161,7 @@ namespace RenneVik.Warehouse.Service
                     ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) 
                     : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
-            else if(request.Data.HasVal())
+            else if (!request.IsDeleted && request.Data.HasVal())
             {
                 //优先使用对方的业务主键BusinessId（也就是当前的业务主键Id）
                 if(request.BusinessId > 0) { request.Data.Id = request.BusinessId; }

@@ -130,7 +130,7 @@ public class BorrowRecordService(IServiceProvider provider, ISqlSugarRepository<
             syncResult = await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
         // 新增或更新
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             // A positive BusinessId overrides any Id carried in the payload, so the local key
             // decides which row is touched.

@@ -107,7 +107,7 @@ public partial class CheckRecordService
         }
         #endregion
         else
-        if (request.Data.HasVal())
+        if (!request.IsDeleted && request.Data.HasVal())
         {
             #region 保存上游的主键Id;
             if (request.BusinessId > 0)

@@ -193,7 +193,7 @@ namespace RenneVik.Warehouse.Service
                 // method, so no Fail notice is published for a missing record.
                 resultNotice = (await DeleteAsync(new KeyCheckinRecordRequest() { Id = request.BusinessId }, cancellationToken)) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
-            else if (request.Data.HasVal())
+            else if (!request.IsDeleted && request.Data.HasVal())
             {
                 if (request.BusinessId > 0)
                 {

@@ -152,7 +152,7 @@ public class CollectionService : BaseService, IDynamicApiController, ICollection
         {
             syncResult = await DeleteAsync(new KeyCollectionRequest { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {

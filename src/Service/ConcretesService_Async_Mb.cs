@@ -134,10 +134,10 @@ public partial class ConcretesService
         if (request.IsDeleted && request.BusinessId > 0)
         {
             // Delete is chosen only when a positive BusinessId identifies the local row; a delete
-            // flag without it falls to the data branch or stays failed.
+            // flag without it stays failed.
             res = await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {

@@ -154,7 +154,7 @@ public partial class DamageRecordService : BaseService, IDamageRecordService
         }
 
         // 处理数据
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {

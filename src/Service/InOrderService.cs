@@ -371,7 +371,7 @@ public class InOrderService : BaseService, IInOrderService
                         ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                         : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {

@@ -129,7 +129,7 @@ public partial class InRecordRefundService
             ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
             : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {

@@ -172,7 +172,7 @@ namespace RenneVik.Warehouse.Service
                     ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) 
                     : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
-            else if (request.Data.HasVal())
+            else if (!request.IsDeleted && request.Data.HasVal())
             {
                 // The master's business id overrides whatever id the payload carries, so updates
                 // land on the locally mapped row.

@@ -236,7 +236,7 @@ public class InstrumentService : IInstrumentService
             var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
             result = !exists || await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {

@@ -136,7 +136,7 @@ public class LockRealtimeService : IDynamicApiController, ILockRealtimeService
         {
             syncResult = await DeleteAsync(new KeyLockRealtimeRequest { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {

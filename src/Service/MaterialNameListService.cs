@@ -161,7 +161,7 @@ namespace RenneVik.Warehouse.Service {
                     ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                     : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
-            else if (request.Data.HasVal()) {
+            else if (!request.IsDeleted && request.Data.HasVal()) {
                 if (request.BusinessId > 0) {
                     // A positive BusinessId names the local record and overrides whatever Id the
                     // payload carries, so the sync updates that row instead of inserting a new

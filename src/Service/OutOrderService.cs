@@ -603,7 +603,7 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
         {
             result = (await DeleteAsync(new KeyOutOrderRequest { Id = request.BusinessId }, cancellationToken).ConfigureAwait(false)) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {

@@ -476,7 +476,7 @@ public class OutRecordBackService : BaseService, IOutRecordBackService
                 Id = request.BusinessId
             }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {

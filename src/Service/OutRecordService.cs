@@ -1125,7 +1125,7 @@ namespace RenneVik.Warehouse.Service
                     Id = request.BusinessId
                 }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
-            else if (request.Data.HasVal())
+            else if (!request.IsDeleted && request.Data.HasVal())
             {
                 // A known business Id overrides the Id carried in the data, so the sync updates
                 // the row it was mapped to before.

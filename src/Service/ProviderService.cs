@@ -208,7 +208,7 @@ public class ProviderService : IProviderService
             // DeleteAsync throws RecordNotExist when the row is already gone, so a repeated delete
             // sync ends in an exception rather than a Fail result.
             syncResult = await DeleteAsync(new KeyProviderRequest { Id = request.BusinessId }, cancellationToken) ?SyncResult.Success(request.TableName, request.Id, request.BusinessId): SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
-        }else if (request.Data.HasVal())
+        }else if (!request.IsDeleted && request.Data.HasVal())
         {
             // A positive BusinessId takes priority over any Id in the payload, so a record this
             // side already knows is updated rather than duplicated.

@@ -123,7 +123,7 @@ public class PurchaseBatchProcessService (
         SyncResult.Success(request.TableName, request.Id, request.BusinessId) :
         SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
     }
-    else if(request.Data.HasVal())
+    else if (!request.IsDeleted && request.Data.HasVal())
     {
       //处理数据
       if (request.BusinessId > 0)

@@ -1254,7 +1254,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
                 }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             // BusinessId overrides the id carried in the payload, so the sync updates the row this
             // side already knows.

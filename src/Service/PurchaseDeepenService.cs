@@ -777,7 +777,7 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
                 SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
         // 新增或修改
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {

@@ -84,7 +84,7 @@ public class PurchaseListService(IServiceProvider provider
             ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
             : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             // A positive BusinessId overrides any Id inside the payload, so the local key always
             // wins over the sender's value.

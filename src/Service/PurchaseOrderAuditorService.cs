@@ -242,7 +242,7 @@ public class PurchaseOrderAuditorService : BaseService, IPurchaseOrderAuditorSer
             syncResult = await DeleteAsync(new KeyPurchaseOrderAuditorRequest { Id = request.BusinessId }, cancellationToken)
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {

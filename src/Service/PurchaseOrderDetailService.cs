@@ -283,7 +283,7 @@ public partial class PurchaseOrderDetailService(IServiceProvider provider, ISqlS
             // the sync with an exception instead of a Fail result.
             ret = await DeleteAsync(new KeyPurchaseOrderDetailRequest { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             // BusinessId is this system's key for the item; it overrides whatever Id the incoming
             // data carried so a resent record updates the same row.

@@ -113,7 +113,7 @@ public class PurchaseOrderProcessService(IServiceProvider provider
             ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
             : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             // A positive BusinessId replaces the payload's Id, so updates target the local record
             // and not the sender's key.

@@ -500,7 +500,7 @@ public class PurchaseOrderService(
         }
         else
         {
-            if (request.Data.HasVal())
+            if (!request.IsDeleted && request.Data.HasVal())
             {
                 if (request.BusinessId > 0)
                 {

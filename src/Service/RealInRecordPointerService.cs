@@ -143,7 +143,7 @@ public virtual async Task<bool> SyncAsync(SyncRequest<SetRealInRecordPointerRequ
         ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
         : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
     }
-    else if (request.Data.HasVal())
+    else if (!request.IsDeleted && request.Data.HasVal())
     {
         if (request.BusinessId > 0)
         {

@@ -392,7 +392,7 @@ namespace RenneVik.Warehouse.Service
                     : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
             // 添加更新  
-            else if (request.Data.HasVal())
+            else if (!request.IsDeleted && request.Data.HasVal())
             {
                 if (request.BusinessId > 0)
                 {

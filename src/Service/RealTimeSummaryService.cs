@@ -487,7 +487,7 @@ namespace RenneVik.Warehouse.Service
                 // absent row ends with an exception, not a Fail result.
                 syncResult = (await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken)) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
-            else if (request.Data.HasVal())
+            else if (!request.IsDeleted && request.Data.HasVal())
             {
                 if (request.BusinessId > 0)
                 {

@@ -131,7 +131,7 @@ public class RealValueTimeStatService(IServiceProvider provider,
             result = await DeleteAsync(new KeyRealValueTimeStatRequest { Id = request.BusinessId }, cancellationToken)
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             // A positive BusinessId takes precedence over the Id in the payload, so the sync
             // targets the row it names.

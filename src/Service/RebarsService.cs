@@ -439,7 +439,7 @@ public class RebarsService : IDynamicApiController, IRebarsService
         {
             result = await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             // A positive BusinessId takes precedence over any Id in the payload.
             if (request.BusinessId > 0) request.Data.Id = request.BusinessId;

@@ -135,7 +135,7 @@ public class TagService : BaseService, ITagService
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             // A positive BusinessId wins over any Id in the payload. This keeps a resync aimed at
             // the row created by an earlier sync.

@@ -220,7 +220,7 @@ public class WorkflowRecordService : BaseService, IWorkflowRecordService
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
-        else if (request.Data.HasVal())
+        else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)
             {
