@@ -103,7 +103,11 @@ public partial class CheckRecordService(IServiceProvider provider, ISqlSugarRepo
         #region 当废旧数量大于零时, 新增废旧记录;
         // Damage is recorded only when DamageNum is positive; with zero or less the count succeeds
         // without a damage record.
-        return request.DamageNum <= 0 || await AddDamageRecordAsync(request, _po.MaterialNameListId, cancellationToken);
+        if (request.DamageNum > 0 && !await AddDamageRecordAsync(request, _po.MaterialNameListId, cancellationToken))
+        {
+            throw Oops.Oh(L.Get("Add_Check_Record_Fail", "新增物资盘点信息失败！"));
+        }
+        return true;
         #endregion
     }
     /// <summary>

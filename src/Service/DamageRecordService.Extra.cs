@@ -289,7 +289,11 @@ public partial class DamageRecordService : BaseService, IDamageRecordService
         await UnlockDamageRecordByOriginId(_model.Id, cancellationToken).ConfigureAwait(false);
 
         // 更新实时统计
-        return await SetRealTimeSummaryAsync(_model.MaterialNameListId, _model.Num, cancellationToken).ConfigureAwait(false);
+        if (!await SetRealTimeSummaryAsync(_model.MaterialNameListId, _model.Num, cancellationToken).ConfigureAwait(false))
+        {
+            throw Oops.Oh("修正实时库存失败");
+        }
+        return true;
     }
 
     [DisplayName("撤销废旧物资")]

@@ -45,7 +45,7 @@ public class OutRecordBackService : BaseService, IOutRecordBackService
         if (_po is { Item1: null } or { Item2: null })
         {
             _logger.LogWarning("新增退库信息失败");
-            return false;
+            throw Oops.Oh("新增退库信息失败");
         }
 
         // Stock detail is updated only after the return row exists, because the detail request
@@ -53,7 +53,7 @@ public class OutRecordBackService : BaseService, IOutRecordBackService
         if (!await AddDetailAsync(_po.Item1, _po.Item2.MaterialNameListId, cancellationToken))
         {
             _logger.LogWarning("根据退库记录更新库存明细失败");
-            return false;
+            throw Oops.Oh("根据退库记录更新库存明细失败");
         }
 
         // Failing to update the statistics is only logged. The return still counts as done, so
