@@ -68,16 +68,15 @@ namespace RenneVik.Warehouse.Service
                    .ConfigureAwait(false);
 
             // The fast path applies only when the material has no stored rows and the call adds
-            // stock. Duplicate location ids in newLocation are not merged here and become separate
-            // rows.
+            // stock. Entries with the same location id are merged into one row, as below.
             if (!_items.HasVal() && isAdd && newLocation.HasVal())
             {
                 // 如果没有找到物料的仓储记录，则直接插入
-                return await _repository.InsertRangeAsync(newLocation.Select(s => new RealTimeLocation
+                return await _repository.InsertRangeAsync(newLocation.GroupBy(s => s.Id).Select(g => new RealTimeLocation
                 {
                     MaterialId = materialId,   
-                    LocationId = s.Id,
-                    Num = s.Num
+                    LocationId = g.Key,
+                    Num = g.Sum(s => s.Num)
                 }).ToList(), cancellationToken).ConfigureAwait(false);
             }
 
