@@ -111,9 +111,10 @@ public partial class InRecordService : BaseService, IDynamicApiController, IInRe
     [HttpPost]
     public async Task<FileResult> ExportFlowsAsync(InRecordFlowsRequest request, CancellationToken cancellationToken = default)
     {
-        // Raises the page size to ushort.MaxValue (65535) so the export reuses the paged query and
-        // gets every flow row in one page; rows beyond 65535 for one PurchaseDeepenId are left out
-        // of the file.
+        // Reads the first page at the page size ushort.MaxValue (65535) so the export reuses the
+        // paged query and gets every flow row in one page, whatever page was asked; rows beyond
+        // 65535 for one PurchaseDeepenId are left out of the file.
+        request.Page = 1;
         request.PageSize = ushort.MaxValue;
         // Paging, filtering and the existence check all come from GetFlowsAsync, so an unknown
         // PurchaseDeepenId throws here as well and no file is produced.
