@@ -560,14 +560,14 @@ public class RealValueTimeStatService(IServiceProvider provider,
         // row is mapped into the response.
         var _dt = DateTime.Now;
         var stat = await _repository.AsQueryable()
-            .Where(r => r.Month.Month == _dt.Month)
+            .Where(r => r.Month.Year == _dt.Year && r.Month.Month == _dt.Month)
             .Select<StockAnalysisStatResponse>()
             .FirstAsync(cancellationToken).ConfigureAwait(false);
         // Without a current-month row the caller gets a response holding only default values.
         if (stat.IsNull()) return new StockAnalysisStatResponse();
 
         var before = await _repository.AsQueryable()
-            .Where(r => r.Month.Month == _dt.AddMonths(-1).Month)
+            .Where(r => r.Month.Year == _dt.AddMonths(-1).Year && r.Month.Month == _dt.AddMonths(-1).Month)
             .FirstAsync(cancellationToken).ConfigureAwait(false);
 
 
