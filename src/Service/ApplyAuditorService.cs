@@ -163,9 +163,9 @@ public class ApplyAuditorService : IApplyAuditorService, IDynamicApiController, 
         // data branch.
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            // DeleteAsync throws when the row is gone, so a repeated delete surfaces as an
-            // exception here, not as a failed result.
-            syncResult = await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+            // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            syncResult = !exists || await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
         else if (!request.IsDeleted && request.Data.HasVal())
         {

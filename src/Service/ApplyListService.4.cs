@@ -230,7 +230,8 @@ public partial class ApplyListService : BaseService, IApplyListService
         var result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            result = await DeleteAsync(new KeyApplyListRequest { Id = request.BusinessId }, cancellationToken)
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            result = !exists || await DeleteAsync(new KeyApplyListRequest { Id = request.BusinessId }, cancellationToken)
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }

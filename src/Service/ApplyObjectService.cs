@@ -177,9 +177,9 @@ namespace RenneVik.Warehouse.Service
             // through and is treated as an upsert when data is present.
             if (request.IsDeleted && request.BusinessId > 0)
             {
-                // DeleteAsync throws when the row is already gone, so a repeated delete message
-                // raises an error instead of reporting a failed sync.
-                result = await DeleteAsync(new KeyApplyObjectRequest { Id = request.BusinessId }, cancellationToken) ?
+                // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.
+                var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+                result = !exists || await DeleteAsync(new KeyApplyObjectRequest { Id = request.BusinessId }, cancellationToken) ?
                     SyncResult.Success(request.TableName, request.Id, request.BusinessId) :
                     SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }

@@ -185,7 +185,8 @@ namespace RenneVik.Warehouse.Service
             var result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             if (request.IsDeleted && request.BusinessId > 0)
             {
-                result = await DeleteAsync(new KeyAuditRolesRequest { Id = request.BusinessId }, cancellationToken) ?
+                var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+                result = !exists || await DeleteAsync(new KeyAuditRolesRequest { Id = request.BusinessId }, cancellationToken) ?
                     SyncResult.Success(request.TableName, request.Id, request.BusinessId) :
                     SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }

@@ -311,7 +311,8 @@ public partial class AuditorsService(IServiceProvider provider, ISqlSugarReposit
         // branch, and with no data the result stays Fail.
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            syncResult = await DeleteAsync(new KeyAuditorsRequest { Id = request.BusinessId }, cancellationToken)
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            syncResult = !exists || await DeleteAsync(new KeyAuditorsRequest { Id = request.BusinessId }, cancellationToken)
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }

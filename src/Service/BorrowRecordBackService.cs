@@ -157,7 +157,8 @@ namespace RenneVik.Warehouse.Service
             if (request.IsDeleted && request.BusinessId > 0)
             {
                 //优先使用对方的业务主键BusinessId（也就是当前的业务主键Id）
-                result = await DeleteAsync(new KeyBorrowRecordBackRequest { Id = request.BusinessId }, cancellationToken) 
+                var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+                result = !exists || await DeleteAsync(new KeyBorrowRecordBackRequest { Id = request.BusinessId }, cancellationToken) 
                     ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) 
                     : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }

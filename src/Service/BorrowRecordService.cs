@@ -125,9 +125,9 @@ public class BorrowRecordService(IServiceProvider provider, ISqlSugarRepository<
         // 删除
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            // DeleteAsync throws when the row is absent, so deleting an unknown BusinessId
-            // surfaces as an exception, not as a Fail result.
-            syncResult = await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+            // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            syncResult = !exists || await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
         // 新增或更新
         else if (!request.IsDeleted && request.Data.HasVal())

@@ -101,9 +101,9 @@ public partial class CheckRecordService
         // to the data branch.
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            // DeleteAsync throws when the record is missing, so a repeated upstream delete ends in
-            // an exception rather than a failed result.
-            _syncRusult = await DeleteAsync(new KeyCheckRecordRequest { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+            // A record that is already gone locally counts as deleted, so a redelivered delete succeeds.
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            _syncRusult = !exists || await DeleteAsync(new KeyCheckRecordRequest { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
         #endregion
         else

@@ -189,9 +189,9 @@ namespace RenneVik.Warehouse.Service
             // through to the data branch and can insert or update the record.
             if (request.IsDeleted && request.BusinessId > 0)
             {
-                // DeleteAsync throws D1000 when the record is missing. That exception leaves this
-                // method, so no Fail notice is published for a missing record.
-                resultNotice = (await DeleteAsync(new KeyCheckinRecordRequest() { Id = request.BusinessId }, cancellationToken)) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+                // A record that is already gone locally counts as deleted, so a redelivered delete succeeds.
+                var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+                resultNotice = (!exists || await DeleteAsync(new KeyCheckinRecordRequest() { Id = request.BusinessId }, cancellationToken)) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
             else if (!request.IsDeleted && request.Data.HasVal())
             {

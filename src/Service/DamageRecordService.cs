@@ -148,9 +148,9 @@ public partial class DamageRecordService : BaseService, IDamageRecordService
         // 删除
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            // A delete of a missing row throws from DeleteAsync instead of returning a failed
-            // result, so the exception leaves SyncAsync before any result is published.
-            _result = await DeleteAsync(new KeyDamageRecordRequest() { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+            // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            _result = !exists || await DeleteAsync(new KeyDamageRecordRequest() { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
 
         // 处理数据

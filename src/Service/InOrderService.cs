@@ -367,7 +367,8 @@ public class InOrderService : BaseService, IInOrderService
         var result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            result = await DeleteAsync(new KeyInOrderRequest() { Id = request.BusinessId }, cancellationToken).ConfigureAwait(false)
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken).ConfigureAwait(false);
+            result = !exists || await DeleteAsync(new KeyInOrderRequest() { Id = request.BusinessId }, cancellationToken).ConfigureAwait(false)
                         ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                         : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }

@@ -125,7 +125,8 @@ public partial class InRecordRefundService
         SyncResult? _result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            _result = await DeleteAsync(new KeyInRecordRefundRequest() { Id = request.BusinessId }, cancellationToken)
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            _result = !exists || await DeleteAsync(new KeyInRecordRefundRequest() { Id = request.BusinessId }, cancellationToken)
             ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
             : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }

@@ -461,7 +461,8 @@ public class LocationService(IServiceProvider provider, ISqlSugarRepository<Loca
         var syncResult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            syncResult = await DeleteAsync(new KeyLocationRequest { Id = request.BusinessId }, cancellationToken)
+            var exists = await repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            syncResult = !exists || await DeleteAsync(new KeyLocationRequest { Id = request.BusinessId }, cancellationToken)
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }

@@ -134,7 +134,8 @@ public class LockRealtimeService : IDynamicApiController, ILockRealtimeService
         var syncResult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            syncResult = await DeleteAsync(new KeyLockRealtimeRequest { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            syncResult = !exists || await DeleteAsync(new KeyLockRealtimeRequest { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
         else if (!request.IsDeleted && request.Data.HasVal())
         {

@@ -228,7 +228,8 @@ public class MaterialTypeService : BaseService, IDynamicApiController, IMaterial
         // branch.
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            resultReq = (await DeleteAsync(new KeyMaterialTypeRequest() { Id = request.BusinessId }, cancellationToken)) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            resultReq = (!exists || await DeleteAsync(new KeyMaterialTypeRequest() { Id = request.BusinessId }, cancellationToken)) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
         else if (!request.IsDeleted && request.Data.HasVal())
         {

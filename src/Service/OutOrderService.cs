@@ -601,7 +601,8 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
         SyncResult result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            result = (await DeleteAsync(new KeyOutOrderRequest { Id = request.BusinessId }, cancellationToken).ConfigureAwait(false)) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken).ConfigureAwait(false);
+            result = (!exists || await DeleteAsync(new KeyOutOrderRequest { Id = request.BusinessId }, cancellationToken).ConfigureAwait(false)) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
         else if (!request.IsDeleted && request.Data.HasVal())
         {

@@ -205,9 +205,9 @@ public class ProviderService : IProviderService
         SyncResult syncResult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         if(request.IsDeleted && request.BusinessId > 0)
         {
-            // DeleteAsync throws RecordNotExist when the row is already gone, so a repeated delete
-            // sync ends in an exception rather than a Fail result.
-            syncResult = await DeleteAsync(new KeyProviderRequest { Id = request.BusinessId }, cancellationToken) ?SyncResult.Success(request.TableName, request.Id, request.BusinessId): SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+            // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            syncResult = !exists || await DeleteAsync(new KeyProviderRequest { Id = request.BusinessId }, cancellationToken) ?SyncResult.Success(request.TableName, request.Id, request.BusinessId): SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }else if (!request.IsDeleted && request.Data.HasVal())
         {
             // A positive BusinessId takes priority over any Id in the payload, so a record this

@@ -119,7 +119,8 @@ public class PurchaseBatchProcessService (
     if(request.IsDeleted && request.BusinessId > 0)
     {
       //删除
-      result = (await DeleteAsync(new KeyPurchaseBatchProcessRequest() { Id = request.BusinessId }, cancellationToken)) ?
+      var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+      result = (!exists || await DeleteAsync(new KeyPurchaseBatchProcessRequest() { Id = request.BusinessId }, cancellationToken)) ?
         SyncResult.Success(request.TableName, request.Id, request.BusinessId) :
         SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
     }

@@ -130,7 +130,8 @@ public class PurchaseDeepenOrderService(
     if(request.IsDeleted && request.BusinessId > 0)
     {
       //删除
-      result = (await DeleteAsync(new KeyPurchaseDeepenOrderRequest() { Id = request.BusinessId }, cancellationToken)) ?
+      var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+      result = (!exists || await DeleteAsync(new KeyPurchaseDeepenOrderRequest() { Id = request.BusinessId }, cancellationToken)) ?
         SyncResult.Success(request.TableName, request.Id, request.BusinessId) :
         SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
     }

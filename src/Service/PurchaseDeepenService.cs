@@ -773,7 +773,8 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
         //删除
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            response = await DeleteAsync(new KeyPurchaseDeepenRequest { Id = request.BusinessId }, cancellationToken) ?
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            response = !exists || await DeleteAsync(new KeyPurchaseDeepenRequest { Id = request.BusinessId }, cancellationToken) ?
                 SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
         // 新增或修改

@@ -76,11 +76,12 @@ public class PurchaseListService(IServiceProvider provider
         // The result starts as a failure, so a sync that is neither a deletion with a positive
         // BusinessId nor carries data ends up reported as failed.
         var response = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
-        // A deletion with a BusinessId of zero falls through to the data branch. The deletion then
-        // throws D1020 when the record does not exist, rather than returning a failure.
+        // A deletion with a BusinessId of zero falls through to the data branch. A record that is
+        // already gone locally counts as deleted, so a redelivered delete succeeds.
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            response = await DeleteAsync(new KeyPurchaseListRequest { Id = request.BusinessId }, cancellationToken)
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            response = !exists || await DeleteAsync(new KeyPurchaseListRequest { Id = request.BusinessId }, cancellationToken)
             ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
             : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }

@@ -235,13 +235,15 @@ public class PurchaseOrderAuditorService : BaseService, IPurchaseOrderAuditorSer
         // repository.
         var syncResult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         // A delete is only attempted when BusinessId is positive. A delete flag with BusinessId 0
-        // falls to the data branch, so it may insert or update instead of deleting. DeleteAsync
-        // throws D1600 when the record is missing, so that exception leaves this method rather
-        // than becoming a failed result.
+        // falls to the data branch, so it may insert or update instead of deleting. A record that
+        // is already gone locally counts as deleted, so a redelivered delete succeeds.
         if (request.IsDeleted && request.BusinessId > 0)
-            syncResult = await DeleteAsync(new KeyPurchaseOrderAuditorRequest { Id = request.BusinessId }, cancellationToken)
+        {
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            syncResult = !exists || await DeleteAsync(new KeyPurchaseOrderAuditorRequest { Id = request.BusinessId }, cancellationToken)
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+        }
         else if (!request.IsDeleted && request.Data.HasVal())
         {
             if (request.BusinessId > 0)

@@ -279,9 +279,9 @@ public partial class PurchaseOrderDetailService(IServiceProvider provider, ISqlS
         var ret = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            // DeleteAsync throws when the row is absent, so deleting an already removed item fails
-            // the sync with an exception instead of a Fail result.
-            ret = await DeleteAsync(new KeyPurchaseOrderDetailRequest { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+            // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            ret = !exists || await DeleteAsync(new KeyPurchaseOrderDetailRequest { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
         else if (!request.IsDeleted && request.Data.HasVal())
         {

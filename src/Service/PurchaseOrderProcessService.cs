@@ -105,11 +105,11 @@ public class PurchaseOrderProcessService(IServiceProvider provider
         // The result starts as a failure, so a request with neither a usable deletion nor data is
         // reported as failed and is not published.
         var response = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
-        // The deletion throws D1020 for an unknown BusinessId rather than yielding a failure
-        // result.
+        // A record that is already gone locally counts as deleted, so a redelivered delete succeeds.
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            response = await DeleteAsync(new KeyPurchaseOrderProcessRequest { Id = request.BusinessId }, cancellationToken)
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            response = !exists || await DeleteAsync(new KeyPurchaseOrderProcessRequest { Id = request.BusinessId }, cancellationToken)
             ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
             : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }

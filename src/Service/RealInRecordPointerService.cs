@@ -135,11 +135,12 @@ public virtual async Task<bool> SyncAsync(SyncRequest<SetRealInRecordPointerRequ
     var syncResult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
     
     // Deletion needs BusinessId, the local key; a delete message with BusinessId of zero or less
-    // falls through to the data branch. DeleteAsync throws when the row is absent, so a repeated
-    // delete surfaces as an exception, not a Fail result.
+    // falls through to the data branch. A row that is already gone locally counts as deleted, so
+    // a redelivered delete succeeds.
     if (request.IsDeleted && request.BusinessId > 0)
     {
-        syncResult = await DeleteAsync(new KeyRealInRecordPointerRequest { Id = request.BusinessId }, cancellationToken)
+        var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+        syncResult = !exists || await DeleteAsync(new KeyRealInRecordPointerRequest { Id = request.BusinessId }, cancellationToken)
         ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
         : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
     }

@@ -1913,7 +1913,8 @@ public partial class RealTimeDetailService : BaseService, IDynamicApiController,
         SyncResult result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            bool deleted = await DeleteAsync(new KeyRealTimeDetailRequest { Id = request.BusinessId }, cancellationToken);
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            bool deleted = !exists || await DeleteAsync(new KeyRealTimeDetailRequest { Id = request.BusinessId }, cancellationToken);
             result = deleted
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);

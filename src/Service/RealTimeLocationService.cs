@@ -383,9 +383,9 @@ namespace RenneVik.Warehouse.Service
             // 处理删除
             if (request.IsDeleted && request.BusinessId > 0)
             {
-                // DeleteAsync throws D1002 when the row is missing. A delete sync for an already
-                // removed record throws instead of producing a Fail result.
-                result = await DeleteAsync(new KeyRealTimeLocationRequest { Id = request.BusinessId }, cancellationToken)
+                // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.
+                var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken).ConfigureAwait(false);
+                result = !exists || await DeleteAsync(new KeyRealTimeLocationRequest { Id = request.BusinessId }, cancellationToken)
                     .ConfigureAwait(false)
                     ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                     : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);

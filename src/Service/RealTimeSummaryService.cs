@@ -483,9 +483,9 @@ namespace RenneVik.Warehouse.Service
             // syncResult as Fail.
             if (request.IsDeleted && request.BusinessId > 0)
             {
-                // DeleteAsync throws NoFoundData when the row is missing, so a sync delete of an
-                // absent row ends with an exception, not a Fail result.
-                syncResult = (await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken)) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+                // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.
+                var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+                syncResult = (!exists || await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken)) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
             else if (!request.IsDeleted && request.Data.HasVal())
             {

@@ -128,9 +128,12 @@ public class RealValueTimeStatService(IServiceProvider provider,
         // ends as a failure and publishes nothing.
         var result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         if (request.IsDeleted && request.BusinessId > 0)
-            result = await DeleteAsync(new KeyRealValueTimeStatRequest { Id = request.BusinessId }, cancellationToken)
+        {
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            result = !exists || await DeleteAsync(new KeyRealValueTimeStatRequest { Id = request.BusinessId }, cancellationToken)
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+        }
         else if (!request.IsDeleted && request.Data.HasVal())
         {
             // A positive BusinessId takes precedence over the Id in the payload, so the sync

@@ -437,7 +437,8 @@ public class RebarsService : IDynamicApiController, IRebarsService
         var result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            result = await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            result = !exists || await DeleteAsync(new() { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
         else if (!request.IsDeleted && request.Data.HasVal())
         {

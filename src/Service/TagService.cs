@@ -127,11 +127,12 @@ public class TagService : BaseService, ITagService
         // up returning false.
         var result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
 
-        // A delete is done only with a positive BusinessId. If the record is absent, DeleteAsync
-        // throws D0005 rather than returning false.
+        // A delete is done only with a positive BusinessId. A record that is already gone locally
+        // counts as deleted, so a redelivered delete succeeds.
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            result = await DeleteAsync(new KeyTagRequest { Id = request.BusinessId }, cancellationToken).ConfigureAwait(false)
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken).ConfigureAwait(false);
+            result = !exists || await DeleteAsync(new KeyTagRequest { Id = request.BusinessId }, cancellationToken).ConfigureAwait(false)
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }

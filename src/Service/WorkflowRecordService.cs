@@ -212,11 +212,12 @@ public class WorkflowRecordService : BaseService, IWorkflowRecordService
     {
         var result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
 
-        // A delete needs a positive BusinessId. A missing row makes DeleteAsync throw D0005
-        // instead of producing a Fail result.
+        // A delete needs a positive BusinessId. A row that is already gone locally counts as
+        // deleted, so a redelivered delete succeeds.
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            result = await DeleteAsync(new KeyWorkflowRecordRequest { Id = request.BusinessId }, cancellationToken).ConfigureAwait(false)
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken).ConfigureAwait(false);
+            result = !exists || await DeleteAsync(new KeyWorkflowRecordRequest { Id = request.BusinessId }, cancellationToken).ConfigureAwait(false)
                 ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
                 : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
