@@ -161,12 +161,13 @@ namespace RenneVik.Warehouse.Service
             var syncResult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             
             // A delete only applies when the local business id is known; a delete with no business
-            // id falls through and reports failure. A missing row makes DeleteAsync throw rather
-            // than return false.
+            // id reports failure. A row that is already gone locally counts as deleted, so a
+            // redelivered delete succeeds.
             if (request.IsDeleted && request.BusinessId > 0)
             {
                 // 再删除
-                var result = await this.DeleteAsync(new KeyInRecordRequest { Id = request.BusinessId }, cancellationToken);
+                var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+                var result = !exists || await this.DeleteAsync(new KeyInRecordRequest { Id = request.BusinessId }, cancellationToken);
 
                 syncResult = result 
                     ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) 

@@ -471,7 +471,9 @@ public class OutRecordBackService : BaseService, IOutRecordBackService
 
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            _result = await DeleteAsync(new KeyOutRecordBackRequest
+            // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.
+            var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            _result = !exists || await DeleteAsync(new KeyOutRecordBackRequest
             {
                 Id = request.BusinessId
             }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);

@@ -1120,7 +1120,9 @@ namespace RenneVik.Warehouse.Service
             SyncResult result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             if (request.IsDeleted && request.BusinessId > 0)
             {
-                result = await DeleteAsync(new KeyOutRecordRequest
+                // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.
+                var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+                result = !exists || await DeleteAsync(new KeyOutRecordRequest
                 {
                     Id = request.BusinessId
                 }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);

@@ -179,15 +179,15 @@ public partial class ProviderMaterialService( IServiceProvider provider, ISqlSug
         SyncResult result = SyncResult.Fail( request.TableName, request.Id, request.BusinessId );
         if( request.IsDeleted && request.BusinessId > 0 )
         {
-            // DeleteAsync throws when the row is missing, so deleting an absent record raises an
-            // exception instead of producing a Fail result.
-            result = await this.DeleteAsync( new KeyProviderMaterialRequest()
+            // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.
+            var exists = await _repository.IsAnyAsync( x => x.Id == request.BusinessId, cancellationToken );
+            result = !exists || await this.DeleteAsync( new KeyProviderMaterialRequest()
             {
                 Id = request.BusinessId,
             }, cancellationToken ) ? SyncResult.Success( request.TableName, request.Id, request.BusinessId )
                 : SyncResult.Fail( request.TableName, request.Id, request.BusinessId );
         }
-        else if( request.Data.HasVal() )
+        else if( !request.IsDeleted && request.Data.HasVal() )
         {
             if( request.BusinessId > 0 )
             {

@@ -1248,7 +1248,9 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
         // falls through to the Data branch.
         if (request.IsDeleted && request.BusinessId > 0)
         {
-            syncResult = await this.DeleteAsync(new KeyPurchaseBatchRequest()
+            // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.
+            var exists = await this._repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
+            syncResult = !exists || await this.DeleteAsync(new KeyPurchaseBatchRequest()
                 {
                     Id = request.BusinessId
                 }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId)
