@@ -159,8 +159,8 @@ public class ApplyAuditorService : IApplyAuditorService, IDynamicApiController, 
         // Starts as a failure so that a request that is neither a delete with a key nor carries
         // data ends unpublished.
         var syncResult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
-        // A delete needs a positive BusinessId; a delete flag without one falls through to the
-        // data branch.
+        // A delete needs a positive BusinessId; a delete flag without one writes nothing and the
+        // result stays Fail.
         if (request.IsDeleted && request.BusinessId > 0)
         {
             // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.

@@ -173,8 +173,8 @@ namespace RenneVik.Warehouse.Service
             // Starts as a failure so that a request that is neither a valid delete nor carries
             // data ends without publishing anything.
             var result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
-            // A delete needs a positive BusinessId; a delete flag with BusinessId zero falls
-            // through and is treated as an upsert when data is present.
+            // A delete needs a positive BusinessId; a delete flag with BusinessId zero writes
+            // nothing, even when data is present.
             if (request.IsDeleted && request.BusinessId > 0)
             {
                 // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.

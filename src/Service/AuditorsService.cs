@@ -307,8 +307,8 @@ public partial class AuditorsService(IServiceProvider provider, ISqlSugarReposit
     public virtual async Task<bool> SyncAsync(SyncRequest<SetAuditorsRequest> request, CancellationToken cancellationToken = default)
     {
         SyncResult syncResult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
-        // A delete sync needs a positive business id; otherwise it falls through to the data
-        // branch, and with no data the result stays Fail.
+        // A delete sync needs a positive business id; otherwise nothing is written and the
+        // result stays Fail.
         if (request.IsDeleted && request.BusinessId > 0)
         {
             var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);

@@ -97,8 +97,8 @@ public partial class CheckRecordService
         //返回请求结果
         var _syncRusult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         #region 当上游删除时
-        // Delete runs only with a positive business Id; a deleted flag without one falls through
-        // to the data branch.
+        // Delete runs only with a positive business Id; a deleted flag without one writes
+        // nothing.
         if (request.IsDeleted && request.BusinessId > 0)
         {
             // A record that is already gone locally counts as deleted, so a redelivered delete succeeds.

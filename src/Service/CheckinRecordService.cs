@@ -185,8 +185,8 @@ namespace RenneVik.Warehouse.Service
             // This Fail notice stays when there is neither a delete nor any data.
             var resultNotice = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
 
-            // The delete branch needs a positive BusinessId. A deleted request without one falls
-            // through to the data branch and can insert or update the record.
+            // The delete branch needs a positive BusinessId. A deleted request without one writes
+            // nothing.
             if (request.IsDeleted && request.BusinessId > 0)
             {
                 // A record that is already gone locally counts as deleted, so a redelivered delete succeeds.

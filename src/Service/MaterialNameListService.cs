@@ -149,8 +149,8 @@ namespace RenneVik.Warehouse.Service {
         public virtual async Task<bool> SyncAsync(SyncRequest<SetMaterialNameListRequest> request,
             CancellationToken cancellationToken = default) {
             var result = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
-            // A delete needs a positive BusinessId. A deleted message without one falls through to
-            // the data branch, or stays failed if there is no data.
+            // A delete needs a positive BusinessId. A deleted message without one writes nothing
+            // and stays failed.
             if (request.IsDeleted && request.BusinessId > 0) {
                 var key = new KeyMaterialNameListRequest() {
                     Id = request.BusinessId

@@ -224,8 +224,7 @@ public class MaterialTypeService : BaseService, IDynamicApiController, IMaterial
         SyncResult resultReq = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
 
 
-        // A delete needs a BusinessId; a deleted flag without one falls through to the data
-        // branch.
+        // A delete needs a BusinessId; a deleted flag without one writes nothing.
         if (request.IsDeleted && request.BusinessId > 0)
         {
             var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);

@@ -1245,7 +1245,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
     {
         var syncResult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         // A delete takes effect only when a BusinessId is given. A delete message without one
-        // falls through to the Data branch.
+        // writes nothing.
         if (request.IsDeleted && request.BusinessId > 0)
         {
             // A row that is already gone locally counts as deleted, so a redelivered delete succeeds.

@@ -76,7 +76,7 @@ public class PurchaseListService(IServiceProvider provider
         // The result starts as a failure, so a sync that is neither a deletion with a positive
         // BusinessId nor carries data ends up reported as failed.
         var response = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
-        // A deletion with a BusinessId of zero falls through to the data branch. A record that is
+        // A deletion with a BusinessId of zero writes nothing. A record that is
         // already gone locally counts as deleted, so a redelivered delete succeeds.
         if (request.IsDeleted && request.BusinessId > 0)
         {

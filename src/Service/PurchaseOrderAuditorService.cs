@@ -235,7 +235,7 @@ public class PurchaseOrderAuditorService : BaseService, IPurchaseOrderAuditorSer
         // repository.
         var syncResult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         // A delete is only attempted when BusinessId is positive. A delete flag with BusinessId 0
-        // falls to the data branch, so it may insert or update instead of deleting. A record that
+        // writes nothing. A record that
         // is already gone locally counts as deleted, so a redelivered delete succeeds.
         if (request.IsDeleted && request.BusinessId > 0)
         {

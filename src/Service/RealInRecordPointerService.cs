@@ -135,7 +135,7 @@ public virtual async Task<bool> SyncAsync(SyncRequest<SetRealInRecordPointerRequ
     var syncResult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
     
     // Deletion needs BusinessId, the local key; a delete message with BusinessId of zero or less
-    // falls through to the data branch. A row that is already gone locally counts as deleted, so
+    // writes nothing. A row that is already gone locally counts as deleted, so
     // a redelivered delete succeeds.
     if (request.IsDeleted && request.BusinessId > 0)
     {
