@@ -45,6 +45,7 @@ public class CatalogueTests(WarehouseFactory factory)
         var grand = await AddType(c, "cat1-a-hrb", child);
         var items = await Get<TypeItem>(c, "material-type/materialtypeitems");
         Assert.Equal((3, child), items.Where(t => t.Id == grand).Select(t => (t.Level!.Value, t.ParentId)).Single());
+        Assert.Equal($"{root} {root}", factory.Scalar<string>($"SELECT string_agg(parent1_id::text, ' ') FROM wh_material_type WHERE id IN ({child}, {grand})")); // the top type
         Assert.True(await c.Post<bool>(Wh + "material-type/changestatus", new { id = grand, isEnable = false }));
         var tree = (await Get<Node>(c, "material-type/tree")).Single(n => n.Id == root);
         Assert.Equal(grand, tree.Children!.Single().Children!.Single().Id);
@@ -274,5 +275,11 @@ public class CatalogueTests(WarehouseFactory factory)
         await bus.PublishAsync("RenneVik.Warehouse.Instrument:Delete", new KeyInstrumentRequest { Id = tool });
         await bus.PublishAsync("RenneVik.Warehouse.MaterialType:Delete", new KeyMaterialTypeRequest { Id = type });
         await HttpExtensions.Eventually(async () => !(await tools()).Any(t => t.Id == tool) && !(await types()).Any(t => t.Id == type));
+        // A redelivered delete of a row already gone succeeds; a delete without the local key writes none of its data.
+        await bus.PublishAsync("RenneVik.Warehouse.Instrument:Sync", new SyncRequest<SetInstrumentRequest> { Id = 5, TableName = "cat1_gone", BusinessId = tool, IsDeleted = true, ResultEventId = result });
+        await Published(result, "cat1_gone");
+        await bus.PublishAsync("RenneVik.Warehouse.MaterialType:Sync", new SyncRequest<SetMaterialTypeRequest> { Id = 6, TableName = "cat1_nokey", IsDeleted = true, ResultEventId = result, Data = new() { Name = "cat1-k-type3" } });
+        await HttpExtensions.Eventually(() => Task.FromResult(factory.Scalar<long>("SELECT COUNT(*) FROM cap.received WHERE \"Content\" LIKE '%cat1_nokey%' AND \"StatusName\" = 'Succeeded'") == 1));
+        Assert.DoesNotContain(await types(), t => t.Name == "cat1-k-type3");
     }
 }

@@ -166,7 +166,9 @@ public class PurchasingTests(WarehouseFactory factory)
         // A rejected plan hands its requirements back; reinitiated, its first step is due again.
         Assert.True(await ann.Post<bool>(Batch + "createplan", new { batchNo = "BUY5109-P-002", auditDays = 2, items = new[] { new { deepId = d[2].Id, estimatedSinglePrice = 4 } } }));
         var second = await Option(ann, "BUY5109-P-002");
-        var checks = (await bea.Post<JsonElement>(Audit_ + "batchcheck", new { ids = new[] { id, second }, sceneId = 1 })).GetProperty("items").Deserialize<List<Check>>(JsonSerializerOptions.Web);
+        var batchCheck = await bea.Post<JsonElement>(Audit_ + "batchcheck", new { ids = new[] { id, second }, sceneId = 1 });
+        var checks = batchCheck.GetProperty("items").Deserialize<List<Check>>(JsonSerializerOptions.Web);
+        Assert.Equal("sig-bea", batchCheck.GetProperty("sign").GetString()); // the auditor's sign of today
         Assert.Equal([new Check(id, false, 3), new Check(second, true, 1)], checks);
         Assert.True(await bea.Post<bool>(Audit_ + "audit", Audit(second, 1, 1, 2, remark: "too dear")));
         Assert.Equal(3, (await Get<Plan>(ann, $"{Batch}getdetail?id={second}")).PurchaseState);

@@ -288,6 +288,8 @@ public class StockInTests(WarehouseFactory factory)
         var refunds = (await c.Post<Paged<JsonElement>>(Refund + "page", new { page = 1, size = 100, inMatNameItemId = _a })).Items.Where(x => x.GetProperty("inRecordId").GetInt64() == a);
         Assert.Equal([(1m, "wet", "51"), (2m, "bent", "51")], refunds.Select(x => (x.GetProperty("num").GetDecimal(), x.GetProperty("remark").GetString(), x.GetProperty("createUserId").GetString())).Order());
         Assert.Equal(2, (await c.Post<List<JsonElement>>(Refund + "list", new { })).Count(x => x.GetProperty("inRecordId").GetInt64() == a));
+        Assert.Empty((await c.Post<Paged<JsonElement>>(Refund + "page", new { page = 1, size = 100, inMatNameItemId = none })).Items); // C's stock-in has no refunds
+        Assert.Empty((await c.Post<Paged<JsonElement>>(Refund + "page", new { page = 1, size = 100, beginTime = DateTime.Today.AddDays(1) })).Items);
         // Refused: more than is left to refund, more than is available, bad keys, unknown records; nothing changes.
         Assert.Equal("InRecordRefund_FailNum", await c.Refused(HttpMethod.Post, Refund + "addinrecordrefund", new { id = a, num = 4 }));
         Assert.Equal("InRecordRefund_FailAvailableNum", await c.Refused(HttpMethod.Post, Refund + "addinrecordrefund", new { id = b, num = 1 }));

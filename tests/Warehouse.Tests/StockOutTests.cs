@@ -109,6 +109,8 @@ public class StockOutTests(WarehouseFactory factory)
         Assert.Contains("（2.00*5.00）+（1.00*7.00）", issued[0].TotalPriceCalcRemark);
         Assert.Equal(9m, factory.Scalar<decimal>($"SELECT balance_num FROM wh_real_in_record_pointer WHERE material_name_list_id = {m1} AND in_record_id = 511001"));
         Assert.Equal((17m, 46m), (Stock(m1), Stock(m2)));
+        Assert.Equal("出库物资不存在", await Refusal(c, "out-record/out", new { ids = new[] { r1 } })); // issued already: not issued again
+        Assert.Equal((17m, 17m), (Stock(m1), (await Get(c, r1)).TotalPrice));
         Assert.Empty(await waiting(2));
         Assert.Equal([a2, a1], await waiting(5)); // all issued
         var people = await c.Post<List<Taker>>(Wh + "out-record/outrecorditem", new { key = 0, value = new[] { 5111, 5112 } });
@@ -192,7 +194,7 @@ public class StockOutTests(WarehouseFactory factory)
     public async Task Issued_stock_is_returned_over_http()
     {
         var c = Keeper;
-        var (_, _, m1, _) = await Materials(c, "outt-j19");
+        var (_, _, m1, m2) = await Materials(c, "outt-j19");
         var older = await Hold(c, m1, 3, "5113");
         var newer = await Hold(c, m1, 5, "5113");
         Assert.Equal("outt-OUT", await Issue(c, older, newer));
@@ -213,6 +215,10 @@ public class StockOutTests(WarehouseFactory factory)
         Assert.Equal("出库记录不存在", await Refusal(c, "out-record-back/addbackbyapplyuser", new { applyUserId = 98765432, materialNameListId = m1, num = 1 }));
         Assert.StartsWith("退库失败，可退库数量不足。还需退库数量: 1", await Refusal(c, "out-record-back/addbackbyapplyuser", new { applyUserId = 5163, materialNameListId = m1, num = 2 }));
         Assert.Equal(2m, (await Get(c, older)).TotalBackNum); // the part already returned was rolled back
+        // Locations given for a return split over two issues are shared out in order, not repeated in each part.
+        Assert.Equal("outt-OUT", await Issue(c, await Hold(c, m2, 3, "5113"), await Hold(c, m2, 5, "5113")));
+        Assert.True(await c.Post<bool>(Wh + "out-record-back/addbackbyapplyuser", new { applyUserId = 5163, materialNameListId = m2, num = 8, locationDesc = "[{\"id\":511901,\"num\":5},{\"id\":511902,\"num\":3}]" }));
+        Assert.Equal("511901:5.00 511902:3.00", factory.Scalar<string>($"SELECT string_agg(location_id || ':' || num, ' ' ORDER BY location_id) FROM wh_real_time_location WHERE material_id = {m2}"));
     }
 
     [Fact]

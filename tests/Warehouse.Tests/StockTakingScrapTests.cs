@@ -195,6 +195,12 @@ public class StockTakingScrapTests(WarehouseFactory factory)
         Assert.Equal("S5004", await Refusal(client, Verify, new { id = 51239999 }));
         Assert.Equal("S5004", await Refusal(client, Repeal, new { id = 51239999 }));
         Assert.Equal("S5004", await client.Refused(HttpMethod.Delete, "/api/wh/damage-record/delete?id=51239999"));
+        // More than a location holds is not taken from it: the scrap fails and nothing changes.
+        var y = await Stocked(client, "SCRR-Y", 5, null, 0, (5123001, 2));
+        Assert.False((await client.PostAsJsonAsync(AddDamage, new { materialNameListId = y, num = 3, locationDesc = "[{\"id\":5123001,\"num\":3}]" })).IsSuccessStatusCode);
+        Assert.Equal([(5123001L, 2m)], await StockAt(client, y));
+        Assert.Equal(5m, (await Stock(client, SummaryOf(y))).Num);
+        Assert.Empty(await DamageRows(client, y));
     }
 
     [Fact]
