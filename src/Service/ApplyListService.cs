@@ -175,7 +175,7 @@ public partial class ApplyListService: BaseService, IApplyListService
         return await ApplyAsync(reqeust, cancellationToken);
     }
 
-    // WithdrawAsync stands twice; the fuller copy in ApplyListService.9.cs is built, this one stays out of the build.
+    // WithdrawAsync stands twice; the fuller copy in ApplyListService.Withdraw.cs is built, this one stays out of the build.
 #if DUPLICATE_MEMBER
     /// <summary>
     /// 撤销申领

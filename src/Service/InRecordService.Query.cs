@@ -236,7 +236,7 @@ public partial class InRecordService
 
     #endregion
 
-    #region 入库明细库位（InRecordService.10）
+    #region 入库明细库位（InRecordService.BatchCheckIn）
 
     /// <summary>Per purchase-deepen id, the locations its received in-details went to (location id, name, received number).</summary>
     private async Task<Dictionary<long, IEnumerable<LocationItem>>> GetLocationsByInDetailAsync(List<InDetail> inDetails,
@@ -259,7 +259,7 @@ public partial class InRecordService
 
     #endregion
 
-    #region 入库流水（InRecordService.8）
+    #region 入库流水（InRecordService.Flows）
 
     /// <summary>The projects whose warehouse records the caller may read (the warehouse authenticator's answer).</summary>
     private async Task<List<long>> GetWarehouseProjectIds(InRecordFlowsRequest request, CancellationToken cancellationToken = default)
@@ -276,7 +276,7 @@ public partial class InRecordService
 
     #endregion
 
-    #region 采购订单明细入库（InRecordService.5）
+    #region 采购订单明细入库（InRecordService.PurchaseLines）
 
     /// <summary>
     /// Marks a purchase-order line as stocked in, the requisitions linked to it (through PurchaseDeepenOrder) as in

@@ -1,5 +1,5 @@
 // Stand-in for NStandard (not served here): the code names only NStandard.YitIdHelper
-// (an alias in InRecordService.5.cs) and XDateTime.StartOfMonth.
+// (an alias in InRecordService.PurchaseLines.cs) and XDateTime.StartOfMonth.
 namespace NStandard;
 
 public static class YitIdHelper

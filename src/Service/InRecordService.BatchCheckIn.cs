@@ -357,7 +357,7 @@ public partial class InRecordService : BaseService, IInRecordService {
     }
 
     /// <inheritdoc />
-    // Both this and RejectInboundAsync (.9) take the route POST reject-inbound/{id}; the route is left to RejectInboundAsync.
+    // Both this and RejectInboundAsync (InRecordService.OrderReject.cs) take the route POST reject-inbound/{id}; the route is left to RejectInboundAsync.
     [NonAction]
     public async Task<bool> RejectInbound(long id,
         [FromServices] ISqlSugarRepository<PurchaseDeepen> repository,

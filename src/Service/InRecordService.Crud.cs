@@ -291,7 +291,7 @@ namespace RenneVik.Warehouse.Service
             return result;
         }
 
-        // SourceFilter and ListFilter stand twice; the copies in InRecordService.2.cs are built, these stay out of the build.
+        // SourceFilter and ListFilter stand twice; the copies in InRecordService.Hold.cs are built, these stay out of the build.
 #if DUPLICATE_MEMBER
         /// <summary>
         /// 来源过滤条件
