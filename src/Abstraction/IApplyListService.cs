@@ -21,10 +21,10 @@ public interface IApplyListService : IDynamicApiController, ITransient
     Task<IEnumerable<MaterialsApplyStatResponse>> GetUseByDayStatAsync(DateTime dt, CancellationToken cancellationToken = default);
 
     /// <summary>以人为单位进行物料申领</summary>
-    Task<bool> PersonApplyAsync(IEnumerable<MaterialApplyRequest> reqeust, CancellationToken cancellationToken = default);
+    Task<bool> PersonApplyAsync(IEnumerable<MaterialApplyRequest> requests, CancellationToken cancellationToken = default);
 
     /// <summary>以班组为单位进行物料申领</summary>
-    Task<bool> TeamApplyAsync(IEnumerable<MaterialApplyRequest> reqeust, CancellationToken cancellationToken = default);
+    Task<bool> TeamApplyAsync(IEnumerable<MaterialApplyRequest> requests, CancellationToken cancellationToken = default);
 
     /// <summary>撤销申领</summary>
     Task<bool> WithdrawAsync(WithdrawApplyListRequest request, CancellationToken cancellationToken = default);

@@ -79,7 +79,7 @@ public interface IMaterialNameListService : IDynamicApiController, ITransient
     Task<bool> SetPhotoUrlAsync(MaterialListUpdatePhotoRequest request, CancellationToken cancellationToken = default);
 
     /// <summary>根据物料类型获取物料列表（含图片与库存）</summary>
-    Task<IEnumerable<MaterialItemPhotoResponse>> GetItemsByMaterialTyepIdAsync(long materialTypeId, CancellationToken cancellationToken = default);
+    Task<IEnumerable<MaterialItemPhotoResponse>> GetItemsByMaterialTypeIdAsync(long materialTypeId, CancellationToken cancellationToken = default);
 
     /// <summary>app-仓位盘点(分页获取仓位物料清单)</summary>
     Task<IPagedList<MaterialLocationItemResponse>> GetMaterialLocationPageAsync(LocationIdRequest request, CancellationToken cancellationToken = default);

@@ -12,7 +12,7 @@ public interface IMaterialNameListSubscriberService
     Task SetAsync(SetMaterialNameListRequest request, CancellationToken cancellationToken = default);
 
     /// <summary>转发物资使用量统计</summary>
-    Task SysncMaterialStatAsync(BaseSyncMaterialRequest request, CancellationToken cancellationToken = default);
+    Task SyncMaterialStatAsync(BaseSyncMaterialRequest request, CancellationToken cancellationToken = default);
 
     /// <summary>同步材料清单</summary>
     Task SyncAsync(SyncRequest<SetMaterialNameListRequest> request, CancellationToken cancellationToken = default);

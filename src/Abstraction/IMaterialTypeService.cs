@@ -45,10 +45,10 @@ public interface IMaterialTypeService : IDynamicApiController, ITransient
     Task<IEnumerable<SpecialMaterialTypeResponse>> GetSpecialMaterialTypeItemsAsync(bool isLabour, CancellationToken cancellationToken = default);
 
     /// <summary>获取指定物料分类及其所有级别子分类的 id</summary>
-    Task<List<long>> GetAllLevelChildrensAsync(List<long> pIds, int? state = null, CancellationToken cancellationToken = default);
+    Task<List<long>> GetAllLevelChildrenAsync(List<long> pIds, int? state = null, CancellationToken cancellationToken = default);
 
     /// <summary>获取指定物料分类的子分类树</summary>
-    Task<List<Hierarchy>> GetChildrensAsync(List<long> pIds, int? state = null, CancellationToken cancellationToken = default);
+    Task<List<Hierarchy>> GetChildrenAsync(List<long> pIds, int? state = null, CancellationToken cancellationToken = default);
 
     /// <summary>获取父级材料类型信息（从顶级到本级）</summary>
     Task<IReadOnlyDictionary<long, List<IdName>>> GetParentsAsync(List<long> ids, int? state = null, CancellationToken cancellationToken = default);

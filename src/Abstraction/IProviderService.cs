@@ -12,7 +12,7 @@ namespace RenneVik.Warehouse.Service;
 public interface IProviderService : IDynamicApiController, ITransient
 {
     /// <summary>依据 id 设置删除标记（Value 为 true 表示删除）</summary>
-    Task<bool> DdeleteByIdAsync(KeyValuePair<long, bool> request, CancellationToken cancellationToken = default);
+    Task<bool> DeleteByIdAsync(KeyValuePair<long, bool> request, CancellationToken cancellationToken = default);
 
     /// <summary>依据 id 启用、禁用</summary>
     Task<bool> SetStateAsync(KeyValuePair<long, bool> request, CancellationToken cancellationToken = default);

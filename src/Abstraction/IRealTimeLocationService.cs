@@ -15,7 +15,7 @@ public interface IRealTimeLocationService : IDynamicApiController, ITransient
     Task<bool> SetCombineLocationAsync(long materialId, string materialInfo, List<LocationItem> newLocation, bool isAdd, CancellationToken cancellationToken = default);
 
     /// <summary>移动指定物料的仓储</summary>
-    Task<bool> MonveByMaterialAsync(MoveInventoryDataRequest request, CancellationToken cancellationToken = default);
+    Task<bool> MoveByMaterialAsync(MoveInventoryDataRequest request, CancellationToken cancellationToken = default);
 
     /// <summary>移动仓位：源仓位（Key）的库存全部移到目标仓位（Value）</summary>
     Task<bool> MoveByLocationAsync(KeyValuePair<long, long> request, CancellationToken cancellationToken = default);

@@ -76,13 +76,13 @@ public class ConcreteLabelRequest
     /// <summary>标号（空表示不限）</summary>
     public string? Label { get; set; }
     /// <summary>配比项</summary>
-    public List<MaterialRatioRequeust>? MaterialRatioItems { get; set; }
+    public List<MaterialRatioRequest>? MaterialRatioItems { get; set; }
 }
 
 /// <summary>
 /// 混凝土配比项
 /// </summary>
-public class MaterialRatioRequeust
+public class MaterialRatioRequest
 {
     /// <summary>配比项 id</summary>
     public long Id { get; set; }

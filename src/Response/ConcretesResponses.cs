@@ -64,7 +64,7 @@ public class LabelResponse
 /// <summary>
 /// 混凝土物资下拉项
 /// </summary>
-public class ConcreteSelectItmesResponse
+public class ConcreteSelectItemsResponse
 {
     /// <summary>混凝土物资 id</summary>
     public long Id { get; set; }
@@ -102,13 +102,13 @@ public class ConcretesItemClientResponse
     /// <summary>对应的配比项 id</summary>
     public long ObjId { get; set; }
     /// <summary>配比用料明细（无可用配比时为空）</summary>
-    public List<ConcretesItmeDetailClientResponse>? Details { get; set; }
+    public List<ConcretesItemDetailClientResponse>? Details { get; set; }
 }
 
 /// <summary>
 /// 客户端混凝土配比用料明细（由物料信息映射）
 /// </summary>
-public class ConcretesItmeDetailClientResponse
+public class ConcretesItemDetailClientResponse
 {
     /// <summary>物料 id</summary>
     public long Id { get; set; }

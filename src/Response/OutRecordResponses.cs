@@ -212,7 +212,7 @@ public class ObjectIdResponse : ValueText<string>
 /// <summary>
 /// 发放记录明细行
 /// </summary>
-public class DistributionRecordItemsRespose
+public class DistributionRecordItemsResponse
 {
     /// <summary>出库日期，格式 yyyy-MM-dd</summary>
     public string? Date { get; set; }

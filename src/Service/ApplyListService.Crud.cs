@@ -75,10 +75,10 @@ public partial class ApplyListService : BaseService, IApplyListService
     /// <summary>
     /// 保存领用数据
     /// </summary>
-    /// <param name="reqeust">工单请求体</param>
+    /// <param name="requests">工单请求体</param>
     /// <param name="cancellationToken"></param>
     /// <returns></returns>
-    private async Task<bool> ApplyAsync(IEnumerable<MaterialApplyRequest> reqeust, CancellationToken cancellationToken = default)
+    private async Task<bool> ApplyAsync(IEnumerable<MaterialApplyRequest> requests, CancellationToken cancellationToken = default)
     {
         var _teamId = this._userManager.TeamId.ToString();
         var _teamName = this._userManager.GetValue<string>("http://schemas.xmlsoap.org/ws/2009/09/identity/claims/SampleUser/account/teamname");
@@ -87,7 +87,7 @@ public partial class ApplyListService : BaseService, IApplyListService
         var _hopeArriveTime = DateTime.Now;
         var _list = new List<ApplyObject>();
         ApplyList _apply = null;
-        foreach (var item in reqeust)
+        foreach (var item in requests)
         {
             var data = new AddApplyRequest
             {

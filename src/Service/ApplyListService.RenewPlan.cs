@@ -119,13 +119,13 @@ public partial class ApplyListService : RenneVik.BaseService, IDynamicApiControl
                 if (real.AvailableNum < request.ApplyCount)
                     throw Oops.Bah("需变更数量大于当前此次申领可用数量");
 
-                var reuslt = await db.Context.Updateable<RealTimeSummary>()
+                var stockLocked = await db.Context.Updateable<RealTimeSummary>()
                     .SetColumns(t => t.AvailableNum == t.AvailableNum - request.ApplyCount)
                     .SetColumns(t => t.LockNum == t.LockNum + request.ApplyCount)
                     .Where(t => t.AvailableNum >= request.ApplyCount && t.MaterialNameListId == request.MaterialId)
                     .ExecuteCommandHasChangeAsync(CancellationToken.None)
                     .ConfigureAwait(false);
-                if (reuslt)
+                if (stockLocked)
                 {
                     //有实时库存
                     var lockRep = _provider.GetRequiredService<ISqlSugarRepository<LockRealtime>>();

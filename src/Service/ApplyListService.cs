@@ -131,48 +131,48 @@ public partial class ApplyListService: BaseService, IApplyListService
     /// <summary>
     /// 以人为单位进行物料申领
     /// </summary>
-    /// <param name="reqeust"></param>
+    /// <param name="requests"></param>
     /// <param name="cancellationToken"></param>
     /// <returns></returns>
     [UnitOfWork]
     [ApiDescriptionSettings(Name = "applyByPerson")]
     [HttpPost]
     [DisplayName("以人为单位进行物料申领")]
-    public async Task<bool> PersonApplyAsync(IEnumerable<MaterialApplyRequest> reqeust, CancellationToken cancellationToken = default)
+    public async Task<bool> PersonApplyAsync(IEnumerable<MaterialApplyRequest> requests, CancellationToken cancellationToken = default)
     {
-        if (!reqeust.HasVal() || reqeust.Any(g => !g.ApplyObjects.HasVal() || g.ApplyObjects.Any(f => f.UserId <= 0 || f.UserName.IsEmpty())))
+        if (!requests.HasVal() || requests.Any(g => !g.ApplyObjects.HasVal() || g.ApplyObjects.Any(f => f.UserId <= 0 || f.UserName.IsEmpty())))
         {
             throw Oops.Oh(ErrorCode.D0000);
         }
-        return await ApplyAsync(reqeust, cancellationToken);
+        return await ApplyAsync(requests, cancellationToken);
     }
 
     /// <summary>
     /// 以班组为单位进行物料申领
     /// </summary>
-    /// <param name="reqeust"></param>
+    /// <param name="requests"></param>
     /// <param name="cancellationToken"></param>
     /// <returns></returns>
     [UnitOfWork]
     [ApiDescriptionSettings(Name = "applyByTeam")]
     [HttpPost]
     [DisplayName("以班组为单位进行物料申领")]
-    public async Task<bool> TeamApplyAsync(IEnumerable<MaterialApplyRequest> reqeust, CancellationToken cancellationToken = default)
+    public async Task<bool> TeamApplyAsync(IEnumerable<MaterialApplyRequest> requests, CancellationToken cancellationToken = default)
     {
-        if (!reqeust.HasVal() || reqeust.Any(g => !g.ApplyObjects.HasVal() || g.ApplyObjects.Any(f => f.TeamId <= 0 || f.TeamName.IsEmpty())))
+        if (!requests.HasVal() || requests.Any(g => !g.ApplyObjects.HasVal() || g.ApplyObjects.Any(f => f.TeamId <= 0 || f.TeamName.IsEmpty())))
         {
             throw Oops.Oh(ErrorCode.D0000);
         }
 
         //不匹配则清除（防止将前端的值转递到后端）
-        if (reqeust.Any(g => g.ApplyObjects.Any(f => f.UserId > 0 || !f.UserName.IsEmpty())))
+        if (requests.Any(g => g.ApplyObjects.Any(f => f.UserId > 0 || !f.UserName.IsEmpty())))
         {
-            foreach (var f in reqeust.SelectMany(item => item.ApplyObjects.Where(f => !f.UserName.IsEmpty() || f.UserId > 0), (item, obj) => obj))
+            foreach (var f in requests.SelectMany(item => item.ApplyObjects.Where(f => !f.UserName.IsEmpty() || f.UserId > 0), (item, obj) => obj))
             {
                 f.UserId = 0; f.UserName = string.Empty;
             }
         }
-        return await ApplyAsync(reqeust, cancellationToken);
+        return await ApplyAsync(requests, cancellationToken);
     }
 
     // WithdrawAsync stands twice; the fuller copy in ApplyListService.Withdraw.cs is built, this one stays out of the build.
@@ -229,8 +229,8 @@ public partial class ApplyListService: BaseService, IApplyListService
     public async Task<bool> InitiateMaterialAsync(InitiateMaterialRequest request, CancellationToken cancellationToken = default)
     {
         //获取负责人信息
-        var nucleros = await FilterNucleusByPathAsync(request.Path).ConfigureAwait(false);
-        if (nucleros.IsEmpty())
+        var nuclei = await FilterNucleusByPathAsync(request.Path).ConfigureAwait(false);
+        if (nuclei.IsEmpty())
         {
             throw Oops.Oh(ErrorCode.W2027);
         }
@@ -286,7 +286,7 @@ public partial class ApplyListService: BaseService, IApplyListService
 
         if (await InsertApplyProcessAsync(_model, cancellationToken))
         {
-            return await HandleFlowAsync(FlowType.ApprovalFlow, _model, 2, nucleros, request.Remark, "");
+            return await HandleFlowAsync(FlowType.ApprovalFlow, _model, 2, nuclei, request.Remark, "");
         }
         else
         {

@@ -95,7 +95,7 @@ public partial class CheckRecordService
     public virtual async Task<bool> SyncAsync(SyncRequest<SetCheckRecordRequest> request, CancellationToken cancellationToken = default)
     {
         //返回请求结果
-        var _syncRusult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+        var _syncResult = SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         #region 当上游删除时
         // Delete runs only with a positive business Id; a deleted flag without one writes
         // nothing.
@@ -103,7 +103,7 @@ public partial class CheckRecordService
         {
             // A record that is already gone locally counts as deleted, so a redelivered delete succeeds.
             var exists = await _repository.IsAnyAsync(x => x.Id == request.BusinessId, cancellationToken);
-            _syncRusult = !exists || await DeleteAsync(new KeyCheckRecordRequest { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+            _syncResult = !exists || await DeleteAsync(new KeyCheckRecordRequest { Id = request.BusinessId }, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
         }
         #endregion
         else
@@ -123,7 +123,7 @@ public partial class CheckRecordService
             if (_anyResult)
             {
                 request.BusinessId = request.Data.Id;
-                _syncRusult = await UpdateAsync(request.Data, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+                _syncResult = await UpdateAsync(request.Data, cancellationToken) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
             else
             {
@@ -134,15 +134,15 @@ public partial class CheckRecordService
                     request.BusinessId = _id;
                 }
 
-                _syncRusult = _result ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
+                _syncResult = _result ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
             #endregion
         }
         #region 处理MQ事件;
         //返回为成功时, 封装MQ负载;
-        if (_syncRusult != null && _syncRusult.SyncStatus == SyncStatus.Success && !string.IsNullOrWhiteSpace(request.ResultEventId))
+        if (_syncResult != null && _syncResult.SyncStatus == SyncStatus.Success && !string.IsNullOrWhiteSpace(request.ResultEventId))
         {
-            await MessageCenter.PublishSyncResultAsync(request.ResultEventId, _syncRusult, cancellationToken);
+            await MessageCenter.PublishSyncResultAsync(request.ResultEventId, _syncResult, cancellationToken);
             return true;
         }
         #endregion

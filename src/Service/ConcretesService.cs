@@ -193,11 +193,11 @@ public partial class ConcretesService : IConcretesService
     [HttpGet]
     [DisplayName("获取混凝土物资列表")]
     [ApiDescriptionSettings(Name = "AllList")]
-    public async Task<IEnumerable<ConcreteSelectItmesResponse>> GetAllListAsync(CancellationToken cancellationToken = default)
+    public async Task<IEnumerable<ConcreteSelectItemsResponse>> GetAllListAsync(CancellationToken cancellationToken = default)
     {
         // Only enabled concretes whose material is in state 1 appear in the selection list.
         var res = await _repository.AsQueryable().InnerJoin<MaterialNameList>((c, m) => m.Id == c.MaterialId).
-            Where((c, m) => c.IsEnable == true && m.State == 1).Select((c, m) => new ConcreteSelectItmesResponse
+            Where((c, m) => c.IsEnable == true && m.State == 1).Select((c, m) => new ConcreteSelectItemsResponse
             {
                 Id = c.Id,
                 MaterialId = m.Id,
@@ -346,7 +346,7 @@ public partial class ConcretesService : IConcretesService
     /// <param name="request"></param>
     /// <param name="materialIds"></param>
     /// <returns></returns>
-    private async Task<IEnumerable<ConcretesItemClientResponse>> ConcreteConversionAsync(List<ConcretesItemClientResponse> items, IEnumerable<MaterialRatioRequeust> request, List<long> materialIds, CancellationToken cancellationToken = default)
+    private async Task<IEnumerable<ConcretesItemClientResponse>> ConcreteConversionAsync(List<ConcretesItemClientResponse> items, IEnumerable<MaterialRatioRequest> request, List<long> materialIds, CancellationToken cancellationToken = default)
     {
         // Looks up all referenced materials in one call; results are indexed by material id below.
         var materials = await _provider.GetRequiredService<IMaterialNameListsService>().GetListByIdsAsync(materialIds, requiredCheck: true, cancellationToken: cancellationToken);
@@ -368,7 +368,7 @@ public partial class ConcretesService : IConcretesService
                 }
                 if (concrete.Details.HasVal())
                 {
-                    concrete.Details.Add(Mapster.TypeAdapter.Adapt<ConcretesItmeDetailClientResponse>(mmodel));
+                    concrete.Details.Add(Mapster.TypeAdapter.Adapt<ConcretesItemDetailClientResponse>(mmodel));
 
                     var detail = concrete.Details.FirstOrDefault(f => f.Id == material.MaterialId);
                     if (detail.HasVal())
@@ -382,7 +382,7 @@ public partial class ConcretesService : IConcretesService
                 {
                     // First detail for this concrete creates the list, so Details is null until a
                     // usable material is found.
-                    var detail = Mapster.TypeAdapter.Adapt<ConcretesItmeDetailClientResponse>(mmodel);
+                    var detail = Mapster.TypeAdapter.Adapt<ConcretesItemDetailClientResponse>(mmodel);
                     detail.Quantity = item.ConvertedQuantity * material.Number;
                     concrete.Details =
                     [

@@ -61,7 +61,7 @@ public interface IConcretesService : IDynamicApiController, IService
     /// <param name="cancellationToken"></param>
     [DisplayName("获取混凝土物资列表")]
     [ApiDescriptionSettings(Name = "AllList")]
-    Task<IEnumerable<Response.ConcreteSelectItmesResponse>> GetAllListAsync(CancellationToken cancellationToken = default);
+    Task<IEnumerable<Response.ConcreteSelectItemsResponse>> GetAllListAsync(CancellationToken cancellationToken = default);
 
     /// <summary>
     /// 根据混凝土配比获取并计算对应的信息

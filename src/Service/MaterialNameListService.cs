@@ -691,7 +691,7 @@ namespace RenneVik.Warehouse.Service {
                 var materialTypeService = _provider.GetService<IMaterialTypeService>();
                 // The true flag restricts the subtypes to those with state 1, so disabled subtypes
                 // do not widen the filter.
-                var _subIds = await materialTypeService.GetAllLevelChildrensAsync([request.MaterialTypeId]
+                var _subIds = await materialTypeService.GetAllLevelChildrenAsync([request.MaterialTypeId]
                     , 1 // 过滤stste = 0 ; 0：不可用 1：可用
                     , cancellationToken)
                     .ConfigureAwait(false);
@@ -879,7 +879,7 @@ namespace RenneVik.Warehouse.Service {
         [DisplayName("物料定义-根据物料类型获取关联的物料列表")]
         [ApiDescriptionSettings(Name = "MaterialItemsByTypeId")]
         [HttpGet]
-        public async Task<IEnumerable<MaterialItemPhotoResponse>> GetItemsByMaterialTyepIdAsync(
+        public async Task<IEnumerable<MaterialItemPhotoResponse>> GetItemsByMaterialTypeIdAsync(
             long materialTypeId, CancellationToken cancellationToken = default) {
             var list = await _repository
                  .AsQueryable()

@@ -56,7 +56,7 @@ public class MaterialNameListSubscriberService : BaseCapSubscribe<IMaterialNameL
     [Description("设置材料清单")]
     [Produces(typeof(BaseSyncMaterialRequest))]
     [CapSubscribe("RenneVik.Warehouse.MaterialNameList:SysncMaterial")]
-    public virtual async Task SysncMaterialStatAsync(BaseSyncMaterialRequest request, CancellationToken cancellationToken = default)
+    public virtual async Task SyncMaterialStatAsync(BaseSyncMaterialRequest request, CancellationToken cancellationToken = default)
     {
         // Any message without a positive MaterialId, ProjectId and BMMId is dropped here, before a
         // scope is opened, so no service is resolved and nothing is published.

@@ -411,7 +411,7 @@ public class MaterialTypeService : BaseService, IDynamicApiController, IMaterial
     [DisplayName("获取指定物料分类的所有子分类")]
     [ApiDescriptionSettings(Name = $"AllLevelChildrens")]
     [HttpPost]
-    public async Task<List<long>> GetAllLevelChildrensAsync(List<long> pIds, int? state = null, CancellationToken cancellationToken = default)
+    public async Task<List<long>> GetAllLevelChildrenAsync(List<long> pIds, int? state = null, CancellationToken cancellationToken = default)
     {
         if (pIds == null || pIds.Count == 0)
         {
@@ -456,7 +456,7 @@ public class MaterialTypeService : BaseService, IDynamicApiController, IMaterial
     [DisplayName("获取指定物料分类的所有子分类")]
     [ApiDescriptionSettings(Name = $"Childrens")]
     [HttpPost]
-    public async Task<List<Hierarchy>> GetChildrensAsync(List<long> pIds, int? state = null, CancellationToken cancellationToken = default)
+    public async Task<List<Hierarchy>> GetChildrenAsync(List<long> pIds, int? state = null, CancellationToken cancellationToken = default)
     {
         var resq = new List<Hierarchy>();
         if (pIds == null || pIds.Count == 0)

@@ -849,14 +849,14 @@ public partial class MessageService : BaseService,IMessageService
     /// <exception cref="FriendlyException"></exception>
     private async Task<BuyerAuditor> GetBuyerAuditorAsync(long sequence, CancellationToken cancellationToken = default)
     {
-        var _buyerAduitor = await _provider.GetRequiredService<ISqlSugarRepository<BuyerAuditor>>().AsQueryable()
+        var _buyerAuditor = await _provider.GetRequiredService<ISqlSugarRepository<BuyerAuditor>>().AsQueryable()
         .WhereIF(sequence > 0, g => g.Sequence == sequence)
         .FirstAsync(cancellationToken);
-        if (!_buyerAduitor.HasVal())
+        if (!_buyerAuditor.HasVal())
         {
             throw Oops.Oh(L.Get("BuyerAuditorServiceImpl_NotSet", "物资->流程配置->【采购审核人员】未配置"));
         }
-        return _buyerAduitor;
+        return _buyerAuditor;
     }
 
     private Task<SimpleApplyItem> GetApplyAsync(long id, CancellationToken cancellationToken = default)
@@ -887,10 +887,10 @@ public partial class MessageService : BaseService,IMessageService
         sequence = auditors.Where(a => a.Sequence >= sequence).OrderBy(a => a.Sequence).Select(a => a.Sequence).FirstOrDefault();
         return auditors.Where(a => a.Sequence == sequence).Select(a =>
         {
-            var iDName = new IdName();
-            iDName.Id = a.Id;
-            iDName.Name = a.Name;
-            return iDName;
+            var idName = new IdName();
+            idName.Id = a.Id;
+            idName.Name = a.Name;
+            return idName;
         });
     }
     private async Task<IEnumerable<IdName>> GetAuditorsByRoleIdAsync(int sceneId, long roleId, CancellationToken cancellationToken = default)
@@ -902,10 +902,10 @@ public partial class MessageService : BaseService,IMessageService
         }
         return auditors.Where(a => a.RoleId == roleId).Select(a =>
         {
-            var iDName = new IdName();
-            iDName.Id = a.Id;
-            iDName.Name = a.Name;
-            return iDName;
+            var idName = new IdName();
+            idName.Id = a.Id;
+            idName.Name = a.Name;
+            return idName;
         });
     }
 #endregion

@@ -236,7 +236,7 @@ namespace RenneVik.Warehouse.Service
                 .WhereIF(request.StartDate.HasValue, (o, m, t) => o.OutTime >= request.StartDate)
                 .WhereIF(request.EndDate.HasValue, (o, m, t) => o.OutTime <= request.EndDate)
                 .WhereIF(!request.TeamIds.IsEmpty(), (o, m, t, p, s) => request.TeamIds.Contains(o.TakeUserTeamId))
-                .Select((o, m, t, p, s) => new DistributionRecordItemsRespose
+                .Select((o, m, t, p, s) => new DistributionRecordItemsResponse
                 {
                     Date = o.OutTime.Value.ToString("yyyy-MM-dd"),
                     Week = SqlFunc.DateValue(o.OutTime.Value, DateType.Weekday),
@@ -947,20 +947,20 @@ namespace RenneVik.Warehouse.Service
             // Here the type and category Id lists are always looked up, but they filter the query
             // only when the matching request Id is positive.
             var _mTypeIds = await _materialTypeRepository.AsQueryable().Select(it => new { it.Id, it.ParentId }).GetPidListAsync(request.MaterialTypeId, cancellationToken).ConfigureAwait(false);
-            List<long> allLevelChildrens = null;
+            List<long> allLevelCategoryIds = null;
             int? month = null;
             if (request.FilterMonth.HasValue)
             {
                 month = request.FilterMonth.Value.ToString("yyyyMM").ToInt();
             }
-            allLevelChildrens = await _provider.GetRequiredService<ISqlSugarRepository<MaterialCategory>>().AsQueryable().Select(it => new { it.Id, it.Pid }).GetPidListAsync(request.MaterialCategoryId, cancellationToken).ConfigureAwait(false);
+            allLevelCategoryIds = await _provider.GetRequiredService<ISqlSugarRepository<MaterialCategory>>().AsQueryable().Select(it => new { it.Id, it.Pid }).GetPidListAsync(request.MaterialCategoryId, cancellationToken).ConfigureAwait(false);
             var _items = await _repository.AsQueryable()
                 .InnerJoin<MaterialNameList>((o, m) => m.Id == o.MaterialNameListId)
                 .InnerJoin<MaterialType>((o, m, t) => m.MaterialTypeId == t.Id)
                 .InnerJoin<MaterialCategory>((o, m, t, c) => m.MaterialCategoryId == c.Id)
                 .Where((o, m, t, c) => o.Type == OutRecordType.出库 || o.Type == OutRecordType.临时出库)
                  .WhereIF(month != null, (o, m, t, c) => o.Month == month)
-                .WhereIF(request.MaterialCategoryId > 0, (o, m, t, c) => allLevelChildrens.Contains(c.Id))
+                .WhereIF(request.MaterialCategoryId > 0, (o, m, t, c) => allLevelCategoryIds.Contains(c.Id))
                 .WhereIF(request.MaterialTypeId > 0, (o, m, t, c) => _mTypeIds.Contains(t.Id))
                 .WhereIF(request.MaterialNameListId > 0, (o, m) => o.MaterialNameListId == request.MaterialNameListId)
                 .WhereIF(request.Type > 0, r => r.Type == request.Type)
@@ -1554,7 +1554,7 @@ namespace RenneVik.Warehouse.Service
         private async Task<IPagedList<OutRecordItemResponse>> GetFlowsAsync(PageOutRecordRequest request, CancellationToken cancellationToken = default)
         {
             var _mTypeIds = await _materialTypeRepository.AsQueryable().Select(it => new { it.Id, it.ParentId }).GetPidListAsync(request.MaterialTypeId, cancellationToken).ConfigureAwait(false);
-            List<long>? allLevelChildrens = null;
+            List<long>? allLevelCategoryIds = null;
             int? month = null;
             if (request.FilterMonth.HasValue)
             {
@@ -1566,7 +1566,7 @@ namespace RenneVik.Warehouse.Service
             {
                 // The category is expanded to all its descendants, so choosing a parent also lists
                 // records in its child categories.
-                allLevelChildrens = await _provider.GetRequiredService<ISqlSugarRepository<MaterialCategory>>().AsQueryable().Select(it => new { it.Id, it.Pid }).GetPidListAsync(request.MaterialCategoryId, cancellationToken).ConfigureAwait(false);
+                allLevelCategoryIds = await _provider.GetRequiredService<ISqlSugarRepository<MaterialCategory>>().AsQueryable().Select(it => new { it.Id, it.Pid }).GetPidListAsync(request.MaterialCategoryId, cancellationToken).ConfigureAwait(false);
             }
             RefAsync<int> total = 0;
             var _items = await _repository
@@ -1576,7 +1576,7 @@ namespace RenneVik.Warehouse.Service
                .InnerJoin<MaterialCategory>((o, m, t, c) => m.MaterialCategoryId == c.Id)
                .Where((o, m, t, c) => o.Type == OutRecordType.出库 || o.Type == OutRecordType.临时出库)
                 .WhereIF(request.FilterMonth.HasValue, (o, m, t, c) => o.Month == month)
-               .WhereIF(request.MaterialCategoryId > 0, (o, m, t, c) => allLevelChildrens.Contains(c.Id))
+               .WhereIF(request.MaterialCategoryId > 0, (o, m, t, c) => allLevelCategoryIds.Contains(c.Id))
                .WhereIF(request.MaterialTypeId > 0, (o, m, t, c) => _mTypeIds.Contains(t.Id))
                .WhereIF(request.MaterialNameListId > 0, (o, m) => o.MaterialNameListId == request.MaterialNameListId)
                .WhereIF(request.Type > 0, r => r.Type == request.Type)

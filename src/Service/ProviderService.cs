@@ -34,7 +34,7 @@ public class ProviderService : IProviderService
     [DisplayName("依据id删除对象")]
     [ApiDescriptionSettings(Name = "deleteById")]
     [HttpPost]
-    public async Task<bool> DdeleteByIdAsync([FromBody]KeyValuePair<long, bool> request, CancellationToken cancellationToken = default)
+    public async Task<bool> DeleteByIdAsync([FromBody]KeyValuePair<long, bool> request, CancellationToken cancellationToken = default)
     {
         // Key must be positive; zero and negative ids are refused before any database access.
         if (!request.HasVal() || request.Key <= 0) throw Oops.Oh(Enums.ErrorCode.InvalidRequest);
@@ -258,9 +258,9 @@ public class ProviderService : IProviderService
     public virtual async Task<bool> DeleteAsync([FromQuery] KeyProviderRequest request, CancellationToken cancellationToken = default)
     {
         if (request is null) throw Oops.Oh(Enums.ErrorCode.InvalidRequest);
-        var isany = await _repository.IsAnyAsync(x => x.Id == request.Id, cancellationToken);
-        if (!isany) throw Oops.Oh(Enums.ErrorCode.RecordNotExist);
-        // The row is removed physically; the IsDelete flag set by DdeleteByIdAsync is a separate
+        var exists = await _repository.IsAnyAsync(x => x.Id == request.Id, cancellationToken);
+        if (!exists) throw Oops.Oh(Enums.ErrorCode.RecordNotExist);
+        // The row is removed physically; the IsDelete flag set by DeleteByIdAsync is a separate
         // soft-delete path.
         return await _repository.DeleteAsync(x => x.Id == request.Id, cancellationToken);
     }

@@ -748,8 +748,8 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
 
         var result = false;
         // An id of zero or below, or one that is not in the table, is treated as an insert.
-        var exits = request.Id > 0 && await _repository.IsAnyAsync(x => x.Id == request.Id, cancellationToken);
-        if (exits)
+        var exists = request.Id > 0 && await _repository.IsAnyAsync(x => x.Id == request.Id, cancellationToken);
+        if (exists)
         {
             result = await UpdateAsync(request, cancellationToken);
         }
@@ -786,8 +786,8 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
                 request.Data.Id = request.BusinessId;
             }
 
-            var exits = request.Data.Id > 0 && await _repository.IsAnyAsync(x => x.Id == request.Data.Id, cancellationToken);
-            if (exits)
+            var exists = request.Data.Id > 0 && await _repository.IsAnyAsync(x => x.Id == request.Data.Id, cancellationToken);
+            if (exists)
             {
                 // Keeps BusinessId equal to the id that was actually updated for the published
                 // result.

@@ -155,7 +155,7 @@ namespace RenneVik.Warehouse.Service
         /// <returns></returns>
         [NonAction]
         [DisplayName("移动指定仓储")]
-        public async Task<bool> MonveByMaterialAsync(MoveInventoryDataRequest request, CancellationToken cancellationToken = default)
+        public async Task<bool> MoveByMaterialAsync(MoveInventoryDataRequest request, CancellationToken cancellationToken = default)
         {
 
             // 查询 原状态库存位置

@@ -28,7 +28,7 @@ namespace RenneVik.Warehouse.Service
         {
             var projectId = User.ProjectId;
             List<long>? typeIds = request.MaterialTypeId > 0
-                ? await _provider.GetRequiredService<IMaterialTypeService>().GetAllLevelChildrensAsync([request.MaterialTypeId], cancellationToken: cancellationToken).ConfigureAwait(false)
+                ? await _provider.GetRequiredService<IMaterialTypeService>().GetAllLevelChildrenAsync([request.MaterialTypeId], cancellationToken: cancellationToken).ConfigureAwait(false)
                 : null;
             List<long>? collected = null;
             if (request.IsMyCollection)

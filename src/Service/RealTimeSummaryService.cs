@@ -216,7 +216,7 @@ namespace RenneVik.Warehouse.Service
             // location service moves stock by material, so it must receive that id.
             request.Id = entity.MaterialNameListId;
 
-            return await _provider.GetRequiredService<IRealTimeLocationService>().MonveByMaterialAsync(request, cancellationToken).ConfigureAwait(false);
+            return await _provider.GetRequiredService<IRealTimeLocationService>().MoveByMaterialAsync(request, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
