@@ -197,16 +197,16 @@ public partial class ApplyListService : RenneVik.BaseService, IDynamicApiControl
                     }, cancellationToken);
                 }
 
-                var captmp = _provider.GetRequiredService<ICapPublisher>();
+                var capPublisher = _provider.GetRequiredService<ICapPublisher>();
 
-                var test = new SetApplyStatusMixRequest()
+                var statusMixRequest = new SetApplyStatusMixRequest()
                 {
                     ApplyId = request.Id,
                     NowStatus = await _repository.AsQueryable().Where(t => t.Id == request.Id).Select(t => t.ApplyState).FirstAsync(cancellationToken).ConfigureAwait(false),
                     DataId = request.EntityId
                 };
 
-                await captmp.PublishAsync("Operate.ApplyList.SetApplyStatusMix", test, cancellationToken: cancellationToken)
+                await capPublisher.PublishAsync("Operate.ApplyList.SetApplyStatusMix", statusMixRequest, cancellationToken: cancellationToken)
                 .ConfigureAwait(false);
 
                 return true;

@@ -66,10 +66,10 @@ public partial class AuditorsService(IServiceProvider provider, ISqlSugarReposit
             // a completed change.
             return true;
         }
-        var isHasValue = entity.IsDisabled == request.Value;
+        var unchanged = entity.IsDisabled == request.Value;
         // When the flag already holds the requested value nothing is written and success is
         // returned, which keeps the call idempotent.
-        if (isHasValue)
+        if (unchanged)
         {
             return true;
         }
@@ -104,8 +104,8 @@ public partial class AuditorsService(IServiceProvider provider, ISqlSugarReposit
         {
             return true;
         }
-        var isHasValue = entity.IsApprover == request.Value;
-        if (isHasValue)
+        var unchanged = entity.IsApprover == request.Value;
+        if (unchanged)
         {
             return true;
         }

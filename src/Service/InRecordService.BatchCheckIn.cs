@@ -92,13 +92,13 @@ public partial class InRecordService : BaseService, IInRecordService {
         // size returned by the batch query.
         foreach (var batch in list.Items) {
 
-            // Despite its name, this holds purchase deepen ids. They link the batch, via its order
-            // number, to the storage locations.
-            var purchaseOrderNos1 = purchaseDeepenOrders.Where(x => x.PurchaseOrderNo == batch.PurchaseOrderNo)
+            // The batch's purchase deepen ids link it, via its order number, to the storage
+            // locations.
+            var batchDeepenIds = purchaseDeepenOrders.Where(x => x.PurchaseOrderNo == batch.PurchaseOrderNo)
                 .Select(x => x.PurchaseDeepenId).ToList();
 
             // 获取采购订单相关的库区信息
-            var locations = locationsByInDetail.Where(x => purchaseOrderNos1.Contains(x.Key))
+            var locations = locationsByInDetail.Where(x => batchDeepenIds.Contains(x.Key))
                 .SelectMany(x => x.Value);
 
             // SinglePrice is assumed non-null here. BillNoSeed defaults to "0", and company ids

@@ -211,7 +211,7 @@ public partial class InRecordService : BaseService, IDynamicApiController, IInRe
         // unknown id returns null instead of raising an error.
         WaitingInBatchItemResponse response = null;
 
-        var _tplineRepository = _provider.GetRequiredService<ISqlSugarRepository<PurchaseBatch>>();
+        var _purchaseBatchRepository = _provider.GetRequiredService<ISqlSugarRepository<PurchaseBatch>>();
         var _purchaseOrderRepository = _provider.GetRequiredService<ISqlSugarRepository<PurchaseOrder>>();
 
         // 先检查是否为物料订单
@@ -269,11 +269,11 @@ public partial class InRecordService : BaseService, IDynamicApiController, IInRe
             response.Detail = orderDetails;
         }
         // 检查是否为采购批次
-        else if (await _tplineRepository.IsAnyAsync(it => it.Id == id, cancellationToken))
+        else if (await _purchaseBatchRepository.IsAnyAsync(it => it.Id == id, cancellationToken))
         {
             // Checked only after the order test, so an id present in both tables is always treated
             // as a purchase order.
-            response = await _tplineRepository.AsQueryable()
+            response = await _purchaseBatchRepository.AsQueryable()
                 .Where(pb => pb.Id == id)
                 .Select(pb => new WaitingInBatchItemResponse
                 {

@@ -473,8 +473,8 @@ namespace RenneVik.Warehouse.Service
             if (request.ApplyListId.HasValue && request.ApplyListId.Value > 0)
             {
                 //更新领用/借用记录中物品已领用数量
-                var _b = !await SetApplyMaterialAsync(request, cancellationToken);
-                if (_b)
+                var _applyFailed = !await SetApplyMaterialAsync(request, cancellationToken);
+                if (_applyFailed)
                 {
                     _logger.LogError("更新物料申请记录失败，id={Id}",request.ApplyListId);
                     throw Oops.Oh(L.Get("Apply_Set_File", "更新物料申领记录失败"));
@@ -1497,11 +1497,11 @@ namespace RenneVik.Warehouse.Service
             // The pointer row is updated when it already existed and inserted otherwise. Either
             // way, a failed write throws, so the enclosing unit of work does not keep an outbound
             // priced from a stale pointer.
-            var _b = _hasFirst
+            var _pointerWriteFailed = _hasFirst
                 ? await _realInRecordPointerRepository.AsUpdateable(_first).UpdateColumns(it => new { it.InRecordId, it.BalanceNum, it.SinglePrice })
                     .ExecuteCommandAsync(cancellationToken).ConfigureAwait(false) <= 0
                 : !await _realInRecordPointerRepository.InsertAsync(_first, cancellationToken).ConfigureAwait(false);
-            if (_b)
+            if (_pointerWriteFailed)
             {
                 throw Oops.Oh(L.Get("Material_Out_Fill", "物料出库失败"));
             }

@@ -39,17 +39,17 @@ public class ProviderService : IProviderService
         // Key must be positive; zero and negative ids are refused before any database access.
         if (!request.HasVal() || request.Key <= 0) throw Oops.Oh(Enums.ErrorCode.InvalidRequest);
         //获取要操作的对象
-        var group_entity = await _repository.GetByIdAsync(request.Key,cancellationToken).ConfigureAwait(false);
-        if (!group_entity.HasVal()) throw Oops.Oh(Enums.ErrorCode.RecordNotExist);
+        var entity = await _repository.GetByIdAsync(request.Key,cancellationToken).ConfigureAwait(false);
+        if (!entity.HasVal()) throw Oops.Oh(Enums.ErrorCode.RecordNotExist);
         //判断操作类型
         var value = request.Value ? 1 : 0;
         // IsDelete is stored as 1 or 0; when it already matches the request the call succeeds
         // without writing, so repeating the same request is harmless.
-        if (group_entity.IsDelete == value) return true;
+        if (entity.IsDelete == value) return true;
         //赋值
-        group_entity.IsDelete = value;
+        entity.IsDelete = value;
         //执行
-        var val =await _repository.AsUpdateable(group_entity).UpdateColumns(it => it.IsDelete).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false);
+        var val =await _repository.AsUpdateable(entity).UpdateColumns(it => it.IsDelete).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false);
         //返回值
         return val > 0;
     }
@@ -64,17 +64,17 @@ public class ProviderService : IProviderService
     {
         if (!request.HasVal() || request.Key <= 0) throw Oops.Oh(Enums.ErrorCode.InvalidRequest);
         //获取要操作的对象
-        var types_entity = await _repository.GetByIdAsync(request.Key,cancellationToken).ConfigureAwait(false);
-        if (!types_entity.HasVal()) throw Oops.Oh(Enums.ErrorCode.RecordNotExist);
+        var entity = await _repository.GetByIdAsync(request.Key,cancellationToken).ConfigureAwait(false);
+        if (!entity.HasVal()) throw Oops.Oh(Enums.ErrorCode.RecordNotExist);
         //判断操作类型
         var value = request.Value ? 1 : 0;
         // Same as the delete flag: State is 1 or 0, and an unchanged value returns true without
         // touching the database.
-        if (types_entity.State == value) return true;
+        if (entity.State == value) return true;
         //赋值
-        types_entity.State = value;
+        entity.State = value;
         //执行
-        var val =await _repository.AsUpdateable(types_entity).UpdateColumns(it => it.State).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false);
+        var val =await _repository.AsUpdateable(entity).UpdateColumns(it => it.State).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false);
         //返回值
         return val > 0;
     }
@@ -89,15 +89,15 @@ public class ProviderService : IProviderService
     {
         if (!request.HasVal() || request.Key <= 0) throw Oops.Oh(Enums.ErrorCode.InvalidRequest);
         //获取要操作的对象
-        var types_entity = await _repository.GetByIdAsync(request.Key,cancellationToken).ConfigureAwait(false);
-        if (!types_entity.HasVal()) throw Oops.Oh(Enums.ErrorCode.RecordNotExist);
+        var entity = await _repository.GetByIdAsync(request.Key,cancellationToken).ConfigureAwait(false);
+        if (!entity.HasVal()) throw Oops.Oh(Enums.ErrorCode.RecordNotExist);
         // string.Equals treats two nulls as equal, so setting a null remark on a record that has
         // none is a no-op that returns true.
-        if (string.Equals(types_entity.Remark, request.Value)) return true;
+        if (string.Equals(entity.Remark, request.Value)) return true;
         //赋值
-        types_entity.Remark = request.Value;
+        entity.Remark = request.Value;
         //执行
-        var val =await _repository.AsUpdateable(types_entity).UpdateColumns(it => it.Remark).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false);
+        var val =await _repository.AsUpdateable(entity).UpdateColumns(it => it.Remark).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false);
         //返回值
         return val > 0;
     }

@@ -294,8 +294,8 @@ public class RebarsService : IDynamicApiController, IRebarsService
             {
                 // This returns the given type together with its chain of ancestors, so the tree
                 // keeps the full path from each used type up to the root.
-                var _childs = await _materialTypeRepository.AsQueryable().ToParentListAsync(it => it.ParentId, node);
-                _items.AddRange(_childs);
+                var _parents = await _materialTypeRepository.AsQueryable().ToParentListAsync(it => it.ParentId, node);
+                _items.AddRange(_parents);
             }
         }
 
