@@ -361,14 +361,14 @@ public partial class ConcretesService : IConcretesService
                 {
                     break;
                 }
-                var mmodel = materials[material.MaterialId];
-                if (!mmodel.HasVal())
+                var materialRecord = materials[material.MaterialId];
+                if (!materialRecord.HasVal())
                 {
                     break;
                 }
                 if (concrete.Details.HasVal())
                 {
-                    concrete.Details.Add(Mapster.TypeAdapter.Adapt<ConcretesItemDetailClientResponse>(mmodel));
+                    concrete.Details.Add(Mapster.TypeAdapter.Adapt<ConcretesItemDetailClientResponse>(materialRecord));
 
                     var detail = concrete.Details.FirstOrDefault(f => f.Id == material.MaterialId);
                     if (detail.HasVal())
@@ -382,7 +382,7 @@ public partial class ConcretesService : IConcretesService
                 {
                     // First detail for this concrete creates the list, so Details is null until a
                     // usable material is found.
-                    var detail = Mapster.TypeAdapter.Adapt<ConcretesItemDetailClientResponse>(mmodel);
+                    var detail = Mapster.TypeAdapter.Adapt<ConcretesItemDetailClientResponse>(materialRecord);
                     detail.Quantity = item.ConvertedQuantity * material.Number;
                     concrete.Details =
                     [

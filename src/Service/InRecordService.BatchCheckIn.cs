@@ -243,7 +243,7 @@ public partial class InRecordService : BaseService, IInRecordService {
 
             // The provider name comes from the batch's provider, so batch.ProviderId must have a
             // value or this throws.
-            var orDefault = forPro.TryGetValue(deepen.PurchaseDeepenId, out var value)
+            var providerName = forPro.TryGetValue(deepen.PurchaseDeepenId, out var value)
                 ? value
                 : providers.GetValueOrDefault(batch.ProviderId!.Value);
 
@@ -292,7 +292,7 @@ public partial class InRecordService : BaseService, IInRecordService {
                     deepen.Specification ?? deepen.Spec,
                     deepen.UnkeepType,
                     deepen.CompanyId,
-                    orDefault!,
+                    providerName!,
                     deepen.RealSinglePrice ?? batch.SinglePrice ?? deepen.EstimatedSinglePrice,
                     deepen.RealBeginTime,
                     deepen.RealEndTime,
@@ -328,7 +328,7 @@ public partial class InRecordService : BaseService, IInRecordService {
                     deepen.Specification ?? deepen.Spec,
                     deepen.UnkeepType,
                     deepen.CompanyId,
-                    orDefault!,
+                    providerName!,
                     deepen.RealSinglePrice ?? batch.SinglePrice ?? deepen.EstimatedSinglePrice,
                     deepen.RealBeginTime,
                     deepen.RealEndTime,

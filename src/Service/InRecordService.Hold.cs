@@ -322,7 +322,7 @@ namespace RenneVik.Warehouse.Service
 
         private async Task FullLocationShowTxtAsync(List<InRecordVoResponse> items, CancellationToken cancellationToken = default)
         {
-            var items_loca = await _provider.GetRequiredService<ILocationService>()
+            var locationDescs = await _provider.GetRequiredService<ILocationService>()
                 .GetLocationDescAsync((
                 from g in items
                 where g.LocationItems.HasVal()
@@ -333,10 +333,10 @@ namespace RenneVik.Warehouse.Service
                 }).ToList(),
                 cancellationToken);
 
-            if (!items_loca.HasVal()) { return; }
+            if (!locationDescs.HasVal()) { return; }
 
             foreach (var (result, item) in (
-                        from result in items_loca
+                        from result in locationDescs
                         where result.Text.HasVal()
                         from item in items.Where(g => g.Id == result.Value)
                         select (result, item)))

@@ -307,9 +307,9 @@ public partial class InRecordService : BaseService, IDynamicApiController, IInRe
                 foreach (var detail in purchaseBatchDetails)
                 {
                     if (batchLocationItemsLookup != null &&
-                                       batchLocationItemsLookup.TryGetValue(detail.MaterialNameListId, out var countTswInfo))
+                                       batchLocationItemsLookup.TryGetValue(detail.MaterialNameListId, out var locationItems))
                     {
-                        detail.RecommendInLocationList = countTswInfo;
+                        detail.RecommendInLocationList = locationItems;
                     }
                     await SetPreviewCheckInRecordAsync(detail, cancellationToken).ConfigureAwait(false);
                 }

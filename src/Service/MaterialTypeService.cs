@@ -458,10 +458,10 @@ public class MaterialTypeService : BaseService, IDynamicApiController, IMaterial
     [HttpPost]
     public async Task<List<Hierarchy>> GetChildrenAsync(List<long> pIds, int? state = null, CancellationToken cancellationToken = default)
     {
-        var resq = new List<Hierarchy>();
+        var result = new List<Hierarchy>();
         if (pIds == null || pIds.Count == 0)
         {
-            return resq;
+            return result;
         }
 
         pIds = pIds.Distinct().ToList();
@@ -505,10 +505,10 @@ public class MaterialTypeService : BaseService, IDynamicApiController, IMaterial
     [HttpPost]
     public async Task<IReadOnlyDictionary<long, List<IdName>>> GetParentsAsync(List<long> ids, int? state = null, CancellationToken cancellationToken = default)
     {
-        var resq = new Dictionary<long, List<IdName>>();
+        var result = new Dictionary<long, List<IdName>>();
         if (ids == null || ids.Count == 0)
         {
-            return resq;
+            return result;
         }
 
         // Ids are made distinct before ToDictionary, which would throw on a duplicate key.
@@ -797,23 +797,23 @@ public class MaterialTypeService : BaseService, IDynamicApiController, IMaterial
     /// <returns></returns>
     private List<TResult> ParentRecursive<TResult>(List<Hierarchy> list, long id)
     {
-        var resq = new List<TResult>();
+        var result = new List<TResult>();
 
         // Ancestors are inserted at position 0, so the root comes first and the requested item
         // last.
         var item = list.FirstOrDefault(it => it.Id == id);
         if (item.HasVal())
         {
-            resq.Insert(0, item.Adapt<TResult>());
+            result.Insert(0, item.Adapt<TResult>());
             // A ParentId of 0 or below marks a top-level row and ends the recursion; a ParentId
             // cycle in the data would recurse without end.
             if (item.ParentId > 0)
             {
-                resq.InsertRange(0, ParentRecursive<TResult>(list, item.ParentId));
+                result.InsertRange(0, ParentRecursive<TResult>(list, item.ParentId));
             }
         }
 
-        return resq;
+        return result;
     }
 
     /// <summary>
@@ -824,19 +824,19 @@ public class MaterialTypeService : BaseService, IDynamicApiController, IMaterial
     /// <returns></returns>
     private List<Hierarchy> ParentRecursive(List<Hierarchy> list, long id)
     {
-        var resq = new List<Hierarchy>();
+        var result = new List<Hierarchy>();
 
         var item = list.FirstOrDefault(it => it.Id == id);
         if (item.HasVal())
         {
-            resq.Insert(0, item);
+            result.Insert(0, item);
             if (item.ParentId > 0)
             {
-                resq.InsertRange(0, ParentRecursive(list, item.ParentId));
+                result.InsertRange(0, ParentRecursive(list, item.ParentId));
             }
         }
 
-        return resq;
+        return result;
     }
 
 }

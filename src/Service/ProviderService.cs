@@ -173,7 +173,7 @@ public class ProviderService : IProviderService
     public virtual async Task<bool> SetAsync(SetProviderRequest request, CancellationToken cancellationToken = default)
     {
         if (request is null) throw Oops.Oh(Enums.ErrorCode.InvalidRequest);
-        bool brl = false;
+        bool saved = false;
         // Id of 0 or less, or an Id with no matching row, is handled as an insert rather than
         // rejected.
         bool flag = request.Id > 0;
@@ -181,14 +181,14 @@ public class ProviderService : IProviderService
             flag = await _repository.IsAnyAsync(x => x.Id == request.Id, cancellationToken);
         if (flag)
         {
-            brl = await UpdateAsync(request, cancellationToken);
+            saved = await UpdateAsync(request, cancellationToken);
         }
         else
         {
             var result = await AddAsync(request, cancellationToken);
-            brl = result.Item1;
+            saved = result.Item1;
         }
-        return brl;
+        return saved;
     }
     /// <summary>
     /// 同步 DotNetCore.Common.Warehouse 供应商
@@ -293,14 +293,14 @@ public class ProviderService : IProviderService
     {
         if (request is null) throw Oops.Oh(Enums.ErrorCode.InvalidRequest);
         var entity = request.Adapt<Provider>();
-        var brl = false;
+        var updated = false;
         if (entity.HasVal())
         {
             // IgnoreColumns(true) leaves null-valued properties out of the update, so a field left
             // null in the request keeps its stored value and cannot be cleared this way.
-            brl = await _repository.AsUpdateable(entity).IgnoreColumns(true).ExecuteCommandAsync(cancellationToken) > 0;
+            updated = await _repository.AsUpdateable(entity).IgnoreColumns(true).ExecuteCommandAsync(cancellationToken) > 0;
         }
-        return brl;
+        return updated;
     }
     #endregion
 }

@@ -507,7 +507,7 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
 
                     // Appending "" turns a null name into an empty string so that Trim cannot
                     // throw.
-                    var wwInfo = await _repository.Context.Queryable<Workarea, Site>((w, s) => w.SiteId == s.Id)
+                    var workarea = await _repository.Context.Queryable<Workarea, Site>((w, s) => w.SiteId == s.Id)
                         .Where((w, s) => station.WorkareaId == w.Id)
                         .Select((w, s) => new
                         {
@@ -516,12 +516,12 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
                             w.SiteId,
                             SiteName = (s.Name + "").Trim()
                         }).FirstAsync(context);
-                    if (wwInfo != null)
+                    if (workarea != null)
                     {
-                        item.WorkareaId = wwInfo.Id;
-                        item.WorkareaName = wwInfo.WorkareaName;
-                        item.SiteId = wwInfo.SiteId;
-                        item.SiteName = wwInfo.SiteName;
+                        item.WorkareaId = workarea.Id;
+                        item.WorkareaName = workarea.WorkareaName;
+                        item.SiteId = workarea.SiteId;
+                        item.SiteName = workarea.SiteName;
                     }
                 }
 

@@ -196,8 +196,7 @@ public class RealValueTimeStatService(IServiceProvider provider,
             throw Oops.Oh(ErrorCode.DataNotExist);
 
         // The return value is the repository's result for the delete, not a row count.
-        var affect = await _repository.DeleteAsync(x => x.Id == request.Id, cancellationToken);
-        return affect;
+        return await _repository.DeleteAsync(x => x.Id == request.Id, cancellationToken);
     }
 
     /// <summary>

@@ -45,7 +45,7 @@ public class RebarsService : IDynamicApiController, IRebarsService
         if (result.HasVal())
         {
             //排除已被混凝土模块启用的物料
-            var exists = result.SelectMany(concre => request.Where(g => g.MaterialId == concre), (concre, item) => item).ToList();
+            var exists = result.SelectMany(materialId => request.Where(g => g.MaterialId == materialId), (materialId, item) => item).ToList();
             // Every item that shares a MaterialId reported by the concrete service is dropped,
             // duplicates included.
             request = request.Except(exists).ToList();
