@@ -9,7 +9,7 @@ namespace RenneVik.Warehouse;
 /// 采购订单（场景 3）的审核对象：PurchaseOrderService 带 [Audit(3)] 并有审核回调，但它的回调返回带名元组
 /// (Result, SubjectId)，不能直接实现 IAuditSubjectService；此处把审核流程的回调转给它
 /// </summary>
-[Audit(3)]
+[Audit((long)SubjectType.采购订单)]
 public class PurchaseOrderAuditSubject(IPurchaseOrderService orders) : IAuditSubjectService, ITransient
 {
     public SubjectType SubjectType => orders.SubjectType;

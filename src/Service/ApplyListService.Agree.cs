@@ -13,7 +13,7 @@ namespace RenneVik.Warehouse.Service;
 /// <summary>
 /// 申领记录服务类
 /// </summary>
-[Audit(5L)]
+[Audit((long)SubjectType.Apply)]
 public partial class ApplyListService : BaseService, IApplyListService, IAuditSubjectService
 {
 	#region 审核

@@ -20,7 +20,7 @@ namespace RenneVik.Warehouse.Service
     /// <summary>
     /// 申领记录服务类
     /// </summary>
-    [Audit(5L)]
+    [Audit((long)SubjectType.Apply)]
     public partial class ApplyListService : BaseService, IDynamicApiController, IApplyListService, ITransient, IAuditSubjectService
     {
         #region 列表查询接口部分,不实现基本接口，自行参考原有的接口定义实现对应的接口方法
@@ -38,7 +38,7 @@ namespace RenneVik.Warehouse.Service
                 .Where(it => (int)it.ApplyState == (int)ApproverState.Default || (int)it.ApplyState == (int)ApproverState.UsageApprover)
                 .WhereIF(request.ConstructionSectionId != 0, it => it.ConstructionSectionId == request.ConstructionSectionId)
                 .WhereIF(request.AreaId != 0, it => it.AreaId == request.AreaId)
-                .WhereIF(request.SectionEngineeringIds != null && request.SectionEngineeringIds.Any(), it => request.SectionEngineeringIds.Contains((long)it.SectionEngineeringId))
+                .WhereIF(request.SectionEngineeringIds != null && request.SectionEngineeringIds.Any(), it => request.SectionEngineeringIds.Contains(it.SectionEngineeringId))
                 .CountAsync();
         }
 
@@ -58,7 +58,7 @@ namespace RenneVik.Warehouse.Service
                     .Where((ad, al) => al.ProjectId == request.ProjectId)
                     .WhereIF(request.ConstructionSectionId != 0, (ad, al) => al.ConstructionSectionId == request.ConstructionSectionId)
                     .WhereIF(request.AreaId != 0, (ad, al) => al.AreaId == request.AreaId)
-                    .WhereIF(request.SectionEngineeringIds != null && request.SectionEngineeringIds.Any(), (ad, al) => request.SectionEngineeringIds.Contains((long)al.SectionEngineeringId))
+                    .WhereIF(request.SectionEngineeringIds != null && request.SectionEngineeringIds.Any(), (ad, al) => request.SectionEngineeringIds.Contains(al.SectionEngineeringId))
                     .WhereIF(!string.IsNullOrWhiteSpace(request.KeyWords), (ad, al) => al.CodeName.Contains(request.KeyWords) || al.Position.Contains(request.KeyWords))
                     .Where((ad, al) => ((int)al.ApplyState != (int)ApproverState.NoAudit) && (al.CreateTime > request.StartDate || al.CreateTime < request.EndDate))
                     .Select((ad, al) => new ApplyListItemDto
@@ -73,7 +73,7 @@ namespace RenneVik.Warehouse.Service
                     .WhereIF(request.EndDate != null, (ab, al) => al.CreateTime < request.EndDate)
                     .WhereIF(request.ConstructionSectionId != 0, (ab, al) => al.ConstructionSectionId == request.ConstructionSectionId)
                     .WhereIF(request.AreaId != 0, (ab, al) => al.AreaId == request.AreaId)
-                    .WhereIF(request.SectionEngineeringIds != null && request.SectionEngineeringIds.Any(), (ab, al) => request.SectionEngineeringIds.Contains((long)al.SectionEngineeringId))
+                    .WhereIF(request.SectionEngineeringIds != null && request.SectionEngineeringIds.Any(), (ab, al) => request.SectionEngineeringIds.Contains(al.SectionEngineeringId))
                     .WhereIF(!string.IsNullOrWhiteSpace(request.KeyWords), (ab, al) => al.CodeName.Contains(request.KeyWords) || al.Position.Contains(request.KeyWords))
                     .Where((ab, al) => al.ProjectId == request.ProjectId)
                     .Where((ab, al) => (int)al.ApplyState != (int)ApproverState.NoAudit)

@@ -14,7 +14,7 @@ namespace RenneVik.Warehouse.Service
     /// <summary>
     /// 申领记录服务类
     /// </summary>
-    [Audit(5)]
+    [Audit((long)SubjectType.Apply)]
     public partial class ApplyListService : BaseService, IDynamicApiController, IApplyListService, RenneVik.Service.IService, ITransient, IPrivateDependency, IAuditSubjectService
     {
         /// <summary>

@@ -45,7 +45,7 @@ public partial class ApplyListService : RenneVik.BaseService, IDynamicApiControl
 
         // 1. 获取申请记录和材料信息
         var applyItem = await _repository.AsQueryable()
-            .Where(it => it.Id == applyId && (int)it.ApplyType == 1)
+            .Where(it => it.Id == applyId && (int)it.ApplyType == (int)ApplyType.Collect)
             .Select(it => new
             { MaterialId = it.MaterialNameListId, ApplyNum = it.ApplyNum, it.OuterId, CreateUserId = it.CreateUserId, CreateUserName = it.CreateUserName, CreateTime = it.CreateTime })
             .FirstAsync(cancellationToken).ConfigureAwait(false);

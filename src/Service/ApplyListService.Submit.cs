@@ -68,7 +68,7 @@ public partial class ApplyListService : BaseService, IApplyListService, IAuditSu
         // The full requested amount is approved, and the current user is recorded as warehouse
         // auditor.
         apply.AuditNum = apply.ApplyNum;
-        apply.AuditResult = 1;
+        apply.AuditResult = (int)AuditResult.Agreed;
         apply.AuditReason = "系统自动审核通过";
         apply.WarehouseAuditUserId = User.UserId.ToString();
         if (!await NewAuditRecordAsync(repository, apply, summary, cancellationToken))
@@ -157,7 +157,7 @@ public partial class ApplyListService : BaseService, IApplyListService, IAuditSu
             TakeUserTeamId = apply.TakeUserTeamId,
             TakeUserTeamName = apply.TakeUserTeamName,
             UseBy = apply.UseBy,
-            OpType = 1,
+            OpType = (int)OpType.Manual,
             OutTo = 1
         }, cancellationToken).ConfigureAwait(false);
         if (id <= 0)
@@ -217,7 +217,7 @@ public partial class ApplyListService : BaseService, IApplyListService, IAuditSu
         if (apply.ApplyState != ApplyStatus.Reviewing) throw Oops.Oh("ApplyListServiceImpl_NotAuditState", "数据不是待审核状态，无法审核！");
         // The state is decided solely by AuditResult, where 1 means passed and any other value
         // means rejected.
-        apply.ApplyState = apply.AuditResult == 1 ? ApplyStatus.Passed : ApplyStatus.Rejected;
+        apply.ApplyState = apply.AuditResult == (int)AuditResult.Agreed ? ApplyStatus.Passed : ApplyStatus.Rejected;
         //添加申领流程处理明细
         if (!await _processRepository.InsertAsync(new ApplyListProcess
         {

@@ -17,7 +17,7 @@ namespace RenneVik.Warehouse.Service;
 /// <summary>
 /// 申领记录服务类
 /// </summary>
-[Audit(5)]
+[Audit((long)SubjectType.Apply)]
 public partial class ApplyListService : RenneVik.BaseService, IDynamicApiController, IApplyListService, IAuditSubjectService
 {
     /// <summary>

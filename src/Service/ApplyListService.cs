@@ -16,7 +16,7 @@ namespace RenneVik.Warehouse.Service;
 /// </summary>
 [Description("申领记录服务类")]
 [DisplayName("申领记录服务类")]
-[Audit(5)]
+[Audit((long)SubjectType.Apply)]
 [ApiDescriptionSettings("Warehouse", Module = "wh")]
 public partial class ApplyListService: BaseService, IApplyListService
 {

@@ -260,7 +260,7 @@ public class InOrderService : BaseService, IInOrderService
             // Sequence orders signers within a round and does not separate rounds.
             var lastRejectItem = processAuditItems
                 .OrderBy(it => it.CreateTime)
-                .LastOrDefault(it => it.AuditResult == 2);
+                .LastOrDefault(it => it.AuditResult == (int)AuditResult.Reject);
             // When an earlier round was rejected, only signatures created after the latest
             // rejection are shown, so signatures from superseded rounds drop out; with no
             // rejection every signature is listed, ordered by Sequence.

@@ -311,8 +311,8 @@ public partial class InRecordService : BaseService, IInRecordService {
                     jobId ?? 0,
                     deepen.Classify,
                     false,
-                    caacData.Find(x => x.Id == 13)?.Description!,
-                    caacData.Find(x => x.Id == 14)?.Description!,
+                    caacData.Find(x => x.Id == ConfigIds.CAAC)?.Description!,
+                    caacData.Find(x => x.Id == ConfigIds.CHEMICALCODE10112024)?.Description!,
                     locations
                 ));
             else
@@ -347,8 +347,8 @@ public partial class InRecordService : BaseService, IInRecordService {
                     jobId ?? 0,
                     deepen.Classify,
                     false,
-                    caacData.Find(x => x.Id == 13)?.Description!,
-                    caacData.Find(x => x.Id == 14)?.Description!,
+                    caacData.Find(x => x.Id == ConfigIds.CAAC)?.Description!,
+                    caacData.Find(x => x.Id == ConfigIds.CHEMICALCODE10112024)?.Description!,
                     locations
                 ));
         }

@@ -228,7 +228,7 @@ public partial class InRecordService : BaseService, IInRecordService
 			var list = await _repository.AsQueryable()
 							 .InnerJoin<MaterialNameList>((r, m) => m.Id == r.MaterialNameListId)
 							 .InnerJoin<MaterialType>((r, m, t) => t.Id == m.MaterialTypeId)
-							 .Where(r => r.IsDelete == 0 && (int)r.Type == 3)
+							 .Where(r => r.IsDelete == 0 && (int)r.Type == (int)InRecordType.入库)
 							 .WhereIF(request.MaterialTypeId > 0, (r, m) => m.MaterialTypeId == request.MaterialTypeId)
 							 .WhereIF(request.FilterMonth.HasValue, r => r.InDate.ToString("yyyyMM") == request.FilterMonth.Value.ToString("yyyyMM"))
 							 .WhereIF(!request.KeyWord.IsEmpty(), (r, m) => SqlFunc.Contains(m.Name, request.KeyWord))

@@ -241,7 +241,7 @@ public class MaterialTypeService : BaseService, IDynamicApiController, IMaterial
             var isUpdate = request.Data.Id > 0 && await _repository.IsAnyAsync(x => x.Id == request.Data.Id, cancellationToken);
             if (isUpdate)
             {
-                request.BusinessId = (long)request.Data.Id;
+                request.BusinessId = request.Data.Id;
                 resultReq = (await UpdateAsync(request.Data, cancellationToken)) ? SyncResult.Success(request.TableName, request.Id, request.BusinessId) : SyncResult.Fail(request.TableName, request.Id, request.BusinessId);
             }
             else

@@ -191,7 +191,7 @@ public partial class MessageService : BaseService,IMessageService
                 continue;
             }
             // 获取下一个审核人
-            var auditors = await GetAuditorsBySequenceAsync(1,request.Sequence, cancellationToken).ConfigureAwait(false);
+            var auditors = await GetAuditorsBySequenceAsync((int)SubjectType.PurchaseBatch,request.Sequence, cancellationToken).ConfigureAwait(false);
             if (auditors.IsEmpty())
             {
                 continue;
@@ -378,7 +378,7 @@ public partial class MessageService : BaseService,IMessageService
                 continue;
             }
             // 获取下一个审核人
-            var auditors = await GetAuditorsBySequenceAsync(3,request.Sequence, cancellationToken).ConfigureAwait(false);
+            var auditors = await GetAuditorsBySequenceAsync((int)SubjectType.采购订单,request.Sequence, cancellationToken).ConfigureAwait(false);
             if (auditors.IsEmpty())
             {
                 continue;
@@ -607,7 +607,7 @@ public partial class MessageService : BaseService,IMessageService
                 continue;
             }
             //通知审核人采购组
-            var auditors = await GetAuditorsBySequenceAsync(5, request[item.Id], cancellationToken).ConfigureAwait(false);
+            var auditors = await GetAuditorsBySequenceAsync((int)SubjectType.Apply, request[item.Id], cancellationToken).ConfigureAwait(false);
             if (auditors.IsEmpty())
             {
                 continue;

@@ -561,7 +561,7 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
     /// </summary>
     private WorkflowRecord CreateWorkflowRecord(AuditProcess process, OutOrder order, OutOrderStatus? status = default)
     {
-        status ??= process.AuditResult == 1 ? OutOrderStatus.Pending : OutOrderStatus.Rejected;
+        status ??= process.AuditResult == (int)AuditResult.Agreed ? OutOrderStatus.Pending : OutOrderStatus.Rejected;
         return CreateWorkflowRecordCore(status.Value, process.Notes, order, process);
     }
 

@@ -1374,7 +1374,7 @@ namespace RenneVik.Warehouse.Service
                         // pointer keeps its in-record with a zero balance.
                         var _in = await _inRecordRepository
                             .AsQueryable()
-                            .Where(g => (int)g.Type == 3 && g.Num > 0 && g.Id > _first.InRecordId && g.MaterialNameListId == materialNameListId)
+                            .Where(g => (int)g.Type == (int)InRecordType.入库 && g.Num > 0 && g.Id > _first.InRecordId && g.MaterialNameListId == materialNameListId)
                             .Select(g => new { g.Id, g.Num, g.SinglePrice, g.InDate })
                             .OrderBy(g => g.InDate)
                             .FirstAsync(cancellationToken).ConfigureAwait(false);
@@ -1425,7 +1425,7 @@ namespace RenneVik.Warehouse.Service
                 var _list =
                     await _inRecordRepository
                         .AsQueryable()
-                        .Where(g => (int)g.Type == 3 && g.Num > 0 && g.Id > _nextInRecordId && g.MaterialNameListId == materialNameListId)
+                        .Where(g => (int)g.Type == (int)InRecordType.入库 && g.Num > 0 && g.Id > _nextInRecordId && g.MaterialNameListId == materialNameListId)
                         .OrderBy(g => g.InDate)
                         .ToPageListAsync(_pageIndex, 10, totalNumber, cancellationToken).ConfigureAwait(false);
                 if (!_list.HasVal())

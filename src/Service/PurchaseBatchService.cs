@@ -26,7 +26,7 @@ namespace RenneVik.Warehouse.Service;
 /// 采购深化合并为采购批次服务类
 /// </summary>
 [Description("采购深化合并为采购批次服务类")]
-[Audit(1)]
+[Audit((long)SubjectType.PurchaseBatch)]
 [ApiDescriptionSettings("Warehouse", Module = "wh")]
 [DisplayName("采购深化合并为采购批次服务类")]
 public partial class PurchaseBatchService : BaseService, IDynamicApiController, IPurchaseBatchService, ITransient,

@@ -26,7 +26,7 @@ namespace RenneVik.Warehouse.Service;
 /// <param name="logger">日志</param>
 [Description("采购订单服务类")]
 [DisplayName("采购订单服务类")]
-[Audit(3)]
+[Audit((long)SubjectType.采购订单)]
 [ApiDescriptionSettings("Warehouse", Module = "wh")]
 public class PurchaseOrderService(
     IServiceProvider provider, 
@@ -890,7 +890,7 @@ public class PurchaseOrderService(
     {
         // 预先加载审核人角色信息（一次性获取，避免循环查询）
         var auditorService = _provider.GetService<IAuditorsService>();
-        var roles = await auditorService.GetListAsync(3, cancellationToken).ConfigureAwait(false);
+        var roles = await auditorService.GetListAsync((long)SubjectType.采购订单, cancellationToken).ConfigureAwait(false);
         var currentUserId = User?.UserId ?? 0;
         orderItems.SetUnassignedReviewers(roles, currentUserId, order => order.Status != PurchaseOrderStatus.待审核 && order.Status != PurchaseOrderStatus.处理中, 0);
     }
