@@ -102,8 +102,7 @@ public partial class ApplyListService : BaseService, IApplyListService
             };
             // Each item is filed as a separate requisition under the current user's team. The
             // members' quantities are attached to that requisition's Id.
-            var apply = await DoApplyAsync(data, cancellationToken);
-            _apply = apply;
+            _apply = await DoApplyAsync(data, cancellationToken);
             // If one item fails to file, the method stops and returns false. Requisitions already
             // filed for earlier items are kept, but their member rows are never inserted, because
             // they are saved together at the end.

@@ -72,9 +72,7 @@ namespace RenneVik.Warehouse.Service
             var query = _repository.AsQueryable()
                 .OrderBuilder(request, defaultSortField: "Id", defaultSortOrder: true);
 
-            var data = await query.ToPagedListAsync<AuditScene, AuditSceneItemResponse>(request, cancellationToken);
-
-            return data;
+            return await query.ToPagedListAsync<AuditScene, AuditSceneItemResponse>(request, cancellationToken);
         }
 
 
@@ -90,11 +88,9 @@ namespace RenneVik.Warehouse.Service
         {
             // Returns every audit scene projected to the item shape. The request object is
             // accepted but not read here.
-            var data = await _repository.AsQueryable()
+            return await _repository.AsQueryable()
                 .Select<AuditSceneItemResponse>()
                 .ToListAsync(cancellationToken);
-
-            return data;
         }
 
         /// <summary>
@@ -251,8 +247,7 @@ namespace RenneVik.Warehouse.Service
                 throw Oops.Oh(ErrorCode.D1002);
             }
 
-            var result = await _repository.DeleteAsync(x => x.Id == request.Id, cancellationToken);
-            return result;
+            return await _repository.DeleteAsync(x => x.Id == request.Id, cancellationToken);
         }
 
         /// <summary>

@@ -70,9 +70,7 @@ namespace RenneVik.Warehouse.Service
             var query = _repository.AsQueryable()
                 .OrderBuilder(request, defaultSortField: "Id", defaultSortOrder: true);
 
-            var data = await query.ToPagedListAsync<BorrowRecordBack, BorrowRecordBackItemResponse>(request, cancellationToken);
-
-            return data;
+            return await query.ToPagedListAsync<BorrowRecordBack, BorrowRecordBackItemResponse>(request, cancellationToken);
         }
 
 
@@ -88,11 +86,9 @@ namespace RenneVik.Warehouse.Service
         {
             // Returns every return record projected to the item shape. The request object is not
             // read.
-            var data = await _repository.AsQueryable()
+            return await _repository.AsQueryable()
                 .Select<BorrowRecordBackItemResponse>()
                 .ToListAsync(cancellationToken);
-
-            return data;
         }
 
         /// <summary>
@@ -220,8 +216,7 @@ namespace RenneVik.Warehouse.Service
                 throw Oops.Oh(ErrorCode.D1002);
             }
 
-            var result = await _repository.DeleteAsync(x => x.Id == request.Id, cancellationToken);
-            return result;
+            return await _repository.DeleteAsync(x => x.Id == request.Id, cancellationToken);
         }
 
         /// <summary>

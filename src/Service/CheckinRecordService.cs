@@ -69,10 +69,8 @@ namespace RenneVik.Warehouse.Service
             }
             // Column names passed here are used by the pivot paging helper for the listed display
             // fields.
-            var page = await _repository.AsQueryable().Filters(request.Filters)
+            model.Page = await _repository.AsQueryable().Filters(request.Filters)
             .ToPivotPageAsync(nameof(CheckinRecordPageVoResponse.CustomerName), nameof(CheckinRecordPageVoResponse.ProductInfo), nameof(CheckinRecordPageVoResponse.Remark), nameof(Customer.CustomerName), nameof(Product.ProductName), cancellationToken);
-
-            model.Page = page;
             // Runs after paging so the summaries are added to the model already holding the page.
             await GetCountCustomerAsync(model, request, cancellationToken).ConfigureAwait(false);
             return model;

@@ -58,9 +58,8 @@ public class CollectionService : BaseService, IDynamicApiController, ICollection
     [HttpPost]
     public virtual async Task<IPagedList<CollectionItemResponse>> PageAsync(PageCollectionRequest request, CancellationToken cancellationToken = default)
     {
-        var entity = await _repository.AsQueryable().OrderBuilder(request, "", "Id", true)
+        return await _repository.AsQueryable().OrderBuilder(request, "", "Id", true)
             .ToPagedListAsync<Collection, CollectionItemResponse>(request, cancellationToken);
-        return entity;
     }
     
     /// <summary>
@@ -74,10 +73,9 @@ public class CollectionService : BaseService, IDynamicApiController, ICollection
     [HttpPost]
     public virtual async Task<IEnumerable<CollectionItemResponse>> GetListAsync(ListCollectionRequest request, CancellationToken cancellationToken = default)
     {
-        var list = await _repository.AsQueryable().OrderByDescending(x => x.CreateTime)
+        return await _repository.AsQueryable().OrderByDescending(x => x.CreateTime)
             .Select<CollectionItemResponse>()
             .ToListAsync(cancellationToken);
-        return list;
     }
     
     /// <summary>

@@ -136,7 +136,7 @@ public partial class ConcretesService : IConcretesService
         var paged = new PagedList<LabelResponse>();
         // Inner joins drop concrete rows whose material is missing, not in state 1, or has no
         // material type, so Total counts only joined rows.
-        var items = await _repository.AsQueryable().InnerJoin<MaterialNameList>((c, m) => m.Id == c.MaterialId && m.State == 1).InnerJoin<MaterialType>((c, m, t) => t.Id == m.MaterialTypeId)
+        paged.Items = await _repository.AsQueryable().InnerJoin<MaterialNameList>((c, m) => m.Id == c.MaterialId && m.State == 1).InnerJoin<MaterialType>((c, m, t) => t.Id == m.MaterialTypeId)
              .WhereIF(!request.MaterialName.IsEmpty(), (c, m) => SqlFunc.Contains(m.Name, request.MaterialName.Trim()))
              .Select((c, m, t) => new LabelResponse
              {
@@ -150,7 +150,6 @@ public partial class ConcretesService : IConcretesService
                  IsUse = c.IsUse,
                  CreateTime = c.CreateTime
              }).ToPageListAsync(request.Page, request.Size, total, cancellationToken);
-        paged.Items = items;
         paged.Total = total;
         paged.Page = request.Page;
         paged.PageSize = request.Size;
@@ -196,7 +195,7 @@ public partial class ConcretesService : IConcretesService
     public async Task<IEnumerable<ConcreteSelectItemsResponse>> GetAllListAsync(CancellationToken cancellationToken = default)
     {
         // Only enabled concretes whose material is in state 1 appear in the selection list.
-        var res = await _repository.AsQueryable().InnerJoin<MaterialNameList>((c, m) => m.Id == c.MaterialId).
+        return await _repository.AsQueryable().InnerJoin<MaterialNameList>((c, m) => m.Id == c.MaterialId).
             Where((c, m) => c.IsEnable == true && m.State == 1).Select((c, m) => new ConcreteSelectItemsResponse
             {
                 Id = c.Id,
@@ -206,8 +205,6 @@ public partial class ConcretesService : IConcretesService
                 UnitName = m.UnitName,
                 Label = c.Label
             }).ToListAsync(cancellationToken);
-
-        return res;
     }
 
     /// <summary>

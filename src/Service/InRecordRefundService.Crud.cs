@@ -40,10 +40,9 @@ public partial class InRecordRefundService
     [DisplayName("获取退货记录分页列表")]
     public virtual async Task<IPagedList<InRecordRefundItemResponse>> PageAsync(PageInRecordRefundRequest request, CancellationToken cancellationToken = default)
     {
-        var _page = await _repository.AsQueryable()
+        return await _repository.AsQueryable()
             .OrderBuilder(request)
             .ToPagedListAsync<InRecordRefund, InRecordRefundItemResponse>(request, cancellationToken);
-        return _page;
     }
 
     /// <summary>
@@ -56,10 +55,9 @@ public partial class InRecordRefundService
     [ApiDescriptionSettings(Name = "list"), HttpPost]
     public virtual async Task<IEnumerable<InRecordRefundItemResponse>> GetListAsync(ListInRecordRefundRequest request, CancellationToken cancellationToken = default)
     {
-        var _list = await _repository.AsQueryable()
+        return await _repository.AsQueryable()
                .Select<InRecordRefundItemResponse>()
                .ToListAsync(cancellationToken);
-        return _list;
     }
 
     /// <summary>

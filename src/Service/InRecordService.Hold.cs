@@ -126,7 +126,7 @@ namespace RenneVik.Warehouse.Service
         [NonAction]
         public async Task<IPagedList<InventoryValueDetailResponse>> GetDetailItemsAsync(InventoryValueDetailRequest request, CancellationToken cancellationToken = default)
         {
-            var res = await _repository.ChangeRepository<SqlSugarRepository<InRecord>>()
+            return await _repository.ChangeRepository<SqlSugarRepository<InRecord>>()
                 .AsQueryable()
                 .InnerJoin<Project.DataEntity.Project>((i, p) => i.ProjectId == p.Id)
                 .InnerJoin<MaterialNameList>((i, p, m) => m.Id == i.MaterialNameListId)
@@ -157,8 +157,6 @@ namespace RenneVik.Warehouse.Service
                 TypeName = t.Name,
                 TaxRate = i.InTaxRate,
             }).ToPagedListAsync(request.Page, request.Size, cancellationToken);
-
-            return res;
         }
 
         /// <summary>
@@ -557,7 +555,7 @@ namespace RenneVik.Warehouse.Service
             {
                 return new List<WaitingInBatchItem>();
             }
-            var orderDetails = (await _repository.Context.Queryable<PurchaseOrder, MaterialNameList, MaterialType, Project.DataEntity.Project, User, User, Dept>((p, m, t, j, user, userat, d) => p.ProjectId == j.Id && user.Id.ToString() == p.CreateUserId && userat.Id.ToString() == p.CreateUserIdAt && d.Id == p.DeptId)
+            return (await _repository.Context.Queryable<PurchaseOrder, MaterialNameList, MaterialType, Project.DataEntity.Project, User, User, Dept>((p, m, t, j, user, userat, d) => p.ProjectId == j.Id && user.Id.ToString() == p.CreateUserId && userat.Id.ToString() == p.CreateUserIdAt && d.Id == p.DeptId)
            .Where((p, m, t, j) => ((int)p.Status == (int)DataStatus.Normal || (int)p.Status == (int)DataStatus.AuditSucess))
            .Where((p, m, t, j) => p.IsHold == (int)DataStatus.Normal)
            .Where((p, m) => m.IsDelete == (int)SelectFlag.Normal)
@@ -600,8 +598,6 @@ namespace RenneVik.Warehouse.Service
              || it.UpdaterList.HasVal() && it.UpdaterList.Any(g => g == Context.User.UserId.ToString()))
              .Where(it => it.UnInNum > 0)
              .ToList();
-
-            return orderDetails;
         }
 
         private static long[] ExtractMaterialIds(List<WaitingInBatchItem> items)
@@ -626,9 +622,8 @@ namespace RenneVik.Warehouse.Service
             {
                 return null;
             }
-            var recommendedLocations = await _repository.ChangeRepository<SqlSugarRepository<InRecord>>()
+            return await _repository.ChangeRepository<SqlSugarRepository<InRecord>>()
                 .GetRecommendInLocationAsync(materialIds, cancellationToken);
-            return recommendedLocations;
         }
     }
 }

@@ -92,12 +92,10 @@ public partial class InRecordService : BaseService, IDynamicApiController, IInRe
             throw Oops.Oh("记录不存在");
         }
 
-        var result = await _repository.AsQueryable()
+        return await _repository.AsQueryable()
                   .Where(it => it.PurchaseDeepenId == request.PurchaseDeepenId)
                   .Select<InRecordFlowsResponse>()
                   .ToPagedListAsync(request, cancellationToken).ConfigureAwait(false);
-
-        return result;
     }
 
     /// <summary>
@@ -337,9 +335,7 @@ public partial class InRecordService : BaseService, IDynamicApiController, IInRe
     {
         var filter = BuildSourceFilter(request);
         var query = BuildPurchaseOrderItemListQuery(filter, request);
-        var pagedResult = await ExecutePagedQueryAsync(query, request, cancellationToken);
-
-        return pagedResult;
+        return await ExecutePagedQueryAsync(query, request, cancellationToken);
     }
 
     #endregion Section
@@ -356,13 +352,11 @@ public partial class InRecordService : BaseService, IDynamicApiController, IInRe
     public async Task<IEnumerable<WaitingInBatchCheckInResponse>> WaitingInBatchCheckInDetailByIdAsync([FromQuery] long id, CancellationToken cancellationToken = default)
     {
         // 获取验收明细列表
-        var response = await _repository.AsQueryable()
+        return await _repository.AsQueryable()
             .Where(f => f.PurchaseBatchId == id)
             .Select<WaitingInBatchCheckInResponse>()
             .ToListAsync(cancellationToken)
             .ConfigureAwait(false);
-
-        return response;
     }
 
 

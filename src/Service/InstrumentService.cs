@@ -106,7 +106,7 @@ public class InstrumentService : IInstrumentService
 
         // Inner joins drop any instrument whose material or material type row is missing, so the
         // total counts joined rows only.
-        var items = await _repository.AsQueryable()
+        pagedList.Items = await _repository.AsQueryable()
             .InnerJoin<MaterialNameList>((i, m) => m.Id == i.MaterialId)
             .InnerJoin<MaterialType>((i, m, t) => t.Id == m.MaterialTypeId)
             .WhereIF(!request.MaterialName.IsEmpty(), (c, m) => SqlFunc.Contains(m.Name, request.MaterialName.Trim()))
@@ -124,8 +124,6 @@ public class InstrumentService : IInstrumentService
                 TakeCycle = i.TakeCycle
             })
             .ToPageListAsync(request.Page, request.Size, total, cancellationToken);
-
-        pagedList.Items = items;
         pagedList.Total = total;
         pagedList.Page = request.Page;
         pagedList.PageSize = request.Size;

@@ -59,9 +59,8 @@ public class LockRealtimeService : IDynamicApiController, ILockRealtimeService
     [HttpPost]
     public virtual async Task<IPagedList<LockRealtimeItemResponse>> PageAsync(PageLockRealtimeRequest request, CancellationToken cancellationToken = default)
     {
-        var entity = await _repository.AsQueryable().OrderBuilder(request, "", "Id", true)
+        return await _repository.AsQueryable().OrderBuilder(request, "", "Id", true)
             .ToPagedListAsync<LockRealtime, LockRealtimeItemResponse>(request, cancellationToken);
-        return entity;
     }
 
     /// <summary>
@@ -75,10 +74,9 @@ public class LockRealtimeService : IDynamicApiController, ILockRealtimeService
     [HttpPost]
     public virtual async Task<IEnumerable<LockRealtimeItemResponse>> GetListAsync(ListLockRealtimeRequest request, CancellationToken cancellationToken = default)
     {
-        var list = await _repository.AsQueryable()
+        return await _repository.AsQueryable()
             .Select<LockRealtimeItemResponse>()
             .ToListAsync(cancellationToken);
-        return list;
     }
 
     /// <summary>

@@ -310,7 +310,7 @@ namespace RenneVik.Warehouse.Service {
         [HttpGet]
         public async Task<IEnumerable<MaterialItemResponse>> GetListByMaterialTypeIdAsync(
             long materialTypeId, CancellationToken cancellationToken = default) {
-            var list = await _repository
+            return await _repository
                  .AsQueryable()
                 .LeftJoin<MaterialType>((m, t) => t.Id == m.MaterialTypeId)
                 .Where((m) => m.MaterialTypeId == materialTypeId
@@ -332,7 +332,6 @@ namespace RenneVik.Warehouse.Service {
                         MaterialBigType.Common
                 })
                 .ToListAsync(cancellationToken);
-            return list;
         }
 
         /// <summary>
@@ -346,7 +345,7 @@ namespace RenneVik.Warehouse.Service {
         [HttpGet]
         public async Task<IEnumerable<MaterialItemResponse>> GetListByMaterialDefineAsync(
             long materialTypeId, CancellationToken cancellationToken = default) {
-            var list = await _repository
+            return await _repository
                  .AsQueryable()
                 .LeftJoin<MaterialType>((m, t) => t.Id == m.MaterialTypeId)
                 .Where((m) => m.MaterialTypeId == materialTypeId)
@@ -371,7 +370,6 @@ namespace RenneVik.Warehouse.Service {
                         MaterialBigType.Common
                 })
                 .ToListAsync(cancellationToken);
-            return list;
         }
 
         /// <summary>
@@ -384,7 +382,7 @@ namespace RenneVik.Warehouse.Service {
         [HttpGet]
         public async Task<IEnumerable<BaseMaterialResponse>> GetMatchRebarItemsAsync(CancellationToken cancellationToken = default) {
             var _matchConfig = _provider.GetService<RebarMatchConfig>();
-            var rebars = await _repository.AsQueryable()
+            return await _repository.AsQueryable()
                 .LeftJoin<MaterialType>((m, t) => t.Id == m.MaterialTypeId)
                 .Select((m, t) => new BaseMaterialResponse {
                     Id = m.Id,
@@ -399,7 +397,6 @@ namespace RenneVik.Warehouse.Service {
                     && item.ParameterValue <= _matchConfig.MaxDiam)
                 .ToListAsync(cancellationToken)
                 .ConfigureAwait(false);
-            return rebars;
         }
 
         /// <summary>
@@ -412,7 +409,7 @@ namespace RenneVik.Warehouse.Service {
         [HttpGet]
         public async Task<IEnumerable<BaseMaterialResponse>> GetMatchConcreteItemsAsync(CancellationToken cancellationToken = default) {
             var _matchConfig = _provider.GetService<ConcreteMatchConfig>();
-            var rebars = await _repository.AsQueryable()
+            return await _repository.AsQueryable()
                 .LeftJoin<MaterialType>((m, t) => t.Id == m.MaterialTypeId)
                 .Select((m, t) => new BaseMaterialResponse {
                     Id = m.Id,
@@ -425,7 +422,6 @@ namespace RenneVik.Warehouse.Service {
                 .Where((item) => item.Name.Contains(_matchConfig.Name))
                 .ToListAsync(cancellationToken)
                 .ConfigureAwait(false);
-            return rebars;
         }
 
         /// <summary>
@@ -440,7 +436,7 @@ namespace RenneVik.Warehouse.Service {
         public async Task<IEnumerable<SpecialMaterialResponse>> GetIncludeMaterialsAsync(
             KeyMaterialRequest request, 
             CancellationToken cancellationToken = default) {
-            var _records = await _repository.AsQueryable()
+            return await _repository.AsQueryable()
                 .LeftJoin<MaterialType>((m, t) => m.MaterialTypeId == t.Id)
                 .Where((m, t) => m.State == (int)SwitchStatus.On 
                     && request.Ids.Contains(m.Id))
@@ -460,7 +456,6 @@ namespace RenneVik.Warehouse.Service {
                     },
                 })
                 .ToListAsync(cancellationToken);
-            return _records;
         }
 
         /// <summary>
@@ -488,7 +483,7 @@ namespace RenneVik.Warehouse.Service {
                 // 获取全部的时候，需要排序
                 query = query.OrderByIF(request.MaterialTypeId == 0, (m, t) => t.Name);
             }
-            var _records = await query.Where((m, t) => m.State == (int)SwitchStatus.On)
+            return await query.Where((m, t) => m.State == (int)SwitchStatus.On)
                 .LeftJoin<RealTimeSummary>((m, t, r) => r.MaterialNameListId == m.Id)
                 .Where((m, t, r) => r.Type == (int)WareMaterialType.General 
                     && (!string.IsNullOrEmpty(userId) 
@@ -513,7 +508,6 @@ namespace RenneVik.Warehouse.Service {
                 })
                 .ToPagedListAsync(request)
                 .ConfigureAwait(false);
-            return _records;
         }
 
         /// <summary>
@@ -527,7 +521,7 @@ namespace RenneVik.Warehouse.Service {
         public async Task<IEnumerable<MaterialItemTypeResponse>> GetItemsByCodeAsync(
             IEnumerable<string> request,
             CancellationToken cancellationToken = default) {
-            var list = await _repository.AsQueryable()
+            return await _repository.AsQueryable()
                 .LeftJoin<MaterialType>((m, t) => t.Id == m.MaterialTypeId)
                 .Where((m, t) => request.Contains(m.Code))
                 .Select((m, t) => new MaterialItemTypeResponse {
@@ -542,7 +536,6 @@ namespace RenneVik.Warehouse.Service {
                 })
                 .ToListAsync(cancellationToken)
                 .ConfigureAwait(false);
-            return list;
         }
 
         /// <summary>
@@ -558,13 +551,11 @@ namespace RenneVik.Warehouse.Service {
         public async Task<SyncMaterialRequest> GetMaterialDetailAsync(long id
             , long projectId
             , CancellationToken cancellationToken = default) {
-            var response = await _repository.AsQueryable()
+            return await _repository.AsQueryable()
                 .Where((m) => m.Id == id)
                 .Select<SyncMaterialRequest>()
                 .FirstAsync(cancellationToken)
                 .ConfigureAwait(false);
-
-            return response;
         }
 
         /// <summary>
@@ -700,7 +691,7 @@ namespace RenneVik.Warehouse.Service {
                 }
                 query = query.Where((m, r) => _mTypeIds.Contains(m.MaterialTypeId));
             }
-            var page = await query.Select((m, r) => new MaterialDetailResponse() {
+            return await query.Select((m, r) => new MaterialDetailResponse() {
                     MaterialId = m.Id,
                     Code = m.Code,
                     Name = m.Name,
@@ -719,7 +710,6 @@ namespace RenneVik.Warehouse.Service {
                 })
                 .ToPagedListAsync((PageRequest)request)
                 .ConfigureAwait(false);
-            return page;
         }
 
         /// <summary>
@@ -881,7 +871,7 @@ namespace RenneVik.Warehouse.Service {
         [HttpGet]
         public async Task<IEnumerable<MaterialItemPhotoResponse>> GetItemsByMaterialTypeIdAsync(
             long materialTypeId, CancellationToken cancellationToken = default) {
-            var list = await _repository
+            return await _repository
                  .AsQueryable()
                  .LeftJoin<RealTimeSummary>((m, r) => r.MaterialNameListId == m.Id)
                 .Where((m) => m.State == (int)SwitchStatus.On && m.MaterialTypeId == materialTypeId)
@@ -895,7 +885,6 @@ namespace RenneVik.Warehouse.Service {
                     WarningNumRed = m.WarningNumRed,
                     StockNum = r.Num,
                 }).ToListAsync(cancellationToken);
-            return list;
         }
 
         #region 材料盘点
@@ -931,8 +920,7 @@ namespace RenneVik.Warehouse.Service {
                     StockNum = r.Num,
                     LocationId = r.LocationId
                 });
-            var page = await query.ToPagedListAsync(request).ConfigureAwait(false);
-            return page;
+            return await query.ToPagedListAsync(request).ConfigureAwait(false);
         }
 
         #endregion

@@ -56,10 +56,8 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
                        prevSequence <= (AuditorsService.IsTechnician(User.Role) ? 1 : prevSequence)))
             .AndIF(request.CreateRange.IsNotEmpty(), x => x.CreateTime >= request.CreateRange.First())
             .AndIF(request.CreateRange.IsNotEmpty(), x => x.CreateTime <= request.CreateRange.Last());
-        IPagedList<OutOrderItemResponse> result = await _repository.AsQueryable().Where(queryable.ToExpression())
+        return await _repository.AsQueryable().Where(queryable.ToExpression())
            .ToPagedListAsync<OutOrderItemResponse>(request.PageIndex, request.PageSize, cancellationToken).ConfigureAwait(false);
-
-        return result;
     }
 
     /// <summary>
@@ -569,7 +567,7 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
     {
         var result = FormatStatusResult(status);
 
-        var workflowRecord = new WorkflowRecord
+        return new WorkflowRecord
         {
             Status = (int)status,
             StatusName = status.ToString(),
@@ -584,8 +582,6 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
             CreateUserName = process?.CreateUserName ?? order.CreateUserName,
             CreateTime = process?.CreateTime ?? DateTime.Now,
         };
-
-        return workflowRecord;
     }
 
     private string FormatStatusResult(OutOrderStatus status)

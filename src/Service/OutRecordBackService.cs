@@ -541,8 +541,7 @@ public class OutRecordBackService : BaseService, IOutRecordBackService
             throw Oops.Oh(ErrorCode.DATA_NOT_VALID);
         }
 
-        var _res = await _repository.DeleteAsync(x => x.Id == request.Id, cancellationToken);
-        return _res;
+        return await _repository.DeleteAsync(x => x.Id == request.Id, cancellationToken);
     }
 
     private async Task<(bool, long)> AddAsync(SetOutRecordBackRequest request,

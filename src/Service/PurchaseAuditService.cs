@@ -458,11 +458,10 @@ public class PurchaseAuditService(IServiceProvider provider) : BaseService(provi
         {
             // This is a soft delete through IsDeleted, so the rows remain in the table. Whether
             // later queries skip them depends on the repository's filters.
-            var cleared = await processRepository.AsUpdateable()
+            return await processRepository.AsUpdateable()
                 .SetColumns(it => it.IsDeleted == true)
                 .Where(predicate)
                 .ExecuteCommandHasChangeAsync(cancellationToken).ConfigureAwait(false);
-            return cleared;
         }
         return true;
     }

@@ -106,7 +106,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
                     }))
                 .Select(it =>
                 {
-                    var a = new Auditor<string>
+                    return new Auditor<string>
                     {
                         Id = it.Id,
                         Name = it.Name,
@@ -114,7 +114,6 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
                         IsApprover = it.IsApprover,
                         RoleId = it.RoleId,
                     };
-                    return a;
                 })
                 .OrderBy(a => a.Sequence)
                 .GroupBy(a => a.Id)
@@ -231,8 +230,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
                 item.DataSource = "MANUAL";
             }
             // 创建计划
-            var result = await this._repository.InsertAsync(item, cancellationToken);
-            return result;
+            return await this._repository.InsertAsync(item, cancellationToken);
         }
 
         // A non-zero Id never updates an existing plan; callers only ever get false for it.
@@ -280,7 +278,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
                 {
                     var auditors = roleListJson.FromJsonStr<List<Auditor>>().Select(a =>
                     {
-                        var b = new Auditor<string>
+                        return new Auditor<string>
                         {
                             Id = a.Id.AsString(),
                             Name = a.Name,
@@ -288,7 +286,6 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
                             IsApprover = a.IsApprover,
                             RoleId = a.RoleId
                         };
-                        return b;
                     }).ToList();
                     it.IsOpen = auditors.Any(a => string.Equals(a.Id, userId, StringComparison.OrdinalIgnoreCase));
                     // When the user is not in the list, sequence defaults to 0. IsCurrentAudit is
@@ -370,7 +367,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
                 {
                     var auditors = roleListJson.FromJsonStr<List<Auditor>>().Select(a =>
                     {
-                        var b = new Auditor<string>
+                        return new Auditor<string>
                         {
                             Id = a.Id.AsString(),
                             Name = a.Name,
@@ -378,7 +375,6 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
                             IsApprover = a.IsApprover,
                             RoleId = a.RoleId
                         };
-                        return b;
                     }).ToList();
                     it.IsOpen = auditors.Any(a => string.Equals(a.Id, userId, StringComparison.OrdinalIgnoreCase));
                     var sequence = auditors.Where(a => a.Id == userId).Select(a => a.Sequence).FirstOrDefault();
@@ -542,7 +538,7 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
                 }))
             .Select(it =>
             {
-                var a = new Auditor<string>
+                return new Auditor<string>
                 {
                     Id = it.Id,
                     Name = it.Name,
@@ -550,7 +546,6 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
                     IsApprover = it.IsApprover,
                     RoleId = it.RoleId,
                 };
-                return a;
             })
             .OrderBy(a => a.Sequence)
             .GroupBy(a => a.Id)
@@ -1063,9 +1058,8 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
         {
             // The insert task is returned without being awaited, so a fault raised while awaiting
             // it is never caught by this catch.
-            var ret = purchaseBatchProcessRepository
+            return purchaseBatchProcessRepository
                 .InsertAsync(requisitionProcess, cancellationToken);
-            return ret;
         }
         catch (Exception)
         {
@@ -1156,10 +1150,8 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
     public virtual async Task<IPagedList<PurchaseBatchItemResponse>> PageAsync(PagePurchaseBatchRequest request,
         CancellationToken cancellationToken = default)
     {
-        var items = await this._repository.AsQueryable().OrderBuilder(request)
+        return await this._repository.AsQueryable().OrderBuilder(request)
             .ToPagedListAsync<PurchaseBatch, PurchaseBatchItemResponse>(request, cancellationToken);
-
-        return items;
     }
 
     /// <summary>
@@ -1173,10 +1165,8 @@ public partial class PurchaseBatchService : BaseService, IDynamicApiController, 
     public virtual async Task<IEnumerable<PurchaseBatchItemResponse>> GetListAsync(ListPurchaseBatchRequest request,
         CancellationToken cancellationToken = default)
     {
-        var items = await this._repository.AsQueryable().Select<PurchaseBatchItemResponse>()
+        return await this._repository.AsQueryable().Select<PurchaseBatchItemResponse>()
             .ToListAsync(cancellationToken);
-
-        return items;
     }
 
     /// <summary>

@@ -270,10 +270,8 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
             sqlQueryable = sqlQueryable.Where(it => it.DeepenUserId == request.DeepenUserId.Value);
         }
 
-        var result = await sqlQueryable.Select<PurchaseDeepenListItemResponse>()
+        return await sqlQueryable.Select<PurchaseDeepenListItemResponse>()
             .ToPagedListAsync(request, cancellationToken);
-
-        return result;
     }
 
     /// <summary>
@@ -291,9 +289,7 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
         // Overwrites any DeepenUserId the caller sent. With no current user this becomes 0, which
         // GetDeepenAsync treats as no user filter.
         request.DeepenUserId = User?.UserId ?? 0;
-        var result = await GetDeepenAsync(request, cancellationToken);
-
-        return result;
+        return await GetDeepenAsync(request, cancellationToken);
     }
 
     /// <summary>
@@ -492,7 +488,7 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
                 CreateTime = soi.CreateTime.GetValueOrDefault()
             });
 
-        var items = await sqlData
+        return await sqlData
             .BatchDataBindActionAsync(async (items, context, _) =>
             {
                 foreach (var item in items)
@@ -527,8 +523,6 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
 
                 return true;
             }, cancellationToken).ConfigureAwait(false);
-
-        return items;
     }
 
     /// <summary>
@@ -593,7 +587,7 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
         DateTime expectedDate,
         DateTime expiryDate, CancellationToken cancellationToken = default)
     {
-        var response = new UnorderedProcurementDeepeningResponse
+        return new UnorderedProcurementDeepeningResponse
         {
             OrderNo = latestOrder?.OrderNo?.ToNew() ?? string.Empty,
             TotalPrice = mergeItems.Sum(i => i.PurchaseTotalPrice),
@@ -619,8 +613,6 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
 
             Items = mergeItems
         };
-
-        return response;
     }
 
     /// <summary>
@@ -710,9 +702,7 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
     [HttpPost]
     public virtual async Task<IPagedList<PurchaseDeepenItemResponse>> PageAsync(PagePurchaseDeepenRequest request, CancellationToken cancellationToken = default)
     {
-        var result = await _repository.AsQueryable().OrderBuilder(request).ToPagedListAsync<PurchaseDeepen, PurchaseDeepenItemResponse>(request, cancellationToken);
-
-        return result;
+        return await _repository.AsQueryable().OrderBuilder(request).ToPagedListAsync<PurchaseDeepen, PurchaseDeepenItemResponse>(request, cancellationToken);
     }
 
     /// <inheritdoc />
@@ -829,9 +819,7 @@ public class PurchaseDeepenService : BaseService, IPurchaseDeepenService
             throw Oops.Oh(ErrorCode.D5000);
 
         // The row is physically removed, not flagged as deleted.
-        var result = await _repository.DeleteAsync(x => x.Id == request.Id, cancellationToken);// 真删除
-
-        return result;
+        return await _repository.DeleteAsync(x => x.Id == request.Id, cancellationToken);// 真删除
     }
 
     /// <summary>

@@ -223,11 +223,10 @@ public partial class PurchaseOrderDetailService(IServiceProvider provider, ISqlS
         {
             throw Oops.Oh(ErrorCode.d1000);
         }
-        var entity = await _repository.AsQueryable()
+        return await _repository.AsQueryable()
                                       .Where(x => x.Id == request.Id)
                                       .Select<PurchaseOrderDetailResponse>()
                                       .FirstAsync(cancellationToken);
-        return entity;
     }
 
     /// <summary>

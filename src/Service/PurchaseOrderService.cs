@@ -1126,12 +1126,10 @@ public class PurchaseOrderService(
     {
         try
         {
-            var result = await deepenRepository.AsUpdateable()
+            return await deepenRepository.AsUpdateable()
                 .SetColumns(it => it.PurchaseNo == orderNo)
                 .Where(it => deepIds.Contains(it.Id))
                 .ExecuteCommandHasChangeAsync(cancellationToken);
-
-            return result;
         }
         catch (Exception ex)
         {

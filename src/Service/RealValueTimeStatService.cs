@@ -455,9 +455,7 @@ public class RealValueTimeStatService(IServiceProvider provider,
     [NonAction]
     public async Task<bool> CollectMaterialStatAsync(DateTime dt, CancellationToken cancellationToken = default)
     {
-        var result = false;
-
-        return result;
+        return false;
     }
 
 

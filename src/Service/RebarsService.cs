@@ -127,7 +127,7 @@ public class RebarsService : IDynamicApiController, IRebarsService
         PagedList<RebarsPageResponse> paged = new PagedList<RebarsPageResponse>();
         // Inner joins keep only rows whose material has State 1 and whose type exists. Other rows
         // are missing from both the page and the total.
-        var items = await _repository.AsQueryable()
+        paged.Items = await _repository.AsQueryable()
                                                                             .InnerJoin<MaterialNameList>((r, m) => m.Id == r.MaterialId && m.State == 1)
                                                                             .InnerJoin<MaterialType>((r, m, t) => t.Id == m.MaterialTypeId)
                                                                             .WhereIF(!request.MaterialName.IsEmpty(), (r, m) => SqlFunc.Contains(m.Name, request.MaterialName.Trim()))
@@ -146,7 +146,6 @@ public class RebarsService : IDynamicApiController, IRebarsService
                                                                                 RiceWeight = r.RiceWeight
                                                                             })
                                                                             .ToPageListAsync(request.Page, request.Size, total, cancellationToken);
-        paged.Items = items;
         paged.Total = total;
         paged.Page = request.Page;
         paged.PageSize = request.Size;

@@ -38,7 +38,7 @@ public class WorkflowRecordService : BaseService, IWorkflowRecordService
         {
             // The stored Status is the enum's integer value. The name and description are kept
             // alongside it, so reading a row later does not need the enum type.
-            var item = new DataEntity.WorkflowRecord
+            return new DataEntity.WorkflowRecord
             {
                 Status = Convert.ToInt32(it.Status),
                 StatusName = it.Status.ToString(),
@@ -49,7 +49,6 @@ public class WorkflowRecordService : BaseService, IWorkflowRecordService
                 SubjectType = it.SubjectType,
                 SubjectId = it.SubjectId,
             };
-            return item;
         }).ToList();
         if (list.HasVal())
         {
@@ -84,7 +83,7 @@ public class WorkflowRecordService : BaseService, IWorkflowRecordService
             // The status is rebuilt as an enum of StatusType by parsing its string form. The name,
             // description and language key come from that parsed value.
             var status=it.Status.ToString().ToEnum(it.StatusType);
-            var item = new DataEntity.WorkflowRecord
+            return new DataEntity.WorkflowRecord
             {
                 Status = Convert.ToInt32(it.Status),
                 StatusName = status.ToString(),
@@ -95,7 +94,6 @@ public class WorkflowRecordService : BaseService, IWorkflowRecordService
                 SubjectType = it.SubjectType,
                 SubjectId = it.SubjectId,
             };
-            return item;
         }).ToList();
         if (list.HasVal())
         {

@@ -227,9 +227,8 @@ public class SugarQueryable<T> : ISugarQueryable<T>
         var sum = typeof(System.Linq.Queryable).GetMethods().FirstOrDefault(m => m.Name == nameof(System.Linq.Queryable.Sum)
                 && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(IQueryable<TResult>))
             ?? throw new NotSupportedException($"SumAsync over {typeof(TResult).Name}");
-        var result = await ((IQueryProviderAsync)selected.Provider)
+        return await ((IQueryProviderAsync)selected.Provider)
             .ExecuteAsync<TResult>(Expression.Call(sum, selected.Expression), Token(cancellationToken)).ConfigureAwait(false);
-        return result;
     }
 
     public async Task<List<T>> ToPageListAsync(int pageIndex, int pageSize, RefAsync<int> totalNumber, CancellationToken cancellationToken = default)
