@@ -192,10 +192,10 @@ public class CollectionService : BaseService, IDynamicApiController, ICollection
     public virtual async Task<bool> DeleteAsync([FromQuery] KeyCollectionRequest request, CancellationToken cancellationToken = default)
     {
         if (request == null) throw Oops.Oh(ErrorCode.D1000);
-        var dbItem =  await _repository.IsAnyAsync(x => x.Id == request.Id, cancellationToken);
+        var dbItem =  await _repository.IsAnyAsync(x => x.Id == request.Id && x.CreateBy == User.UserId, cancellationToken);
         if (!dbItem)
             return true;
-        return await _repository.DeleteAsync(x => x.Id == request.Id, cancellationToken);
+        return await _repository.DeleteAsync(x => x.Id == request.Id && x.CreateBy == User.UserId, cancellationToken);
     }
 
     private async Task<(bool, long)> AddAsync(SetCollectionRequest request, CancellationToken cancellationToken = default)

@@ -207,6 +207,7 @@ public class LocationTagCollectionTests(WarehouseFactory factory)
         Assert.Equal((930002L, 1), (list[0].MaterialId, list[0].Type));
 
         Assert.True(await Delete(c, $"/api/wh/collection/delete?id={first}"));
+        Assert.True(await Delete(factory.User(userId: 24), $"/api/wh/collection/delete?id={second}")); // another user's favourite is left alone
         Assert.Equal(second, Assert.Single(await c.Post<List<Fav>>("/api/wh/collection/list", new { }), f => f.CreateBy == 21).Id);
     }
 
