@@ -55,20 +55,20 @@ public partial class ApplyListService : RenneVik.BaseService, IDynamicApiControl
         var materialId = applyItem.MaterialId;
         var applyNum = applyItem.ApplyNum;
 
-        // 2. 查找并更新实时表（使用乐观更新）
-        var real = await db.AsUpdateable()
-            .SetColumns(it => it.AvailableNum == it.AvailableNum - applyNum)
-            .SetColumns(it => it.LockNum == it.LockNum + applyNum)
-            .Where(it => it.MaterialNameListId == materialId)
-            .ExecuteCommandHasChangeAsync(cancellationToken).ConfigureAwait(false);
-
-        if (!real) return false;
-
         var repository = _provider.GetRequiredService<ISqlSugarRepository<LockRealtime>>();
         // 避免重复锁定
         var exists = await repository.IsAnyAsync(it => it.OriginId == applyId && it.EventType == SummaryDetailEventType.ApplyBatch, cancellationToken).ConfigureAwait(false);
         if (!exists)
         {
+            // 2. 查找并更新实时表（使用乐观更新）
+            var real = await db.AsUpdateable()
+                .SetColumns(it => it.AvailableNum == it.AvailableNum - applyNum)
+                .SetColumns(it => it.LockNum == it.LockNum + applyNum)
+                .Where(it => it.MaterialNameListId == materialId && it.AvailableNum >= applyNum)
+                .ExecuteCommandHasChangeAsync(cancellationToken).ConfigureAwait(false);
+
+            if (!real) return false;
+
             var lockRealtime = new LockRealtime
             {
                 EventType = SummaryDetailEventType.ApplyBatch,
@@ -147,6 +147,8 @@ public partial class ApplyListService : RenneVik.BaseService, IDynamicApiControl
                             throw Oops.Bah("实时库存锁定失败");
                     }
                 }
+                else
+                    throw Oops.Bah("需变更数量大于当前此次申领可用数量");
 
                 //更新实时库存
                 var target = await db.Context.Queryable<RealTimeSummary>().Where(t => true).ToListAsync(cancellationToken).ConfigureAwait(false);
