@@ -147,7 +147,7 @@ public partial class OutOrderService : BaseService, Furion.DynamicApiController.
 
         if (!await WriteWorkflowRecordsAsync(processRepository, ordersToInsert, orderIdApplyIds, userAuditSequence, cancellationToken))
         {
-            return null;
+            throw Oops.Oh("写入出库单工作流记录失败");
         }
 
         return result;
