@@ -339,9 +339,9 @@ public partial class ApplyListService : BaseService, IApplyListService, IAuditSu
         // A missing summary row counts as success with nothing to adjust.
         if (!record.HasVal()) return true;
         record.LockNum -= applyNum;
-        // Releases the whole reservation and returns only the part not issued to available stock,
-        // so locking 10 and issuing 7 gives LockNum -10 and AvailableNum +3.
-        record.AvailableNum += applyNum - outNum;
+        // Releases the whole reservation to available stock; the issued part has already left it
+        // with the outbound, so locking 10 and issuing 7 gives LockNum -10 and AvailableNum +10 - 7.
+        record.AvailableNum += applyNum;
         return await _realSumRepository.AsUpdateable(record).UpdateColumns(it => new { it.AvailableNum, it.LockNum }).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false) > 0;
     }
 }

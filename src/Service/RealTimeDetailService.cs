@@ -804,6 +804,7 @@ public partial class RealTimeDetailService : BaseService, IDynamicApiController,
         if (detail.Num > 0)
         {
             summary.Num -= detail.Num;
+            summary.AvailableNum -= detail.Num;
             summary.TotalOutNum += detail.Num;
             isChanged = true;
         }

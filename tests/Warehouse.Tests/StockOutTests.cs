@@ -205,7 +205,7 @@ public class StockOutTests(WarehouseFactory factory)
         Assert.Equal((2m, 5m), ((await Get(c, older)).TotalBackNum, (await Get(c, newer)).TotalBackNum));
         var backs = (await c.Post<Paged<Back>>(Wh + "out-record-back/page", new { page = 1, size = 10, mCode = "outt-j19", month = DateTime.Now })).Items.OrderBy(b => b.Id);
         Assert.Equal([(older, 1m, 13m, "Sun"), (newer, 5m, 18m, "keeper"), (older, 1m, 19m, "keeper")], backs.Select(b => (b.OutRecordId, b.Num, b.AfterNum, b.BackUserName)));
-        Assert.Equal(19m, Stock(m1));
+        Assert.Equal((19m, 19m), (Stock(m1), factory.Scalar<decimal>($"SELECT available_num FROM wh_real_time_summary WHERE material_name_list_id = {m1}"))); // issued stock leaves available stock too
         Assert.Equal(3, (await c.Post<List<Back>>(Wh + "out-record-back/list", new { })).Count(b => b.OutRecordId == older || b.OutRecordId == newer));
         Assert.Equal("SYSTEM_PARAM_NOT_VALID", await Refusal(c, "out-record-back/addback", new { outRecordId = older, num = 0 }));
         Assert.Equal("出库记录不存在", await Refusal(c, "out-record-back/addback", new { outRecordId = 98765432, num = 1 }));
