@@ -556,15 +556,22 @@ public class RealValueTimeStatService(IServiceProvider provider,
     [NonAction]
     public async Task<StockAnalysisStatResponse> GetStockAnalysisStatAsync(CancellationToken cancellationToken = default)
     {
-        // Only rows whose Month falls in the current calendar month are read, and the first such
-        // row is mapped into the response.
+        // Only rows whose Month falls in the current calendar month are read, one per material,
+        // and their values are summed into the response.
         var _dt = DateTime.Now;
-        var stat = await _repository.AsQueryable()
+        var stats = await _repository.AsQueryable()
             .Where(r => r.Month.Year == _dt.Year && r.Month.Month == _dt.Month)
             .Select<StockAnalysisStatResponse>()
-            .FirstAsync(cancellationToken).ConfigureAwait(false);
+            .ToListAsync(cancellationToken).ConfigureAwait(false);
         // Without a current-month row the caller gets a response holding only default values.
-        if (stat.IsNull()) return new StockAnalysisStatResponse();
+        var stat = new StockAnalysisStatResponse
+        {
+            TotalValue = stats.Sum(s => s.TotalValue),
+            CurrentTotalValue = stats.Sum(s => s.CurrentTotalValue),
+            InventoryValue = stats.Sum(s => s.InventoryValue),
+            OutboundValue = stats.Sum(s => s.OutboundValue),
+            ScrapValue = stats.Sum(s => s.ScrapValue)
+        };
 
         var before = await _repository.AsQueryable()
             .Where(r => r.Month.Year == _dt.AddMonths(-1).Year && r.Month.Month == _dt.AddMonths(-1).Month)
@@ -618,7 +625,7 @@ public class RealValueTimeStatService(IServiceProvider provider,
         // Rows are ranked by OutboundValue with the highest first, and the first top rows are
         // kept.
         var result = await _repository.AsQueryable().InnerJoin<MaterialNameList>((r, m) => m.Id == r.MaterialNameListId)
-            .Where(r => r.MaterialNameListId > 0)
+            .Where((r, m) => r.MaterialNameListId > 0 && m.IsRebar == 0 && m.IsConcrete == 0 && r.Month.Year == DateTime.Now.Year && r.Month.Month == DateTime.Now.Month)
             .Select((r, m) => new { m.Name, r.OutboundValue })
             .OrderByDescending(r => r.OutboundValue)
             .ToPageListAsync(1, top, 0, cancellationToken).ConfigureAwait(false);
@@ -645,7 +652,7 @@ public class RealValueTimeStatService(IServiceProvider provider,
         // Rows are ranked by OutboundValue with the highest first, and the first top rows are
         // kept.
         var result = await _repository.AsQueryable().InnerJoin<MaterialNameList>((r, m) => m.Id == r.MaterialNameListId)
-            .Where(r => r.MaterialNameListId > 0)
+            .Where((r, m) => r.MaterialNameListId > 0 && m.IsRebar == 1 && r.Month.Year == DateTime.Now.Year && r.Month.Month == DateTime.Now.Month)
             .Select((r, m) => new { m.Name, r.OutboundValue })
             .OrderByDescending(r => r.OutboundValue)
             .ToPageListAsync(1, top, 0, cancellationToken).ConfigureAwait(false);
@@ -672,7 +679,7 @@ public class RealValueTimeStatService(IServiceProvider provider,
         // Rows are ranked by OutboundValue with the highest first, and the first top rows are
         // kept.
         var result = await _repository.AsQueryable().InnerJoin<MaterialNameList>((r, m) => m.Id == r.MaterialNameListId)
-            .Where(r => r.MaterialNameListId > 0)
+            .Where((r, m) => r.MaterialNameListId > 0 && m.IsConcrete == 1 && r.Month.Year == DateTime.Now.Year && r.Month.Month == DateTime.Now.Month)
             .Select((r, m) => new { m.Name, r.OutboundValue })
             .OrderByDescending(r => r.OutboundValue)
             .ToPageListAsync(1, top, 0, cancellationToken).ConfigureAwait(false);

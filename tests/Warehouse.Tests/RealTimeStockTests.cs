@@ -20,7 +20,8 @@ public class RealTimeStockTests(WarehouseFactory factory)
     private record EventLog(int EventType, string Name, decimal Num);
     private record ValueItem(string Name, decimal Num, decimal TotalValue);
     private record Named(string Value, decimal Text);
-    private record Analysis(List<Named> MaterialValueStatItems, List<Named> RoutineStatItems);
+    private record Main(decimal TotalValue, decimal CurrentTotalValue, decimal InventoryValue, decimal OutboundValue, decimal ScrapValue);
+    private record Analysis(Main MainStat, List<Named> MaterialValueStatItems, List<Named> RoutineStatItems, List<Named> RebarStatItems, List<Named> ConcreteStatItems);
 
     private const string SummaryPage = "/api/wh/real-time-summary/summarypage", SpecialPage = "/api/wh/real-time-summary/specialmaterialpage";
     private void Sql(string sql) => factory.Scalar<object>(sql);
@@ -232,6 +233,16 @@ public class RealTimeStockTests(WarehouseFactory factory)
         var pointer = Assert.Single(await Items<Pointer>(client, "/api/wh/real-in-record-pointer/page"), p => p.MaterialNameListId == pipe);
         Assert.Equal((5108002L, 3m, 6m), (pointer.InRecordId, pointer.BalanceNum, pointer.SinglePrice));
         Assert.Contains(new Named("STK-F-PIPE name", 42m), (await client.GetFromJsonAsync<Analysis>("/api/wh/real-value-time-stat/inventoryanalysis/100"))!.RoutineStatItems);
+        // Each outbound list holds this month's rows of its own kind; the main figures add up every material's row of the month.
+        Sql($"UPDATE wh_material_name_list SET is_rebar = 1 WHERE id = {pipe}");
+        Sql("INSERT INTO wh_real_value_time_stat (id, project_id, material_name_list_id, outbound_value, month) " +
+            $"VALUES (5108004, 0, {lone}, 5, date_trunc('month', now()) - interval '1 month')");
+        var analysis = (await client.GetFromJsonAsync<Analysis>("/api/wh/real-value-time-stat/inventoryanalysis/100"))!;
+        static string Names(List<Named> items) => string.Join(",", items.Select(i => i.Value).Where(n => n.StartsWith("STK-F-")));
+        Assert.Equal(("STK-F-PIPE name", "", ""), (Names(analysis.RebarStatItems), Names(analysis.RoutineStatItems), Names(analysis.ConcreteStatItems)));
+        var sums = factory.Scalar<string>("SELECT concat_ws(' ', sum(total_value), sum(current_total_value), sum(inventory_value), sum(outbound_value), sum(scrap_value)) " +
+            "FROM wh_real_value_time_stat WHERE date_trunc('month', month) = date_trunc('month', now())");
+        Assert.Equal(sums, string.Join(' ', new[] { analysis.MainStat.TotalValue, analysis.MainStat.CurrentTotalValue, analysis.MainStat.InventoryValue, analysis.MainStat.OutboundValue, analysis.MainStat.ScrapValue }.Select(v => v.ToString("0.00"))));
         // Type 0 shows what came in over time, type 1 what is in stock now.
         var total = Assert.Single(await Items<ValueItem>(client, "/api/wh/real-value-time-stat/detailitems", new { page = 1, size = 10, type = 0, keyWord = "STK-F-PIPE" }));
         Assert.Equal((15m, 60m), (total.Num, total.TotalValue));
