@@ -332,15 +332,15 @@ public partial class ApplyListService : BaseService, IApplyListService, IAuditSu
         }
     }).ToList(), cancellationToken).ConfigureAwait(false);
 
-    private async Task<bool> SetRealTimeSummaryAsync(long materialId, decimal applyNum, decimal outNum, CancellationToken cancellationToken = default)
+    private async Task<bool> SetRealTimeSummaryAsync(long materialId, decimal applyNum, CancellationToken cancellationToken = default)
     {
         var _realSumRepository = _provider.GetRequiredService<ISqlSugarRepository<RealTimeSummary>>();
         var record = await _realSumRepository.AsQueryable().Where(g => g.MaterialNameListId == materialId).FirstAsync(cancellationToken).ConfigureAwait(false);
         // A missing summary row counts as success with nothing to adjust.
         if (!record.HasVal()) return true;
         record.LockNum -= applyNum;
-        // Releases the whole reservation to available stock; the issued part has already left it
-        // with the outbound, so locking 10 and issuing 7 gives LockNum -10 and AvailableNum +10 - 7.
+        // Releases the whole reservation to available stock; the outbound has already taken the
+        // issued part from it, so locking 10 and issuing 7 gives LockNum -10 and AvailableNum +10 here.
         record.AvailableNum += applyNum;
         return await _realSumRepository.AsUpdateable(record).UpdateColumns(it => new { it.AvailableNum, it.LockNum }).ExecuteCommandAsync(cancellationToken).ConfigureAwait(false) > 0;
     }

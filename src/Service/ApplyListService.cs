@@ -588,7 +588,7 @@ public partial class ApplyListService: BaseService, IApplyListService
         }
 
         //同时修改实时库存锁定数量
-        if (!await SetRealTimeSummaryAsync(_model.MaterialNameListId, _model.ApplyNum, outNum, cancellationToken))
+        if (!await SetRealTimeSummaryAsync(_model.MaterialNameListId, _model.ApplyNum, cancellationToken))
         {
             _logger.LogWarning("修正库存锁定数量失败，物料ID={Id}", _model.MaterialNameListId);
         }
