@@ -622,10 +622,11 @@ public class RealValueTimeStatService(IServiceProvider provider,
     public async Task<IEnumerable<ValueText<string, decimal>>> GetCurrentMonthOutByRoutineStatAsync(int top,
         CancellationToken cancellationToken = default)
     {
+        var _dt = DateTime.Now;
         // Rows are ranked by OutboundValue with the highest first, and the first top rows are
         // kept.
         var result = await _repository.AsQueryable().InnerJoin<MaterialNameList>((r, m) => m.Id == r.MaterialNameListId)
-            .Where((r, m) => r.MaterialNameListId > 0 && m.IsRebar == 0 && m.IsConcrete == 0 && r.Month.Year == DateTime.Now.Year && r.Month.Month == DateTime.Now.Month)
+            .Where((r, m) => r.MaterialNameListId > 0 && m.IsRebar == 0 && m.IsConcrete == 0 && r.Month.Year == _dt.Year && r.Month.Month == _dt.Month)
             .Select((r, m) => new { m.Name, r.OutboundValue })
             .OrderByDescending(r => r.OutboundValue)
             .ToPageListAsync(1, top, 0, cancellationToken).ConfigureAwait(false);
@@ -649,10 +650,11 @@ public class RealValueTimeStatService(IServiceProvider provider,
     public async Task<IEnumerable<ValueText<string, decimal>>> GetCurrentMonthOutByRebarStatAsync(int top,
         CancellationToken cancellationToken = default)
     {
+        var _dt = DateTime.Now;
         // Rows are ranked by OutboundValue with the highest first, and the first top rows are
         // kept.
         var result = await _repository.AsQueryable().InnerJoin<MaterialNameList>((r, m) => m.Id == r.MaterialNameListId)
-            .Where((r, m) => r.MaterialNameListId > 0 && m.IsRebar == 1 && r.Month.Year == DateTime.Now.Year && r.Month.Month == DateTime.Now.Month)
+            .Where((r, m) => r.MaterialNameListId > 0 && m.IsRebar == 1 && r.Month.Year == _dt.Year && r.Month.Month == _dt.Month)
             .Select((r, m) => new { m.Name, r.OutboundValue })
             .OrderByDescending(r => r.OutboundValue)
             .ToPageListAsync(1, top, 0, cancellationToken).ConfigureAwait(false);
@@ -676,10 +678,11 @@ public class RealValueTimeStatService(IServiceProvider provider,
     public async Task<IEnumerable<ValueText<string, decimal>>> GetCurrentMonthOutByConcreteStatAsync(int top,
         CancellationToken cancellationToken = default)
     {
+        var _dt = DateTime.Now;
         // Rows are ranked by OutboundValue with the highest first, and the first top rows are
         // kept.
         var result = await _repository.AsQueryable().InnerJoin<MaterialNameList>((r, m) => m.Id == r.MaterialNameListId)
-            .Where((r, m) => r.MaterialNameListId > 0 && m.IsConcrete == 1 && r.Month.Year == DateTime.Now.Year && r.Month.Month == DateTime.Now.Month)
+            .Where((r, m) => r.MaterialNameListId > 0 && m.IsConcrete == 1 && r.Month.Year == _dt.Year && r.Month.Month == _dt.Month)
             .Select((r, m) => new { m.Name, r.OutboundValue })
             .OrderByDescending(r => r.OutboundValue)
             .ToPageListAsync(1, top, 0, cancellationToken).ConfigureAwait(false);
